@@ -1,0 +1,11 @@
+/*
+ * Status of the last tenant lookup: only success or an unspecified failure.
+ */
+namespace Torderel.Security.Registration.Contract
+{
+    public enum LawOfficeTenantIdResult
+    {
+        Successful,
+        Unknown
+    }
+}

@@ -1,0 +1,10 @@
+/*
+ * Supplies IHttpClient instances to callers.
+ */
+namespace Torderel.Security.Registration.Implementation
+{
+  public interface IHttpClientFactory
+  {
+    IHttpClient GetHttpClient();
+  }
+}
