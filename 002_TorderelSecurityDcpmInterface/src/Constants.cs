@@ -8,7 +8,7 @@
  */
 namespace Torderel.Security.Dcpm.Interface
 {
-    public static class Constants
+    namespace Constants
     {
         public static class GlobalConstants
         {

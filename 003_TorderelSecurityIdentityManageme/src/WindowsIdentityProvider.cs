@@ -408,8 +408,8 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
                         }
 
                         // A hash set of the excluded SIDs is built for each container, so every
-                        // result is checked against it in constant time.
-                        var excludedSidsHashSet = excludedSids.ToHashSet();
+                        // result is checked against it in constant time. Null excludes nothing.
+                        var excludedSidsHashSet = new HashSet<SecurityIdentifier>(excludedSids ?? new SecurityIdentifier[0]);
                         foreach (SearchResult searchResult in searchResults)
                         {
                             // This is reached only when another matching user is found after the
@@ -605,11 +605,11 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
         }
 
         /// <summary>
-        /// Wraps the caller's filter string in parentheses and combines it with the person and user
-        /// condition. For example, FilterString sn=Smith gives
+        /// Combines the caller's filter string with the person and user condition. For example,
+        /// FilterString (sn=Smith) gives
         /// (&amp;(objectCategory=person)(objectClass=user)(sn=Smith)). A null expression or an
         /// empty string gives the condition alone. The filter string is inserted exactly as given,
-        /// so it must already be a valid filter part without its outer parentheses.
+        /// with its own parentheses, as GetAdUsersOrGroups also takes it.
         /// </summary>
         private static string GetSearchFilterForUser(LdapFilterExpression ldapFilterExpression)
         {
@@ -617,7 +617,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
 
             if (!string.IsNullOrEmpty(ldapFilterExpression?.FilterString))
             {
-                searchfilter = string.Format("({0})", ldapFilterExpression.FilterString);
+                searchfilter = ldapFilterExpression.FilterString;
             }
 
             return string.Format("(&(objectCategory=person)(objectClass=user){0})", searchfilter);
@@ -1591,7 +1591,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             if (!string.IsNullOrEmpty(logonname))
             {
                 // A name that already contains a backslash counts as qualified and is used as it
-                // is. Any other name is prefixed with the machine name and sep.
+                // is. Any other name is prefixed with the machine name and one backslash (MACHINE\name).
                 if (logonname.Contains(@"\"))
                 {
                     filter.LogonNames.Add(logonname);
@@ -1599,7 +1599,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
                 else
                 {
                     var machine = Environment.MachineName;
-                    var sep = @"\\";
+                    var sep = @"\";
                     filter.LogonNames.Add(machine+sep+logonname);
                 }
             }
@@ -1688,7 +1688,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
                 else
                 {
                     var machine = Environment.MachineName;
-                    var sep = @"\\";
+                    var sep = @"\";
                     filter.LogonNames.Add(machine + sep + logonname);
                 }
             }

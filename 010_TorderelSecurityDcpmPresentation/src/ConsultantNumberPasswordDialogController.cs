@@ -45,7 +45,7 @@ namespace Torderel.Security.Dcpm.Presentation
 
 		#region Dependencies
 
-		[Dependency(NotPresentBehavior = NotPresentBehavior.Ignore)]
+		[Framework.ObjectBuilder.Dependency(NotPresentBehavior = NotPresentBehavior.Ignore)]
 		public IPasswordDialogWorkItem PasswordDialogWorkItem { get; set; }
 
 		[ServiceDependency]

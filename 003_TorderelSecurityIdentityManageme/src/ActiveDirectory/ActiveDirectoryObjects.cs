@@ -1198,12 +1198,13 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
             SingleKeyAttribute inputuserkeys = null,
             NetworkCredential networkCredential = null)
         {
-            // The user key is required; the group key is read without a null check.
+            // Without a user key the user of the calling process is checked; the group key is read
+            // without a null check.
             var domain = networkCredential.GetDomainName();
             var userkeys = inputuserkeys;
             if (inputuserkeys == null)
             {
-                throw new ArgumentNullException(nameof(inputuserkeys));
+                userkeys = new SingleKeyAttribute { Sid = WindowsIdentity.GetCurrent().User };
             }
 
             var ldapserver = "LDAP://" + domain;
@@ -2241,7 +2242,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 
         internal static AdGroup GetAdGroup(SecurityIdentifier sid, List<string> attributesToLoad, ObjectsMember withMember, NetworkCredential networkCredential)
         {
-            var sidAsDistinguishedName = $"/<SID={sid}>";
+            var sidAsDistinguishedName = $"<SID={sid}>";
             return GetAdGroup(sidAsDistinguishedName, null, attributesToLoad, withMember, networkCredential);
         }
 
@@ -2272,6 +2273,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                     {
                         searcher.PropertiesToLoad.Add(i);
                     }
+
+                    // The DN is read below whatever the caller asked for.
+                    searcher.PropertiesToLoad.Add("distinguishedName");
                 }
                 else
                 {

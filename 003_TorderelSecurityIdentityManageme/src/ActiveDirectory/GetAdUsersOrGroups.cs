@@ -156,13 +156,6 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                 filter.SpecialParametersFromAdFilter.DistinctAttr = userOrGroup == UserOrGroup.User ? "objectGUID" : "objectGUID";
             }
 
-            // NumberLimit 0 is raised to 1. SetSearchFilter then asks for one more entry than the
-            // limit, so a default search returns at most 2 entries.
-            if (filter.NumberLimit == 0)
-            {
-                filter.NumberLimit = 1;
-            }
-
             // A positive Pagesize from the filter replaces the current page size before
             // SetSearchFilter may lower it further.
             if (filter.SpecialParametersFromAdFilter.Pagesize > 0)
@@ -518,9 +511,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                             // Entries are taken while the count is below NumberLimit plus one.
                             // With NumberLimit 1, the first two entries raise the count to 1 and 2
                             // and are added, and the third finds 2 >= 2 and also ends paging. With
-                            // a NumberLimit below zero neither branch runs, so every entry is
-                            // added but the count stays unchanged.
-                            if (filter != null && filter.NumberLimit > 0 && totalrecords[0] < filter.NumberLimit + 1)
+                            // a NumberLimit of 0 (no limit) or below, every entry is added and
+                            // counted.
+                            if (filter != null && (filter.NumberLimit <= 0 || totalrecords[0] < filter.NumberLimit + 1))
                             {
                                 totalrecords[0]++;
                             }

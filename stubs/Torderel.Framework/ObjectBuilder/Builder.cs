@@ -89,6 +89,10 @@ namespace Torderel.Framework.ObjectBuilder
         private static object Resolve(Type type, ICustomAttributeProvider target, WorkItem context)
         {
             var service = (ServiceDependencyAttribute)target.GetCustomAttributes(typeof(ServiceDependencyAttribute), false).FirstOrDefault();
+            if (service != null && type.IsInstanceOfType(context))
+            {
+                return context;
+            }
             if (service != null)
             {
                 return context.Services.Get(type, service.Required);

@@ -1,10 +1,14 @@
 /*
- * Stand-in for the host's shell window: a menu of the functions the plug-ins offer and the tab
- * workspace in which their pages are shown.
+ * Stand-in for the host's shell window: a menu of the functions the plug-ins offer, a tool bar
+ * with the active page's commands and the tab workspace in which the pages are shown.
  */
 using System;
 using System.Windows.Forms;
+using Torderel.Arbeitsplatz.Core.PlugIns;
+using Torderel.Framework.ActionModel;
 using Torderel.Framework.EventModel;
+using Torderel.Framework.Host;
+using Torderel.Framework.Messages;
 using Torderel.Framework.PresentationModel;
 using Torderel.Framework.PresentationModel.Workspaces;
 using Torderel.Framework.WorkItemModel;
@@ -15,7 +19,9 @@ namespace Torderel.Framework.Shell
     {
         public const string ContentWorkspaceKey = "ContentWorkspace";
 
-        private readonly ToolStripMenuItem functions = new ToolStripMenuItem("Functions");
+        private readonly ToolStripMenuItem functions = new ToolStripMenuItem("Funktionen");
+        private readonly ToolStrip commands = new ToolStrip();
+        private readonly ActionManager actionManager;
 
         public ShellForm(WorkItem rootWorkItem)
         {
@@ -26,9 +32,15 @@ namespace Torderel.Framework.Shell
             var menu = new MenuStrip();
             menu.Items.Add(this.functions);
             this.Controls.Add(this.Workspace);
+            this.Controls.Add(this.commands);
             this.Controls.Add(menu);
             this.MainMenuStrip = menu;
             ((UIWorkItem)rootWorkItem).Workspaces.Add(this.Workspace, ContentWorkspaceKey);
+            var objectProviderManager = (ObjectProviderManager)rootWorkItem.Services.Get<IObjectProviderManager>(true);
+            objectProviderManager.WorkspaceKey = ContentWorkspaceKey;
+            this.Workspace.Selected += (sender, e) => objectProviderManager.Activate(e.TabPage?.Controls[0]);
+            this.actionManager = rootWorkItem.Services.Get<ActionManager>(true);
+            this.actionManager.StatusChanged += (sender, e) => this.ShowCommands();
         }
 
         public TabWorkspace Workspace { get; }
@@ -47,6 +59,22 @@ namespace Torderel.Framework.Shell
         {
             EventBroker.UserInterfaceContext = System.Threading.SynchronizationContext.Current;
             base.OnLoad(e);
+        }
+
+        private void ShowCommands()
+        {
+            this.commands.Items.Clear();
+            foreach (var action in this.actionManager.Actions)
+            {
+                var status = this.actionManager.GetStatus(action);
+                var command = action;
+                this.commands.Items.Add(new ToolStripButton(MessageManager.GetText(action + "_Text"), null, (sender, e) => this.actionManager.Execute(command))
+                {
+                    Enabled = status.Executable,
+                    Visible = status.Visible,
+                    Name = action
+                });
+            }
         }
     }
 }

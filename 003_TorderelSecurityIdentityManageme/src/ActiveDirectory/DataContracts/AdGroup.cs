@@ -76,6 +76,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 			}
 
 
+			// Property names come back in lower case.
 			foreach (string property in searchResult.Properties.PropertyNames)
 			{
 				switch (property)
@@ -90,7 +91,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 
 						break;
 
-					case "groupType":
+					case "grouptype":
 						if (searchResult.Properties["groupType"].Count > 0)
 						{
 							GroupTypeInt = (int)searchResult.Properties["groupType"][0];
@@ -102,7 +103,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 
 						break;
 
-					case "distinguishedName":
+					case "distinguishedname":
 						if (searchResult.Properties["distinguishedName"].Count > 0)
 						{
 							Distinguishedname = (string)searchResult.Properties["distinguishedName"][0];
@@ -118,7 +119,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 
 						break;
 
-					case "objectSid":
+					case "objectsid":
 						if (searchResult.Properties["objectSid"].Count > 0)
 						{
 							byte[] sid = (byte[])searchResult.Properties["objectSid"][0];
@@ -127,7 +128,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 
 						break;
 
-					case "objectGUID":
+					case "objectguid":
 						if (searchResult.Properties["objectGUID"].Count > 0)
 						{
 							byte[] guid = (byte[])searchResult.Properties["objectGUID"][0];
@@ -138,7 +139,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 
 						break;
 
-					case "primaryGroupToken":
+					case "primarygrouptoken":
 						if (searchResult.Properties["primaryGroupToken"].Count > 0)
 						{
 							// The value is converted through its text form, so any numeric type or
@@ -148,7 +149,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 
 						break;
 
-					case "isDeleted":
+					case "isdeleted":
 						if (searchResult.Properties["isDeleted"].Count > 0)
 						{
 							IsDeleted = (bool?)searchResult.Properties["isDeleted"][0];
@@ -404,6 +405,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 		[Flags]
 		public enum Attributes
 		{
+			None = 0,
 			[StringValue(AttributeNames.ObjectGuid)] ObjectGuid = 1,
 			[StringValue(AttributeNames.Sid)] Sid = 2,
 			[StringValue(AttributeNames.Name)] Name = 4,

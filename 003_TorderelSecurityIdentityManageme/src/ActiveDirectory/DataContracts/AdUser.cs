@@ -1203,6 +1203,10 @@ public class AdUser
                     string mailboxDbDistinguishedName = (string)propertyValueCollection[0];
                     adUser.ExchangeServerName = mailboxDbDistinguishedName.GetAdExchServerName();
                 }
+                else if (string.Equals(attributeName, AttributeNames.DistinguishedName, StringComparison.OrdinalIgnoreCase))
+                {
+                    adUser.UserDn = (string)propertyValueCollection[0];
+                }
             }
         }
 

@@ -4,6 +4,7 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using Torderel.Framework.PresentationModel.SmartParts;
 
 namespace Torderel.Framework.PresentationModel.Workspaces
 {
@@ -17,7 +18,7 @@ namespace Torderel.Framework.PresentationModel.Workspaces
             var page = this.FindPage(control);
             if (page == null)
             {
-                page = new TabPage(control.Text);
+                page = new TabPage((control as SmartPartBase)?.Title ?? control.Text);
                 control.Dock = DockStyle.Fill;
                 page.Controls.Add(control);
                 this.TabPages.Add(page);

@@ -1,0 +1,19 @@
+/*
+ * Written for the missing product type: what one directory list query answers.
+ */
+using Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDirectory.DataContracts;
+
+namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.Common
+{
+    internal class ResponseAdUsersOrGroups
+    {
+        public ResponseObjects<AdUser> AdUsersProperties { get; } = new ResponseObjects<AdUser>();
+
+        public ResponseObjects<AdGroup> AdGroupsProperties { get; } = new ResponseObjects<AdGroup>();
+
+        /// <summary>
+        /// Number of matching entries counted by the query.
+        /// </summary>
+        public int Total { get; set; }
+    }
+}

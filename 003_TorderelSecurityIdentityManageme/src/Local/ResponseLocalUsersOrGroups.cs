@@ -1,0 +1,16 @@
+/*
+ * Written for the missing product type: what one local-account query answers.
+ */
+using Torderel.Security.IdentityManagement.WindowsIdentityProvider.Common;
+
+namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.Local
+{
+    internal class ResponseLocalUsersOrGroups
+    {
+        public ResponseObjects<LocalUser> LocalUsersProperties { get; } = new ResponseObjects<LocalUser>();
+
+        public ResponseObjects<LocalGroup> LocalGroupsProperties { get; } = new ResponseObjects<LocalGroup>();
+
+        public int Total { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+/*
+ * The category of an operation's result.
+ */
+namespace Torderel.Security.AccessManagement.DataContracts
+{
+    public enum ResultCategoryTypes
+    {
+        Failure,
+        Success
+    }
+}

@@ -1,0 +1,89 @@
+/*
+ * Stand-in for the host's action manager: it knows the active page's commands, asks their status
+ * and runs them; the shell shows them as buttons.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Torderel.Arbeitsplatz.Core.Context;
+
+namespace Torderel.Framework.ActionModel
+{
+    public class ActionManager : IActionManager
+    {
+        private ActionContextInfo active;
+
+        /// <summary>
+        /// Raised when the commands or their status may have changed.
+        /// </summary>
+        public event EventHandler StatusChanged;
+
+        public ActionContextInfo Active
+        {
+            get
+            {
+                return this.active;
+            }
+            set
+            {
+                this.active = value;
+                this.QueryStatus();
+            }
+        }
+
+        public IEnumerable<string> Actions => this.Methods<ActionTargetAttribute>().Select(pair => pair.Key.Action).Distinct();
+
+        public void QueryStatus()
+        {
+            this.StatusChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Asks the handler's [ActionStatus] methods; a command without one is visible and executable.
+        /// </summary>
+        public CommandStatusQueryResult GetStatus(string action)
+        {
+            var status = new CommandStatusQueryResult { Visible = true, Executable = true };
+            foreach (var pair in this.Methods<ActionStatusAttribute>().Where(pair => pair.Key.Action == action))
+            {
+                this.Call(pair.Value, status);
+            }
+            return status;
+        }
+
+        public void Execute(string action)
+        {
+            if (this.GetStatus(action).Executable)
+            {
+                foreach (var pair in this.Methods<ActionTargetAttribute>().Where(pair => pair.Key.Action == action))
+                {
+                    this.Call(pair.Value);
+                }
+            }
+            this.QueryStatus();
+        }
+
+        private IEnumerable<KeyValuePair<TAttribute, MethodInfo>> Methods<TAttribute>()
+            where TAttribute : Attribute
+        {
+            var handler = this.active?.Handler;
+            return handler == null
+                ? Enumerable.Empty<KeyValuePair<TAttribute, MethodInfo>>()
+                : handler.GetType().GetMethods().SelectMany(method => method.GetCustomAttributes<TAttribute>()
+                    .Select(attribute => new KeyValuePair<TAttribute, MethodInfo>(attribute, method)));
+        }
+
+        private void Call(MethodInfo method, params object[] arguments)
+        {
+            try
+            {
+                method.Invoke(this.active.Handler, arguments);
+            }
+            catch (TargetInvocationException exception)
+            {
+                throw exception.InnerException;
+            }
+        }
+    }
+}

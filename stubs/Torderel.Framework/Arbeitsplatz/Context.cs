@@ -1,0 +1,132 @@
+/*
+ * Stand-in for the workplace host's contexts: a content page (its visualizer work item) with its
+ * active objects, and the contract the host drives the page through.
+ */
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Threading;
+using Torderel.Arbeitsplatz.Core.Business;
+
+namespace Torderel.Arbeitsplatz.Core.Context
+{
+    public interface IContext
+    {
+        void RefreshData();
+
+        IEnumerable<IActiveObjectContext> GetActiveObjects();
+
+        void ActivateActiveObjects(ActiveObjectContext activeObject);
+    }
+
+    public interface IContextMasterService
+    {
+        IContext ActiveContext { get; }
+    }
+
+    /// <summary>
+    /// A content page the host opens: it is initialised, shown, loaded off the user interface
+    /// thread and bound on it.
+    /// </summary>
+    public interface IContextContentVisualizer
+    {
+        ActionContextInfo ActionContextInfo { get; }
+
+        string EditObject { get; }
+
+        ContextContentExceptionTicketInfos ExceptionTicketInfos { get; }
+
+        string ExecuteKey { get; }
+
+        string PluginName { get; }
+
+        ContextContentServiceKontaktInfos ServiceKontaktInfos { get; }
+
+        void BindData(object data);
+
+        void ClearData();
+
+        bool IsLicenseAvailable();
+
+        bool IsCompanyStructuresAware();
+
+        void OnContentActivated();
+
+        void OnContextClosing(CancelEventArgs arguments);
+
+        void OnCanceled();
+
+        void OnActiveObjectChangeCompleted();
+
+        void OnError(Exception exception);
+
+        object PrepareLoadDataAsync(CompanyStructuresDetails companyStructuresDetails, CancellationToken cancellationToken);
+
+        object PromptUiBeforeLoadData(BeforeLoadDataParameter beforeLoadDataParameter);
+
+        object LoadDataAsync(object promptUiBeforeLoadDataResult, CompanyStructuresDetails companyStructuresDetails, CancellationToken cancellationToken);
+
+        string GetStatusBarText(StatusBarSection section);
+
+        string GetTitle();
+
+        void Init(IContext context);
+
+        void SetCustomParameter(Dictionary<string, object> customParameter);
+
+        void ShowLoadPrompt();
+
+        void SaveSettings();
+
+        void Show(string workspaceKey);
+
+        void HidePrompt();
+    }
+
+    public interface IContextItemVisualizer
+    {
+    }
+
+    /// <summary>
+    /// The commands of a page: the owner and the handler whose [ActionTarget] methods run them.
+    /// </summary>
+    public class ActionContextInfo
+    {
+        public ActionContextInfo(object owner, object handler)
+        {
+            this.Owner = owner;
+            this.Handler = handler;
+        }
+
+        public object Owner { get; }
+
+        public object Handler { get; }
+    }
+
+    public class ContextContentExceptionTicketInfos
+    {
+        public string ComponentName { get; set; }
+
+        public string ExceptionTicketName { get; set; }
+    }
+
+    public class ContextContentServiceKontaktInfos
+    {
+        public string ComponentId { get; set; }
+    }
+
+    public class CompanyStructuresDetails
+    {
+    }
+
+    public class BeforeLoadDataParameter
+    {
+    }
+
+    public enum StatusBarSection
+    {
+        None,
+        MandantId,
+        DataPath
+    }
+}

@@ -1,0 +1,55 @@
+/*
+ * Stand-in for the workplace host's plug-in contract: prerequisites that lock function keys, the
+ * user-interface entry point the host executes commands on, and the object provider manager that
+ * opens a page by its object key.
+ */
+using System.Collections.Generic;
+using Torderel.Framework.PresentationModel.SmartParts;
+
+namespace Torderel.Arbeitsplatz.Core.PlugIns
+{
+    /// <summary>
+    /// A condition of a component; while it is not fulfilled, the host locks its function keys.
+    /// </summary>
+    public abstract class Prerequisite
+    {
+        protected Prerequisite(string componentId, IList<string> functionKeysToLockOnFailure)
+        {
+            this.ComponentId = componentId;
+            this.FunctionKeysToLockOnFailure = functionKeysToLockOnFailure;
+        }
+
+        public string ComponentId { get; }
+
+        public IList<string> FunctionKeysToLockOnFailure { get; }
+
+        public bool IsFulfilled { get; set; }
+
+        public virtual void Check()
+        {
+        }
+    }
+
+    public interface IPrerequisitesEntryPoint
+    {
+        IList<Prerequisite> GetPrerequisites();
+    }
+
+    public interface IUIWorkItemEntryPoint
+    {
+        void Execute(string command, object[] parameters);
+
+        ISmartPart GetNaviSmartPart(string key);
+
+        void Init(IList<Prerequisite> prerequisites);
+
+        bool IsNaviAvailable(string key);
+
+        object Request(string requestKey, string objectKey, object[] customParameters);
+    }
+
+    public interface IObjectProviderManager
+    {
+        void RunObject(string objectKey);
+    }
+}

@@ -1,0 +1,144 @@
+/*
+ * Stand-in for the workplace host's object provider manager and contexts: it opens the content
+ * page registered for an object key and drives it (licence, Init, Show, load off the user interface
+ * thread, bind on it), and keeps the page's active objects.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Torderel.Arbeitsplatz.Core.Business;
+using Torderel.Arbeitsplatz.Core.Context;
+using Torderel.Arbeitsplatz.Core.PlugIns;
+using Torderel.Framework.ActionModel;
+using Torderel.Framework.PresentationModel.SmartParts;
+using Torderel.Framework.WorkItemModel;
+
+namespace Torderel.Framework.Host
+{
+    public class ContextMasterService : IContextMasterService
+    {
+        public IContext ActiveContext { get; set; }
+    }
+
+    public class ObjectProviderManager : IObjectProviderManager
+    {
+        private readonly WorkItem rootWorkItem;
+        private readonly Dictionary<string, string> objects = new Dictionary<string, string>();
+        private readonly List<Context> contexts = new List<Context>();
+
+        public ObjectProviderManager(WorkItem rootWorkItem)
+        {
+            this.rootWorkItem = rootWorkItem;
+        }
+
+        /// <summary>
+        /// The workspace content pages are shown in.
+        /// </summary>
+        public string WorkspaceKey { get; set; }
+
+        /// <summary>
+        /// Maps an object key to the id of the content visualizer work item that shows it.
+        /// </summary>
+        public void Register(string objectKey, string workItemId)
+        {
+            this.objects[objectKey] = workItemId;
+        }
+
+        public void RunObject(string objectKey)
+        {
+            var type = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(SmartPartManager.Types)
+                .First(t => t.GetCustomAttribute<WorkItemAttribute>()?.Id == this.objects[objectKey]);
+            var workItem = (WorkItem)this.rootWorkItem.Items.AddNew(type, objectKey);
+            var visualizer = (IContextContentVisualizer)workItem;
+            if (!visualizer.IsLicenseAvailable())
+            {
+                workItem.Terminate();
+                return;
+            }
+            var context = new Context(visualizer, this.rootWorkItem.Services.Get<ActionManager>(true));
+            this.contexts.Add(context);
+            this.rootWorkItem.Services.Get<ContextMasterService>(true).ActiveContext = context;
+            visualizer.Init(context);
+            visualizer.Show(this.WorkspaceKey);
+            context.Actions.Active = visualizer.ActionContextInfo;
+            context.RefreshData();
+        }
+
+        /// <summary>
+        /// Makes the page that shows the smart part the active context, with its commands.
+        /// </summary>
+        public void Activate(object smartPart)
+        {
+            var context = this.contexts.FirstOrDefault(c => ((WorkItem)c.Visualizer).Items.Contains(smartPart));
+            if (context != null)
+            {
+                this.rootWorkItem.Services.Get<ContextMasterService>(true).ActiveContext = context;
+                context.Actions.Active = context.Visualizer.ActionContextInfo;
+            }
+        }
+    }
+
+    public class Context : IContext
+    {
+        private readonly List<IActiveObjectContext> activeObjects = new List<IActiveObjectContext>();
+
+        public Context(IContextContentVisualizer visualizer, ActionManager actions)
+        {
+            this.Visualizer = visualizer;
+            this.Actions = actions;
+        }
+
+        internal IContextContentVisualizer Visualizer { get; }
+
+        internal ActionManager Actions { get; }
+
+        /// <summary>
+        /// Loads the page's data off the user interface thread and binds it on that thread; without
+        /// a user interface the load is waited for.
+        /// </summary>
+        public void RefreshData()
+        {
+            var prepared = this.Visualizer.PrepareLoadDataAsync(null, CancellationToken.None);
+            var userInterface = SynchronizationContext.Current;
+            var load = Task.Run(() => this.Visualizer.LoadDataAsync(prepared, null, CancellationToken.None));
+            if (userInterface == null)
+            {
+                this.Bind(load);
+                return;
+            }
+            load.ContinueWith(task => userInterface.Post(state => this.Bind(task), null));
+        }
+
+        public IEnumerable<IActiveObjectContext> GetActiveObjects()
+        {
+            return this.activeObjects.ToList();
+        }
+
+        public void ActivateActiveObjects(ActiveObjectContext activeObject)
+        {
+            this.activeObjects.RemoveAll(active => active.Key == activeObject.Key);
+            this.activeObjects.Add(activeObject);
+            (this.Visualizer.ActionContextInfo?.Handler as IActionContextAwareHandler)?.SetActionObjectContext(this.activeObjects.ToList());
+            this.Visualizer.OnActiveObjectChangeCompleted();
+            this.Actions.QueryStatus();
+        }
+
+        private void Bind(Task<object> load)
+        {
+            try
+            {
+                load.Wait();
+            }
+            catch (AggregateException exception)
+            {
+                this.Visualizer.OnError(exception.InnerException);
+                return;
+            }
+            this.Visualizer.BindData(load.Result);
+            this.Actions.QueryStatus();
+        }
+    }
+}

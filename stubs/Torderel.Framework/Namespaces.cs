@@ -1,0 +1,31 @@
+/*
+ * Stand-in for host framework namespaces that the plug-ins import but take no type from; a
+ * namespace exists for the compiler only while it holds a type.
+ */
+namespace Torderel.Framework.Resources
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Torderel.Framework.ObjectBuilder.Sites
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Torderel.Arbeitsplatz.Core.Interface
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Torderel.Arbeitsplatz.Presentation.Common
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

@@ -1,0 +1,38 @@
+/*
+ * Stand-in for the host framework's smart part base: a WinForms user control that a workspace
+ * shows and tears down.
+ */
+using System.Windows.Forms;
+using Torderel.Framework.ServiceModel;
+
+namespace Torderel.Framework.PresentationModel.SmartParts
+{
+    public class SmartPartBase : UserControl, ISmartPart
+    {
+        public string Key { get; set; }
+
+        public virtual string Title
+        {
+            get
+            {
+                return this.Text;
+            }
+            set
+            {
+                this.Text = value;
+            }
+        }
+
+        [ServiceDependency(Required = false)]
+        public ISmartPartManager SmartPartManager { get; set; }
+
+        public virtual void OnTearingDown()
+        {
+        }
+
+        public virtual bool RunCommand(string command, object[] parameters)
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+/*
+ * Stand-in for the host framework's principal of the logged-on user.
+ */
+using System.Security.Principal;
+
+namespace Torderel.Framework.Security
+{
+    public class TorderelPrincipal : GenericPrincipal
+    {
+        public TorderelPrincipal(string displayName)
+            : base(new GenericIdentity(displayName), new string[0])
+        {
+            this.DisplayName = displayName;
+        }
+
+        public string DisplayName { get; }
+    }
+}

@@ -1,0 +1,160 @@
+/*
+ * Stand-in for the host framework's grid parts: rows, columns, selection, event arguments, print
+ * header and footer, layout settings and the values the designer sets on the grid.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace Torderel.Framework.Windows.Controls
+{
+    public enum AlphaNumericComparisonMode
+    {
+        Default
+    }
+
+    public enum CalcFrequency
+    {
+        Asynchronous
+    }
+
+    public enum DefaultSettingsLoadingOption
+    {
+        Preferred,
+        Manual
+    }
+
+    public enum GridPrintMode
+    {
+        PrintedDocument,
+        Grid
+    }
+
+    public enum RefreshRow
+    {
+        ReloadData
+    }
+
+    /// <summary>
+    /// A row of the grid; its cells are found by column key.
+    /// </summary>
+    public class GridRow
+    {
+        private readonly DataGridViewRow row;
+
+        internal GridRow(DataGridViewRow row)
+        {
+            this.row = row;
+        }
+
+        public DataGridViewCellCollection GridCellsEx => this.row.Cells;
+
+        public bool Selected
+        {
+            get { return this.row.Selected; }
+            set { this.row.Selected = value; }
+        }
+
+        public bool IsDataRow => !this.row.IsNewRow;
+
+        /// <summary>
+        /// Makes the row the grid's current row.
+        /// </summary>
+        public void Activate()
+        {
+            this.row.DataGridView.CurrentCell = this.row.Cells.Cast<DataGridViewCell>().FirstOrDefault(cell => cell.Visible);
+        }
+
+        /// <summary>
+        /// Shows the row's data again after its object changed.
+        /// </summary>
+        public void Refresh(RefreshRow refresh, bool fireInitializeRow)
+        {
+            this.row.DataGridView.InvalidateRow(this.row.Index);
+        }
+    }
+
+    public class GridColumn
+    {
+        private readonly DataGridViewColumn column;
+
+        internal GridColumn(DataGridViewColumn column)
+        {
+            this.column = column;
+        }
+
+        public string Caption
+        {
+            get { return this.column.HeaderText; }
+            set { this.column.HeaderText = value; }
+        }
+
+        public string Format
+        {
+            get { return this.column.DefaultCellStyle.Format; }
+            set { this.column.DefaultCellStyle.Format = value; }
+        }
+
+        public int DisplayIndex
+        {
+            get { return this.column.DisplayIndex; }
+            set { this.column.DisplayIndex = value; }
+        }
+    }
+
+    public class Selection
+    {
+        internal Selection(IList<GridRow> rows)
+        {
+            this.Rows = rows;
+        }
+
+        public IList<GridRow> Rows { get; }
+    }
+
+    public class SelectionChangedEventArgs : EventArgs
+    {
+        public SelectionChangedEventArgs(Selection selection)
+        {
+            this.Selection = selection;
+        }
+
+        public Selection Selection { get; }
+    }
+
+    public class DoubleClickEventArgs : EventArgs
+    {
+    }
+
+    public class KeyCodeEnterEventArgs : EventArgs
+    {
+    }
+
+    public class PrintPageHeaderFooter
+    {
+        public PrintPageHeaderFooter(string text)
+        {
+            this.Text = text;
+        }
+
+        public string Text { get; }
+    }
+
+    /// <summary>
+    /// A grid's column order and widths, stored by the settings manager.
+    /// </summary>
+    public class GridSettings
+    {
+        public List<GridColumnSettings> Columns { get; set; } = new List<GridColumnSettings>();
+    }
+
+    public class GridColumnSettings
+    {
+        public string Key { get; set; }
+
+        public int DisplayIndex { get; set; }
+
+        public int Width { get; set; }
+    }
+}

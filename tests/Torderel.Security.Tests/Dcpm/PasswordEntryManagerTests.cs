@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+using Torderel.ConfigDB;
+using Torderel.Framework.ConfigurationModel;
+using Torderel.Framework.Security;
+using Torderel.Framework.Security.Authorization;
+using Torderel.Framework.WorkItemModel;
+using Torderel.Security.AccessManagement.DataContracts;
+using Torderel.Security.Dcpm;
+using Torderel.Security.Dcpm.Exceptions;
+using Xunit;
+
+namespace Torderel.Security.Tests.Dcpm
+{
+    public sealed class PasswordEntryManagerTests : IDisposable
+    {
+        private const string Table = "[TORDEREL].[u_iam_rz_passwords]";
+        private readonly SqlServerReplacement server = new SqlServerReplacement();
+        private readonly string settingsFile = Path.GetTempFileName();
+
+        [Fact]
+        public void CreatesReadsUpdatesAndDeletesEncryptedEntries()
+        {
+            PasswordEntryManager manager = Build("anna", false);
+            List<PasswordEntry> added = new List<PasswordEntry>();
+            manager.PasswordEntryAdded += (sender, e) => added.Add(e);
+
+            Assert.Equal(ResultCategoryTypes.Success, manager.CreatePasswordEntry(new PasswordEntry(1234, "ABC1234", "Erster")).ResultCategory);
+            Assert.Equal(ResultCategoryTypes.Success, manager.CreatePasswordEntry(new PasswordEntry(5678, "XYZ9876", null)).ResultCategory);
+            Assert.Equal(2, RowCount());
+            Assert.Equal(new[] { 1234, 5678 }, added.Select(e => e.ConsultantNumber));
+            PasswordEntry read = manager.ReadPasswordEntry(1234).PasswordEntry;
+            Assert.Equal(new PasswordEntry(1234, "ABC1234", "Erster"), read);
+            Assert.Equal("Anna Berger", read.ModifiedUsername);
+            Assert.Equal(new[] { 1234, 5678 }, manager.GetAllPasswordEntries().PasswordEntries.Select(e => e.ConsultantNumber).OrderBy(n => n));
+
+            Assert.Equal(ResultCategoryTypes.Success, manager.UpdatePasswordEntry(1234, new PasswordEntry(4321, "NEU0000", "Zweiter")).ResultCategory);
+            Assert.Equal("NEU0000", manager.ReadPasswordEntry(4321).PasswordEntry.ConsultantNumberPassword);
+            Assert.Equal(ResultCategoryTypes.Failure, manager.ReadPasswordEntry(1234).Result.ResultCategory);
+            byte[] data = (byte[])server.Execute("SELECT [data] FROM " + Table + " WHERE [consultantId] = @id", "@id", 4321);
+            Assert.DoesNotContain("NEU0000", Encoding.UTF8.GetString(data));
+
+            Assert.Equal(ResultCategoryTypes.Success, manager.DeletePasswordEntry(5678).ResultCategory);
+            Assert.Equal(ResultCategoryTypes.Failure, manager.DeletePasswordEntry(5678).ResultCategory);
+            Assert.Equal(1, RowCount());
+        }
+
+        [Theory]
+        [InlineData(999, "ABC1234", 0, InvalidPasswordEntryReason.ConsultantNumberTooShort)]
+        [InlineData(10000000, "ABC1234", 0, InvalidPasswordEntryReason.ConsultantNumberTooLong)]
+        [InlineData(1000, " ", 0, InvalidPasswordEntryReason.PasswordEmpty)]
+        [InlineData(1000, "ABC123", 0, InvalidPasswordEntryReason.PasswordTooShort)]
+        [InlineData(1000, "ABC12345", 0, InvalidPasswordEntryReason.PasswordTooLong)]
+        [InlineData(1000, "abc1234", 0, InvalidPasswordEntryReason.PasswordContainsInvalidCharacters)]
+        [InlineData(9999999, "ABC1234", 256, InvalidPasswordEntryReason.CommentTooLong)]
+        [InlineData(9999999, "ABC1234", 255, InvalidPasswordEntryReason.None)]
+        public void ValidatorGivesTheFirstBrokenRule(int number, string password, int commentLength, InvalidPasswordEntryReason reason)
+        {
+            Assert.Equal(reason, new PasswordEntryValidator().Validate(new PasswordEntry(number, password, new string('x', commentLength))));
+        }
+
+        [Fact]
+        public void InvalidEntryThrowsAndStoresNothing()
+        {
+            InvalidPasswordEntryException exception = Assert.Throws<InvalidPasswordEntryException>(
+                () => Build("anna", false).CreatePasswordEntry(new PasswordEntry(1234, "ABC", null)));
+            Assert.Equal(InvalidPasswordEntryReason.PasswordTooShort, exception.Reason);
+            Assert.Equal(0, RowCount());
+        }
+
+        [Fact]
+        public void WritesWithoutTheRightAreRefused()
+        {
+            Build("anna", false).CreatePasswordEntry(new PasswordEntry(1234, "ABC1234", null));
+            PasswordEntryManager manager = Build("ben", false);
+
+            Assert.Equal("CNP04001", manager.CreatePasswordEntry(new PasswordEntry(5678, "ABC1234", null)).MessageId);
+            Assert.Equal("CNP04002", manager.UpdatePasswordEntry(1234, new PasswordEntry(1234, "NEU0000", null)).MessageId);
+            Assert.Equal("CNP04003", manager.DeletePasswordEntry(1234).MessageId);
+            Assert.Equal("ABC1234", manager.ReadPasswordEntry(1234).PasswordEntry.ConsultantNumberPassword);
+            Assert.Equal(1, RowCount());
+        }
+
+        [Fact]
+        public void OfflineWritesAreRefusedAndReadsComeFromTheToken()
+        {
+            PasswordEntryManager manager = Build("anna", true);
+
+            Assert.Equal("CNP04006", manager.CreatePasswordEntry(new PasswordEntry(5678, "ABC1234", null)).MessageId);
+            Assert.Equal("CNP04004", manager.UpdatePasswordEntry(1001, new PasswordEntry(1001, "NEU0000", null)).MessageId);
+            Assert.Equal("CNP04005", manager.DeletePasswordEntry(1001).MessageId);
+            Assert.Equal("OFFLINE", manager.ReadPasswordEntry(1001).PasswordEntry.ConsultantNumberPassword);
+            Assert.Equal(1001, manager.GetAllPasswordEntries().PasswordEntries.Single().ConsultantNumber);
+            Assert.Equal(0, RowCount());
+        }
+
+        [Fact]
+        public void RowWhoseKeyDiffersFromItsDataIsRefused()
+        {
+            PasswordEntryManager manager = Build("anna", false);
+            manager.CreatePasswordEntry(new PasswordEntry(1234, "ABC1234", null));
+            server.Execute("UPDATE " + Table + " SET [consultantId] = @id", "@id", 4321);
+
+            Assert.Throws<InvalidConsultantIdException>(() => manager.GetAllPasswordEntries());
+        }
+
+        public void Dispose()
+        {
+            server.Dispose();
+            File.Delete(settingsFile);
+        }
+
+        /// <summary>
+        /// Builds the manager as the plug-in does, in a work item with the host's services, on the
+        /// example's settings pointed at the replacement, with the given user logged on.
+        /// </summary>
+        private PasswordEntryManager Build(string logOnUser, bool offline)
+        {
+            string example = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "example");
+            XElement settings = XElement.Load(Path.Combine(example, "Security.config.xml"));
+            settings.Element("IamDatabase").Value = server.ConnectionString;
+            settings.Element("LogOnUser").Value = logOnUser;
+            settings.Element("OfflineMode").Value = offline.ToString();
+            settings.Element("OfflineTokenFile").Value = Path.Combine(example, "DataCenterPasswords.token.xml");
+            settings.Save(settingsFile);
+            XmlConfigurationManager configuration = new XmlConfigurationManager(settingsFile);
+            WorkItem workItem = new WorkItem();
+            workItem.Services.Add<IConfigurationManager>(configuration);
+            workItem.Services.Add<IConfigDBManager>(configuration);
+            workItem.Services.Add<IAuthorizationService>(new AuthorizationService(configuration));
+            Thread.CurrentPrincipal = new TorderelPrincipal(configuration.GetSetting("Users/User[Name=/*/LogOnUser]/DisplayName"));
+            return workItem.Items.AddNew<PasswordEntryManager>();
+        }
+
+        private int RowCount()
+        {
+            return Convert.ToInt32(server.Execute("SELECT COUNT(*) FROM " + Table));
+        }
+    }
+}

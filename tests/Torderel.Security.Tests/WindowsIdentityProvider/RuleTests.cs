@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.DirectoryServices;
+using System.Linq;
+using System.Security.Principal;
+using Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDirectory.Comparer;
+using Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDirectory.DataContracts;
+using Torderel.Security.IdentityManagement.WindowsIdentityProvider.Common;
+using Torderel.Security.IdentityManagement.WindowsIdentityProvider.Common.Filter;
+using Xunit;
+
+namespace Torderel.Security.Tests.WindowsIdentityProvider
+{
+    /// <summary>
+    /// Rules of 003 that need no directory.
+    /// </summary>
+    public class RuleTests
+    {
+        private static readonly SecurityIdentifier SidA = new SecurityIdentifier("S-1-5-21-1-2-3-1105");
+        private static readonly SecurityIdentifier SidB = new SecurityIdentifier("S-1-5-21-1-2-3-1106");
+
+        [Fact]
+        public void FilterStringsOfExpressions()
+        {
+            // With its parentheses, as both consumers (GetAdUsers and GetAdUsersOrGroups) insert it.
+            Assert.Equal("(primaryGroupID=513)", new LdapFilterExpression(AdUser.Attributes.PrimaryGroupID, "513").FilterString);
+            Assert.Equal(@"(sn=a\2a\28b\29\5c)", new LdapFilterExpression(AdUser.Attributes.Surname, @"a*(b)\").FilterString);
+        }
+
+        [Fact]
+        public void SortComparersUseTheKeysInOrderWithTheirDirections()
+        {
+            var users = new List<AdUser>
+            {
+                new AdUser { Surname = "Muster", Givenname = "Anna" },
+                new AdUser { Surname = "klein", Givenname = "Bernd" },
+                new AdUser { Surname = "Muster", Givenname = "Zoe" }
+            };
+            users.Sort(new ListAdUserSortComparer { Sortproperties = new Dictionary<string, SortDirection> { { "sn", SortDirection.Ascending }, { "givenName", SortDirection.Descending } } });
+            Assert.Equal(new[] { "Bernd", "Zoe", "Anna" }, users.Select(user => user.Givenname));
+
+            var groups = new List<AdGroup> { new AdGroup { Name = "b", GroupTypeInt = 2 }, new AdGroup { Name = "a", GroupTypeInt = 4 }, new AdGroup { Name = "c", GroupTypeInt = 2 } };
+            groups.Sort(new ListAdGroupSortComparer { SortProperties = new Dictionary<string, SortDirection> { { "groupType", SortDirection.Descending }, { "name", SortDirection.Ascending } } });
+            Assert.Equal(new[] { "a", "b", "c" }, groups.Select(group => group.Name));
+        }
+
+        [Fact]
+        public void EqualityComparersMakeGroupsAndMembersDistinctBySid()
+        {
+            var user = new AdUser();
+            user.AddGroups(new[] { new AdGroup { Name = "Staff", Sid = SidA }, new AdGroup { Name = "Staff again", Sid = SidA }, new AdGroup { Name = "Accounting", Sid = SidB } });
+            user.GroupsDistinct();
+            Assert.Equal(new[] { "Staff", "Accounting" }, user.Groups.Select(group => group.Name));
+
+            var group = new AdGroup();
+            group.SetMemberUsers(new List<AdUser> { new AdUser { Samaccountname = "amuster", Sid = SidA }, new AdUser { Samaccountname = "AMUSTER", Sid = SidA }, new AdUser { Samaccountname = "bklein", Sid = SidB } });
+            group.MemberUsersDistinct();
+            Assert.Equal(new[] { "amuster", "bklein" }, group.GetMemberUsers().Select(member => member.Samaccountname));
+        }
+
+        [Fact]
+        public void LocalFilterTakesMachineQualifiedNamesAndSids()
+        {
+            Assert.True(new LocalFilter().IsMatch("anyone", SidB));
+
+            var filter = new LocalFilter();
+            filter.LogonNames.Add(Environment.MachineName + @"\AMuster");
+            filter.ObjectSids.Add(SidB);
+            Assert.True(filter.IsMatch("amuster", SidA));
+            Assert.True(filter.IsMatch("bklein", SidB));
+            Assert.False(filter.IsMatch("cweiss", SidA));
+
+            var doubleBackslash = new LocalFilter();
+            doubleBackslash.LogonNames.Add(Environment.MachineName + @"\\amuster");
+            Assert.False(doubleBackslash.IsMatch("amuster", SidA));
+        }
+
+        [Fact]
+        public void UserNotFoundTextNamesTheKeyUsed()
+        {
+            var guid = new Guid("0f8fad5b-d9cb-469f-a165-70867728950e");
+            Assert.Equal("No user with GUID '0f8fad5b-d9cb-469f-a165-70867728950e' was found.", UserNotFoundException.GetUserNotFoundException(new SingleKeyAttribute { Guid = guid, Sid = SidA }).Message);
+            Assert.Equal("No user with SID 'S-1-5-21-1-2-3-1105' was found.", UserNotFoundException.GetUserNotFoundException(new SingleKeyAttribute { Sid = SidA, Logonname = "amuster" }).Message);
+            Assert.Equal("No user with logon name 'amuster' was found.", UserNotFoundException.GetUserNotFoundException(new SingleKeyAttribute { Logonname = "amuster" }).Message);
+        }
+    }
+}
