@@ -1,14 +1,25 @@
 /*
- * The start: does the host's part and no more. It starts the framework's App, joins the product's
- * plug-ins to it and shows the shell window, from which their pages are opened.
+ * The start: does the host's part and no more. It starts the framework's App and the replacement
+ * servers its settings point at, joins the product's plug-ins (their prerequisites, entry points and
+ * pages) and shows the shell window, from which their pages are opened.
  */
 using System;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
+using Torderel.Arbeitsplatz.Core.PlugIns;
 using Torderel.Framework;
+using Torderel.Framework.ConfigurationModel;
+using Torderel.Framework.Host;
+using Torderel.Framework.PlugInModel;
 using Torderel.Framework.Shell;
+using Torderel.Framework.WorkItemModel;
 using Torderel.ProDiag.PlugInInterfaces;
 using Torderel.Security.DiagnoseIAM.Workflow;
+using Torderel.Security.Iam;
 using Torderel.Security.IAM.DiagnosePlugin.Globals;
+using Dcpm = Torderel.Security.Dcpm.DapEntryPlugIn;
 
 namespace Security.Example
 {
@@ -19,10 +30,66 @@ namespace Security.Example
         {
             var app = new App();
             app.BeginRun();
-            var shell = new ShellForm(app.RootWorkItem);
+            var root = app.RootWorkItem;
+            StartServers(root);
+            var plugIns = root.Services.Get<IPlugInManager>(true);
+            plugIns.LoadPlugIn(null, "Torderel.Security.IamServer");
+            plugIns.LoadPlugIn(null, "Torderel.Security.Registration.Implementation");
+            var shell = new ShellForm(root);
+            var objectProviders = (ObjectProviderManager)root.Services.Get<IObjectProviderManager>(true);
+            objectProviders.Register("Torderel.Security.Dcpm.ContentPage", "Torderel.Security.Dcpm.Workflow.MainWorkItem");
+            shell.AddFunction("Rechenzentrums-Passwörter", "Torderel.Security.Dcpm.ContentPage",
+                root.Items.AddNew<Dcpm.PrerequisitesEntryPoint>().GetPrerequisites(),
+                () => EntryPoint<Dcpm.UIWorkItemEntryPoint>(root).Execute("Torderel.Security.Dcpm.Presentation.ConsultantNumberPasswordList", null));
             shell.AddFunction("IAM-Diagnose", () => DiagnoseToolPage(app).ActivateEntryPoint());
+            shell.AddFunction("Lokales Arbeiten einrichten", () => MessageBox.Show(shell, LocalWorking(), "Lokales Arbeiten einrichten"));
             Application.Run(shell);
             app.EndRun();
+        }
+
+        /// <summary>
+        /// The SQL Server replacement on the port of the settings' IAM database, with its data in iam.db.
+        /// </summary>
+        private static void StartServers(WorkItem root)
+        {
+            var dataSource = new SqlConnectionStringBuilder(root.Services.Get<IConfigurationManager>(true).GetSetting("IamDatabase")).DataSource;
+            Torderel.SqlServer.Program.Start(int.Parse(dataSource.Split(',')[1]), "iam.db",
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", "u_iam_rz_passwords.sql"));
+        }
+
+        /// <summary>
+        /// The IAM connector's part (its caller, the offline tool, is absent): its services and the IAM
+        /// data directories of all servers, of which the first is stored as this computer's.
+        /// </summary>
+        private static string LocalWorking()
+        {
+            var connector = new Connector();
+            try
+            {
+                var directories = connector.ConfigDbManager.GetAvailableDataDirectoriesForIam().ToList();
+                connector.ConfigDbManager.SetDataDirectoryForIam(directories.First());
+                return "Rechteverwaltung: " + (connector.AuthorizationManager != null ? "geladen" : "nicht installiert")
+                    + "\nIAM-Datenverzeichnisse:\n" + string.Join("\n", directories) + "\nGespeichert: " + directories.First();
+            }
+            finally
+            {
+                connector.Cleanup();
+            }
+        }
+
+        /// <summary>
+        /// A plug-in's user-interface entry point, run once when its function is first used.
+        /// </summary>
+        private static T EntryPoint<T>(WorkItem root)
+            where T : WorkItem
+        {
+            var entryPoint = root.WorkItems.Get<T>(typeof(T).FullName);
+            if (entryPoint == null)
+            {
+                entryPoint = root.WorkItems.AddNew<T>(typeof(T).FullName);
+                entryPoint.Run();
+            }
+            return entryPoint;
         }
 
         /// <summary>

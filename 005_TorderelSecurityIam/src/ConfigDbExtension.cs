@@ -107,7 +107,7 @@ namespace Torderel.Security.Iam
             var available = new List<IConfigAvailableDirectory>();
 
             // Empty paths and local paths with a volume separator are not queried.
-            if (string.IsNullOrWhiteSpace(path) || path.Contains(Path.VolumeSeparatorChar))
+            if (string.IsNullOrWhiteSpace(path) || path.Contains(':'))
             {
                 // For example, "C:\Data" is rejected here because it contains ':'.
                 return available;

@@ -15,6 +15,20 @@ namespace Torderel.Security.Registration.Contract
         /// 5
         /// If the business partner ID does not match the current law office partner ID.
         /// </summary>
-        BusinessPartnerIdDoesNotMatch
+        BusinessPartnerIdDoesNotMatch,
+        /// <summary>
+        /// 6
+        /// If the registration service answers 304 (Not Modified), e.g. for an employee registered again.
+        /// </summary>
+        BadRequest,
+        /// <summary>
+        /// 7
+        /// If the registration service refuses the call (403), e.g. for another office's tenant.
+        /// </summary>
+        Forbidden,
+        Success = Successful,
+        ServiceFailure = Unknown,
+        OfficeEmployeeNotFound = NoRzIdFound,
+        InvalidGpNrInNumis = BusinessPartnerIdDoesNotMatch
     }
 }

@@ -50,6 +50,18 @@ namespace Torderel.Security.Registration.Contract
         /// 7
         /// If there is already an office for this user.
         /// </summary>
-        TenantExists
+        TenantExists,
+        /// <summary>
+        /// 8
+        /// If the registration service answers 304 (Not Modified), e.g. for an office registered again.
+        /// </summary>
+        PwpSuspended,
+        Success = Successful,
+        ServiceFailure = Unknown,
+        NoCallRightForRegisterLawOffice = InsufficientRights,
+        OfficeEmployeeNotFound = NoPersonIdFound,
+        InvalidGpNrInNumis = NoBusinessPartnerIdFound,
+        NoOfficeMasterInNumis = NoMasterDataFound,
+        MultipleLawOfficeForOfficeEmployee = TenantExists
     }
 }

@@ -6,6 +6,8 @@ namespace Torderel.Security.Registration.Contract
     public enum LawOfficeTenantIdResult
     {
         Successful,
-        Unknown
+        Unknown,
+        Success = Successful,
+        ServiceFailure = Unknown
     }
 }

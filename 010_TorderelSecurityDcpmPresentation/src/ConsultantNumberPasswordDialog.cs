@@ -16,9 +16,10 @@ namespace Torderel.Security.Dcpm.Presentation
 	public class ConsultantNumberPasswordDialog : SmartPartBase, ISmartPartInfoProvider
 	{
 		private readonly TextBox consultantNumber = new TextBox { Name = "consultantNumber", MaxLength = 7 };
-		private readonly TextBox password = new TextBox { Name = "password", MaxLength = 7, CharacterCasing = CharacterCasing.Upper };
+		private readonly TextBox password = new TextBox { Name = "password", MaxLength = 7 };
 		private readonly TextBox comment = new TextBox { Name = "comment", MaxLength = 255 };
 		private readonly Label modified = new Label { Name = "modified", AutoSize = true };
+		private readonly Label modifiedCaption;
 		private readonly WindowSmartPartInfo windowSmartPartInfo = new WindowSmartPartInfo();
 		private ConsultantNumberPasswordDialogController controller;
 
@@ -31,11 +32,13 @@ namespace Torderel.Security.Dcpm.Presentation
 			this.AddRow(layout, "Beraternummer", this.consultantNumber);
 			this.AddRow(layout, "Passwort", this.password);
 			this.AddRow(layout, "Bemerkung", this.comment);
-			this.AddRow(layout, "Geändert", this.modified);
+			this.modifiedCaption = this.AddRow(layout, "Geändert", this.modified);
 			var buttons = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.RightToLeft, AutoSize = true };
 			buttons.Controls.Add(this.NewButton("Abbrechen", (sender, e) => this.Controller.PasswordDialogWorkItem.CloseDialog()));
 			buttons.Controls.Add(this.NewButton("Übernehmen", (sender, e) => this.Controller.Save()));
 			buttons.Controls.Add(this.NewButton("OK", (sender, e) => this.Controller.SaveAndClose()));
+			this.windowSmartPartInfo.AcceptButton = (IButtonControl)buttons.Controls["OK"];
+			this.windowSmartPartInfo.CancelButton = (IButtonControl)buttons.Controls["Abbrechen"];
 			layout.Controls.Add(buttons);
 			layout.SetColumnSpan(buttons, 2);
 			this.Controls.Add(layout);
@@ -61,7 +64,7 @@ namespace Torderel.Security.Dcpm.Presentation
 				this.password.DataBindings.Add("Text", value, "Password", false, DataSourceUpdateMode.OnPropertyChanged);
 				this.comment.DataBindings.Add("Text", value, "Comment", false, DataSourceUpdateMode.OnPropertyChanged);
 				this.modified.Text = value.ModifiedDateTime + " " + value.ModifiedUsername;
-				this.modified.Visible = value.ModifiedGroupBoxVisible;
+				this.modified.Visible = this.modifiedCaption.Visible = value.ModifiedGroupBoxVisible;
 				this.FindButton("Übernehmen").Visible = value.ApplyButtonVisible;
 			}
 		}
@@ -77,11 +80,13 @@ namespace Torderel.Security.Dcpm.Presentation
 			return smartPartInfoType.IsInstanceOfType(this.windowSmartPartInfo) ? this.windowSmartPartInfo : null;
 		}
 
-		private void AddRow(TableLayoutPanel layout, string caption, Control control)
+		private Label AddRow(TableLayoutPanel layout, string caption, Control control)
 		{
+			var label = new Label { Text = caption, AutoSize = true, Anchor = AnchorStyles.Left };
 			control.Dock = DockStyle.Fill;
-			layout.Controls.Add(new Label { Text = caption, AutoSize = true, Anchor = AnchorStyles.Left });
+			layout.Controls.Add(label);
 			layout.Controls.Add(control);
+			return label;
 		}
 
 		private Button NewButton(string text, EventHandler click)

@@ -34,7 +34,7 @@ namespace Torderel.Security.Dcpm.Presentation
 	{
 		#region Dependencies
 
-		[Dependency(NotPresentBehavior = Torderel.Framework.ObjectBuilder.NotPresentBehavior.Ignore)]
+		[Dependency(NotPresentBehavior = Torderel.Framework.ObjectBuilder.NotPresentBehavior.CreateNew)]
 		public PasswordListController Controller { get; set; }
 
 		[ServiceDependency(Required = true)]

@@ -30,6 +30,10 @@ namespace Torderel.Security.Registration.Implementation
     /// As the first member, SmartCard is 0 and so is the enum's default value.
     /// </summary>
     SmartCard,
-    BasicAuth
+    BasicAuth,
+    /// <summary>
+    /// The framework's REST client, which accepts any server certificate; the same as SmartCard.
+    /// </summary>
+    DefaultAcceptAnyServerCertificate = SmartCard
   }
 }

@@ -11,6 +11,7 @@ using Torderel.Arbeitsplatz.Core.PlugIns;
 using Torderel.ConfigDB;
 using Torderel.Framework.ActionModel;
 using Torderel.Framework.ConfigurationModel;
+using Torderel.Framework.Environment;
 using Torderel.Framework.Host;
 using Torderel.Framework.Messages;
 using Torderel.Framework.PlugInModel;
@@ -18,8 +19,11 @@ using Torderel.Framework.PresentationModel;
 using Torderel.Framework.PresentationModel.CommandBars;
 using Torderel.Framework.PresentationModel.SmartParts;
 using Torderel.Framework.PresentationModel.Workspaces;
+using Torderel.Framework.RemoteServiceModel;
 using Torderel.Framework.Security;
 using Torderel.Framework.Security.Authorization;
+using Torderel.Framework.SettingsModel;
+using Torderel.Framework.Validation;
 using Torderel.Framework.WorkItemModel;
 
 namespace Torderel.Framework
@@ -30,6 +34,11 @@ namespace Torderel.Framework
         /// The host's settings file; by default Security.config.xml beside the program.
         /// </summary>
         public string ConfigurationFile { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Security.config.xml");
+
+        /// <summary>
+        /// The application's configuration profile, given before BeginRun.
+        /// </summary>
+        public AppConfigProfile ConfigurationProfile { get; set; }
 
         public WorkItem RootWorkItem { get; private set; }
 
@@ -51,8 +60,18 @@ namespace Torderel.Framework
             var configuration = new XmlConfigurationManager(this.ConfigurationFile);
             root.Services.Add<IConfigurationManager>(configuration);
             root.Services.Add<IConfigDBManager>(configuration);
+            root.Services.Add<IEnvironmentManager>(configuration);
+            root.Services.Add<IIamClaimService>(new IamClaimService());
             root.Services.Add<IAuthorizationService>(new AuthorizationService(configuration));
-            Thread.CurrentPrincipal = new TorderelPrincipal(configuration.GetSetting("Users/User[Name=/*/LogOnUser]/DisplayName"));
+            root.Services.Add<ISettingsManager>(new SettingsManager(configuration.GetSetting("SettingsDirectory") ?? "Settings"));
+            root.Services.Add<IValidationManager>(new ValidationManager());
+            root.Services.Add<IRestClientFactory>(new RestClientFactory(configuration));
+            Thread.CurrentPrincipal = new TorderelPrincipal(configuration.GetSetting("Users/User[Name=/*/LogOnUser]/DisplayName"))
+            {
+                TorderelId = configuration.GetSetting("LogOnUser"),
+                GivenName = configuration.GetSetting("Users/User[Name=/*/LogOnUser]/GivenName"),
+                SurName = configuration.GetSetting("Users/User[Name=/*/LogOnUser]/SurName")
+            };
             this.RootWorkItem = root;
         }
 

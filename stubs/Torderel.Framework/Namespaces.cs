@@ -29,3 +29,10 @@ namespace Torderel.Arbeitsplatz.Presentation.Common
     {
     }
 }
+
+namespace Torderel.Framework.UIContext
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

@@ -6,7 +6,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using Torderel.Arbeitsplatz.Core.Context;
+using Torderel.Framework.Messages;
 
 namespace Torderel.Framework.ActionModel
 {
@@ -33,6 +35,15 @@ namespace Torderel.Framework.ActionModel
         }
 
         public IEnumerable<string> Actions => this.Methods<ActionTargetAttribute>().Select(pair => pair.Key.Action).Distinct();
+
+        /// <summary>
+        /// The caption of a command: the text of the resource named action + "_Text", or the action.
+        /// </summary>
+        public string GetText(string action)
+        {
+            var text = MessageManager.GetText(action + "_Text");
+            return text == action + "_Text" ? action : text;
+        }
 
         public void QueryStatus()
         {
@@ -82,7 +93,7 @@ namespace Torderel.Framework.ActionModel
             }
             catch (TargetInvocationException exception)
             {
-                throw exception.InnerException;
+                ExceptionDispatchInfo.Capture(exception.InnerException).Throw();
             }
         }
     }

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using Torderel.Framework.WorkItemModel;
 
@@ -136,7 +137,7 @@ namespace Torderel.Framework.EventModel
             }
             catch (TargetInvocationException exception)
             {
-                throw exception.InnerException;
+                ExceptionDispatchInfo.Capture(exception.InnerException).Throw();
             }
         }
 

@@ -49,8 +49,7 @@ namespace Torderel.Framework.Host
 
         public void RunObject(string objectKey)
         {
-            var type = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(SmartPartManager.Types)
-                .First(t => t.GetCustomAttribute<WorkItemAttribute>()?.Id == this.objects[objectKey]);
+            var type = TypeCatalog.Find<WorkItemAttribute>(attribute => attribute.Id, this.objects[objectKey]);
             var workItem = (WorkItem)this.rootWorkItem.Items.AddNew(type, objectKey);
             var visualizer = (IContextContentVisualizer)workItem;
             if (!visualizer.IsLicenseAvailable())

@@ -7,6 +7,7 @@ using System.Collections;
 using System.Linq;
 using System.Resources;
 using System.Windows.Forms;
+using Torderel.Framework.Host;
 
 namespace Torderel.Framework.Messages
 {
@@ -49,7 +50,7 @@ namespace Torderel.Framework.Messages
         /// </summary>
         public static string GetText(string messageId, params object[] args)
         {
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic))
+            foreach (var assembly in TypeCatalog.LoadedAssemblies)
             {
                 foreach (var name in assembly.GetManifestResourceNames().Where(n => n.EndsWith(".resources")))
                 {

@@ -3,11 +3,13 @@
  * component map names for a component and registers each class marked [Service(typeof(I))] as a
  * service under I.
  */
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Torderel.Framework.ConfigurationModel;
-using Torderel.Framework.PresentationModel.SmartParts;
+using Torderel.Framework.Host;
+using Torderel.Framework.ObjectBuilder;
 using Torderel.Framework.WorkItemModel;
 
 namespace Torderel.Framework.PlugInModel
@@ -17,12 +19,53 @@ namespace Torderel.Framework.PlugInModel
         void LoadPlugIn(IConfigurationContext context, string plugInName);
 
         void ActivatePlugIns();
+
+        /// <summary>
+        /// The plug-ins added to be loaded by the next ActivatePlugIns.
+        /// </summary>
+        PlugInCollection PlugIns { get; }
+
+        bool IsPlugInLoaded(string plugInName);
+
+        bool IsPlugInActive(string plugInName);
+    }
+
+    public interface IPlugInInfo
+    {
+        string PlugInName { get; }
+    }
+
+    /// <summary>
+    /// A component's plug-in, loaded through the component map like any other.
+    /// </summary>
+    public class ComponentPlugIn : IPlugInInfo
+    {
+        public ComponentPlugIn(string plugInName, string name, string progPath, string configProfileTypeName, string configName)
+        {
+            this.PlugInName = plugInName;
+        }
+
+        public string PlugInName { get; }
+    }
+
+    public class PlugInCollection : List<IPlugInInfo>
+    {
+        public bool Contains(string plugInName)
+        {
+            return this.Exists(info => info.PlugInName == plugInName);
+        }
+
+        public void Add(IPlugInInfo info, PolicyList[] policies)
+        {
+            this.Add(info);
+        }
     }
 
     public class PlugInManager : IPlugInManager
     {
         private readonly WorkItem rootWorkItem;
         private readonly HashSet<string> loaded = new HashSet<string>();
+        private readonly HashSet<string> active = new HashSet<string>();
 
         public PlugInManager(WorkItem rootWorkItem)
         {
@@ -36,19 +79,43 @@ namespace Torderel.Framework.PlugInModel
                 return;
             }
             var assemblyName = this.rootWorkItem.Services.Get<IConfigurationManager>(true).GetSetting("Components/Component[@Key='" + plugInName + "']");
-            foreach (var type in SmartPartManager.Types(Assembly.Load(assemblyName)))
+            // A service that needs another service of the plug-in is built after that one.
+            var pending = new Queue<Type>(TypeCatalog.Types(Assembly.Load(assemblyName)).Where(t => t.IsDefined(typeof(ServiceAttribute), false)));
+            for (var misses = 0; pending.Count > 0;)
             {
-                var services = type.GetCustomAttributes<ServiceAttribute>().ToList();
-                if (services.Any())
+                var type = pending.Dequeue();
+                try
                 {
                     var service = this.rootWorkItem.Items.AddNew(type, null);
-                    services.ForEach(attribute => this.rootWorkItem.Services.Add(attribute.RegisterAs, service));
+                    type.GetCustomAttributes<ServiceAttribute>().ToList().ForEach(attribute => this.rootWorkItem.Services.Add(attribute.RegisterAs, service));
+                    misses = 0;
+                }
+                catch (ServiceMissingException) when (misses++ < pending.Count)
+                {
+                    pending.Enqueue(type);
                 }
             }
         }
 
+        public PlugInCollection PlugIns { get; } = new PlugInCollection();
+
+        public bool IsPlugInLoaded(string plugInName)
+        {
+            return this.loaded.Contains(plugInName);
+        }
+
+        public bool IsPlugInActive(string plugInName)
+        {
+            return this.active.Contains(plugInName);
+        }
+
+        /// <summary>
+        /// Loads the added plug-ins; then every loaded plug-in is active.
+        /// </summary>
         public void ActivatePlugIns()
         {
+            this.PlugIns.ForEach(info => this.LoadPlugIn(null, info.PlugInName));
+            this.active.UnionWith(this.loaded);
         }
     }
 }

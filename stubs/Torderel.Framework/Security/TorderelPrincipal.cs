@@ -14,5 +14,14 @@ namespace Torderel.Framework.Security
         }
 
         public string DisplayName { get; }
+
+        /// <summary>
+        /// The id of the user's TORDEREL identity in IAM.
+        /// </summary>
+        public string TorderelId { get; set; }
+
+        public string GivenName { get; set; }
+
+        public string SurName { get; set; }
     }
 }

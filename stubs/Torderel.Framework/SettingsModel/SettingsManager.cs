@@ -34,7 +34,7 @@ namespace Torderel.Framework.SettingsModel
         /// <summary>
         /// The settings context written to: the current user's.
         /// </summary>
-        public string ActiveSettingsContextKey { get; set; } = Environment.UserName;
+        public string ActiveSettingsContextKey { get; set; } = System.Environment.UserName;
 
         public void WriteSettings(object settings, string key)
         {

@@ -3,12 +3,13 @@
  * with the active page's commands and the tab workspace in which the pages are shown.
  */
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using Torderel.Arbeitsplatz.Core.PlugIns;
 using Torderel.Framework.ActionModel;
 using Torderel.Framework.EventModel;
 using Torderel.Framework.Host;
-using Torderel.Framework.Messages;
 using Torderel.Framework.PresentationModel;
 using Torderel.Framework.PresentationModel.Workspaces;
 using Torderel.Framework.WorkItemModel;
@@ -55,6 +56,19 @@ namespace Torderel.Framework.Shell
             return item;
         }
 
+        /// <summary>
+        /// Offers a plug-in's function key, locked while a prerequisite that names it is not fulfilled.
+        /// </summary>
+        public ToolStripMenuItem AddFunction(string text, string functionKey, IEnumerable<Prerequisite> prerequisites, Action action)
+        {
+            var locked = prerequisites.Where(p => p.FunctionKeysToLockOnFailure.Contains(functionKey)).Any(p =>
+            {
+                p.Check();
+                return !p.IsFulfilled;
+            });
+            return this.AddFunction(text, action, !locked);
+        }
+
         protected override void OnLoad(EventArgs e)
         {
             EventBroker.UserInterfaceContext = System.Threading.SynchronizationContext.Current;
@@ -68,7 +82,7 @@ namespace Torderel.Framework.Shell
             {
                 var status = this.actionManager.GetStatus(action);
                 var command = action;
-                this.commands.Items.Add(new ToolStripButton(MessageManager.GetText(action + "_Text"), null, (sender, e) => this.actionManager.Execute(command))
+                this.commands.Items.Add(new ToolStripButton(this.actionManager.GetText(action), null, (sender, e) => this.actionManager.Execute(command))
                 {
                     Enabled = status.Executable,
                     Visible = status.Visible,

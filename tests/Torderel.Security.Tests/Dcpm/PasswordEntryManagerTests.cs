@@ -1,15 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
-using System.Xml.Linq;
-using Torderel.ConfigDB;
-using Torderel.Framework.ConfigurationModel;
-using Torderel.Framework.Security;
-using Torderel.Framework.Security.Authorization;
-using Torderel.Framework.WorkItemModel;
 using Torderel.Security.AccessManagement.DataContracts;
 using Torderel.Security.Dcpm;
 using Torderel.Security.Dcpm.Exceptions;
@@ -21,7 +13,7 @@ namespace Torderel.Security.Tests.Dcpm
     {
         private const string Table = "[TORDEREL].[u_iam_rz_passwords]";
         private readonly SqlServerReplacement server = new SqlServerReplacement();
-        private readonly string settingsFile = Path.GetTempFileName();
+        private DcpmHost host;
 
         [Fact]
         public void CreatesReadsUpdatesAndDeletesEncryptedEntries()
@@ -111,30 +103,19 @@ namespace Torderel.Security.Tests.Dcpm
 
         public void Dispose()
         {
+            host?.Dispose();
             server.Dispose();
-            File.Delete(settingsFile);
         }
 
         /// <summary>
-        /// Builds the manager as the plug-in does, in a work item with the host's services, on the
-        /// example's settings pointed at the replacement, with the given user logged on.
+        /// Builds the manager as the plug-in manager does, in the host's root work item, with the
+        /// given user logged on.
         /// </summary>
         private PasswordEntryManager Build(string logOnUser, bool offline)
         {
-            string example = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "example");
-            XElement settings = XElement.Load(Path.Combine(example, "Security.config.xml"));
-            settings.Element("IamDatabase").Value = server.ConnectionString;
-            settings.Element("LogOnUser").Value = logOnUser;
-            settings.Element("OfflineMode").Value = offline.ToString();
-            settings.Element("OfflineTokenFile").Value = Path.Combine(example, "DataCenterPasswords.token.xml");
-            settings.Save(settingsFile);
-            XmlConfigurationManager configuration = new XmlConfigurationManager(settingsFile);
-            WorkItem workItem = new WorkItem();
-            workItem.Services.Add<IConfigurationManager>(configuration);
-            workItem.Services.Add<IConfigDBManager>(configuration);
-            workItem.Services.Add<IAuthorizationService>(new AuthorizationService(configuration));
-            Thread.CurrentPrincipal = new TorderelPrincipal(configuration.GetSetting("Users/User[Name=/*/LogOnUser]/DisplayName"));
-            return workItem.Items.AddNew<PasswordEntryManager>();
+            host?.Dispose();
+            host = new DcpmHost(server, logOnUser, offline);
+            return host.Root.Items.AddNew<PasswordEntryManager>();
         }
 
         private int RowCount()

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Torderel.Framework.ActionModel;
 using Torderel.Framework.EventModel;
-using Torderel.Framework.Messages;
 using Torderel.Framework.WorkItemModel;
 
 namespace Torderel.Framework.PresentationModel.CommandBars
@@ -56,7 +55,7 @@ namespace Torderel.Framework.PresentationModel.CommandBars
             {
                 var status = this.actionManager.GetStatus(action);
                 var command = action;
-                menu.Items.Add(new ToolStripMenuItem(MessageManager.GetText(action + "_Text"), null, (sender, e) => this.actionManager.Execute(command))
+                menu.Items.Add(new ToolStripMenuItem(this.actionManager.GetText(action), null, (sender, e) => this.actionManager.Execute(command))
                 {
                     Enabled = status.Executable,
                     Visible = status.Visible

@@ -3,8 +3,7 @@
  * owner work item.
  */
 using System;
-using System.Linq;
-using System.Reflection;
+using Torderel.Framework.Host;
 using Torderel.Framework.WorkItemModel;
 
 namespace Torderel.Framework.PresentationModel.SmartParts
@@ -13,8 +12,7 @@ namespace Torderel.Framework.PresentationModel.SmartParts
     {
         public ISmartPart AddNewSmartPart(string smartPartId, string key, WorkItem owner)
         {
-            var type = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(Types)
-                .FirstOrDefault(t => t.GetCustomAttribute<SmartPartAttribute>()?.Id == smartPartId);
+            var type = TypeCatalog.Find<SmartPartAttribute>(attribute => attribute.Id, smartPartId);
             if (type == null)
             {
                 throw new ArgumentException("No smart part is registered under " + smartPartId + ".", nameof(smartPartId));
@@ -26,18 +24,6 @@ namespace Torderel.Framework.PresentationModel.SmartParts
                 smartPartBase.Key = key;
             }
             return smartPart;
-        }
-
-        internal static Type[] Types(Assembly assembly)
-        {
-            try
-            {
-                return assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException exception)
-            {
-                return exception.Types.Where(t => t != null).ToArray();
-            }
         }
     }
 }

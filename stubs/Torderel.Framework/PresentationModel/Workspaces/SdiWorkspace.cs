@@ -5,6 +5,7 @@
 using System;
 using System.Windows.Forms;
 using Torderel.Framework.PresentationModel.SmartParts;
+using Torderel.Framework.Windows.Forms;
 using Torderel.Framework.WorkItemModel;
 
 namespace Torderel.Framework.PresentationModel.Workspaces
@@ -59,6 +60,9 @@ namespace Torderel.Framework.PresentationModel.Workspaces
             };
             control.Dock = DockStyle.Fill;
             this.window.Controls.Add(control);
+            var windowInfo = info as WindowSmartPartInfo;
+            this.window.AcceptButton = windowInfo?.AcceptButton;
+            this.window.CancelButton = windowInfo?.CancelButton;
             this.window.FormClosed += (sender, e) => this.SmartPartClosed?.Invoke(this, new WorkspaceEventArgs(smartPart));
             this.window.ShowDialog();
         }

@@ -39,11 +39,6 @@ namespace Torderel.Framework.Windows.Controls
         public event EventHandler<KeyCodeEnterEventArgs> KeyCodeEnterSelectedRow;
 
         /// <summary>
-        /// Print shows a print preview; when false (in tests) it renders the pages to an image.
-        /// </summary>
-        public static bool ShowPrintPreview { get; set; } = true;
-
-        /// <summary>
         /// Names the grid's layout in the settings store.
         /// </summary>
         public string Key { get; set; }
@@ -203,25 +198,9 @@ namespace Torderel.Framework.Windows.Controls
                 document.DefaultPageSettings.Landscape = this.PrintOrientationLandscape;
                 document.BeginPrint += (sender, e) => next = 0;
                 document.PrintPage += PrintPage;
-                if (ShowPrintPreview)
+                using (var dialog = new PrintPreviewDialog { Document = document })
                 {
-                    using (var dialog = new PrintPreviewDialog { Document = document })
-                    {
-                        dialog.ShowDialog(this);
-                    }
-                    return;
-                }
-                // An A4 page in hundredths of an inch; this needs no printer.
-                var page = this.PrintOrientationLandscape ? new Rectangle(0, 0, 1169, 827) : new Rectangle(0, 0, 827, 1169);
-                using (var image = new Bitmap(page.Width, page.Height))
-                using (var graphics = Graphics.FromImage(image))
-                {
-                    PrintPageEventArgs args;
-                    do
-                    {
-                        PrintPage(document, args = new PrintPageEventArgs(graphics, Rectangle.Inflate(page, -100, -100), page, null));
-                    }
-                    while (args.HasMorePages);
+                    dialog.ShowDialog(this);
                 }
             }
         }
@@ -243,6 +222,18 @@ namespace Torderel.Framework.Windows.Controls
         {
             base.OnSelectionChanged(e);
             this.SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(this.Selection));
+        }
+
+        /// <summary>
+        /// A right click shows the context menu of the grid's command bar host.
+        /// </summary>
+        protected override void OnCellMouseUp(DataGridViewCellMouseEventArgs e)
+        {
+            base.OnCellMouseUp(e);
+            if (e.Button == MouseButtons.Right)
+            {
+                (this.CommandBarHost as CommandBarHost)?.CreateContextMenu().Show(this, this.PointToClient(Cursor.Position));
+            }
         }
 
         protected override void OnCellDoubleClick(DataGridViewCellEventArgs e)

@@ -56,7 +56,7 @@ namespace Torderel.Framework.Windows.Controls
             set { this.row.Selected = value; }
         }
 
-        public bool IsDataRow => !this.row.IsNewRow;
+        public bool IsDataRow => !this.row.IsNewRow && this.row.DataBoundItem != null;
 
         /// <summary>
         /// Makes the row the grid's current row.

@@ -1,0 +1,10 @@
+/*
+ * Product namespaces that the plug-ins import but take no type from; a namespace exists for the
+ * compiler only while it holds a type.
+ */
+namespace Torderel.Security.Iam.Contracts.Extension
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

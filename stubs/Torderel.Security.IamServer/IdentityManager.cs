@@ -1,0 +1,61 @@
+/*
+ * Stand-in for the IAM server's identity management service: the identity providers and the
+ * TORDEREL identities with their base identities, held in memory, seeded from the data file's
+ * IdentityManagement section.
+ */
+using System;
+using System.Linq;
+using Torderel.Framework.PlugInModel;
+using Torderel.Framework.Security.IdentityManagement;
+using Torderel.Security.IdentityManagement;
+using Torderel.Security.IdentityManagement.DataContracts;
+using Torderel.Security.IdentityManagement.Messages;
+
+namespace Torderel.Security.IamServer
+{
+    [Service(typeof(IIdentityManager))]
+    public class IdentityManager : IIdentityManager
+    {
+        private readonly IdentityProviderInfos providers = new IdentityProviderInfos();
+        private readonly TorderelIdentities identities = new TorderelIdentities();
+
+        public IdentityManager()
+        {
+            var section = IamServerData.Section("IdentityManagement");
+            this.providers.AddRange(section.Elements("Provider").Select(p => new IdentityProviderInfo { ProviderIdentifier = Provider((string)p.Attribute("Type")) }));
+            this.identities.AddRange(section.Elements("Identity").Select(i => new TorderelIdentity
+            {
+                Identifier = (string)i.Attribute("Identifier"),
+                Givenname = (string)i.Attribute("Givenname"),
+                Surname = (string)i.Attribute("Surname"),
+                BaseIdentities = i.Elements("BaseIdentity").Select(b => new BaseIdentity { Identifier = (string)b.Attribute("Identifier"), ProviderIdentifier = Provider((string)b.Attribute("Provider")) }).ToList()
+            }));
+        }
+
+        public TorderelIdentityResponse GetTorderelIdentity(TorderelIdentityRequest request)
+        {
+            return new TorderelIdentityResponse { TorderelIdentity = this.identities.Single(i => i.Identifier == request.TorderelIdentityIdentifier) };
+        }
+
+        /// <summary>
+        /// All identities, or those with a base identity at the request's provider.
+        /// </summary>
+        public GetTorderelIdentitiesResponse GetTorderelIdentities(GetTorderelIdentitiesRequest request)
+        {
+            var provider = request.ProviderAndIdentityIdentifier.ProviderIdentifier;
+            var found = new TorderelIdentities();
+            found.AddRange(this.identities.Where(i => provider == null || i.BaseIdentities.Any(b => b.ProviderIdentifier.ProviderType == provider.ProviderType)));
+            return new GetTorderelIdentitiesResponse { TorderelIdentities = found };
+        }
+
+        public GetProviderInfosResponse GetProviderInfos()
+        {
+            return new GetProviderInfosResponse { IdentityProviderInfos = this.providers };
+        }
+
+        private static ProviderIdentifier Provider(string providerType)
+        {
+            return new ProviderIdentifier { ProviderType = (ProviderType)Enum.Parse(typeof(ProviderType), providerType) };
+        }
+    }
+}
