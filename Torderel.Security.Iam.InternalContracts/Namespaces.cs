@@ -8,3 +8,10 @@ namespace Torderel.Security.Iam.Contracts.Extension
     {
     }
 }
+
+namespace Torderel.Security.Iam.ClientInterfaces
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

@@ -19,6 +19,8 @@ using Torderel.ProDiag.PlugInInterfaces;
 using Torderel.Security.DiagnoseIAM.Workflow;
 using Torderel.Security.Iam;
 using Torderel.Security.IAM.DiagnosePlugin.Globals;
+using Torderel.Security.IdentityManagement.ClientInterfaces.ViewStateExchanger;
+using Am = Torderel.Security.AccessManagement.PolicyAdministration.DapEntryPlugIn;
 using Dcpm = Torderel.Security.Dcpm.DapEntryPlugIn;
 
 namespace Security.Example
@@ -41,6 +43,11 @@ namespace Security.Example
             shell.AddFunction("Rechenzentrums-Passwörter", "Torderel.Security.Dcpm.ContentPage",
                 root.Items.AddNew<Dcpm.PrerequisitesEntryPoint>().GetPrerequisites(),
                 () => EntryPoint<Dcpm.UIWorkItemEntryPoint>(root).Execute("Torderel.Security.Dcpm.Presentation.ConsultantNumberPasswordList", null));
+            root.Services.Add<ISelectedIdentifiersExchanger>(new SelectedIdentifiersExchanger());
+            objectProviders.Register("Torderel.Security.AccessManagement.PolicyAdministration.ContentPage", "Torderel.Security.AccessManagement.PolicyAdministration.Workflow.MainWorkItem");
+            shell.AddFunction("Rechteverwaltung", "Torderel.Security.AccessManagement.PolicyAdministration.ContentPage",
+                root.Items.AddNew<Am.PrerequisitesEntryPoint>().GetPrerequisites(),
+                () => EntryPoint<Am.UIWorkItemEntryPoint>(root).Execute("Torderel.Security.AccessManagement.PolicyAdministration.ContentPage", null));
             shell.AddFunction("IAM-Diagnose", () => DiagnoseToolPage(app).ActivateEntryPoint());
             shell.AddFunction("Lokales Arbeiten einrichten", () => MessageBox.Show(shell, LocalWorking(), "Lokales Arbeiten einrichten"));
             Application.Run(shell);

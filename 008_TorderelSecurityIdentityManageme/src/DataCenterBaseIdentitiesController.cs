@@ -14,7 +14,6 @@ using System.ComponentModel;
 using Torderel.Framework.ObjectBuilder;
 using Torderel.Framework.PresentationModel;
 using Torderel.Framework.StateModel;
-using Torderel.Framework.Windows.Controls.ExtendedGrid;
 using System.Windows.Forms;
 using Torderel.Framework.Windows.Controls;
 using Torderel.Framework.EventModel;

@@ -95,7 +95,7 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.DapEntryPlugIn
         public PrerequisitesEntryPoint([ServiceDependency] WorkItem workItem)
         {
             // hack
-            if (this.workItem != null)
+            if (workItem != null)
             {
                 this.workItem = workItem;
 

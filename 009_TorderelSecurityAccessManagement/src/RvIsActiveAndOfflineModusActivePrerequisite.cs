@@ -1,6 +1,6 @@
 /*
- * A prerequisite that blocks the rights tool only when the central policy system is inactive and
- * an offline token can be used. It keeps the environment and ConfigDB it was constructed with, and
+ * A prerequisite that blocks the rights tool when the central policy system is inactive or an
+ * offline token can be used. It keeps the environment and ConfigDB it was constructed with, and
  * Check queries both again on every call, so its result follows their current state.
  */
 using System.Collections.Generic;
@@ -51,14 +51,12 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.DapEntryPlugIn
         /// </summary>
         public override void Check()
         {
-            // Starting at true makes every case pass except one. If policy management is active,
-            // the check is fulfilled whatever the token says. If it is inactive and no offline
-            // token is usable, the check is still fulfilled. Only an inactive system together with
-            // a usable offline token sets it to false.
+            // Starting at true, the check fails when policy management is inactive or an offline
+            // token is usable, as the preset in GetPrerequisites does.
             this.IsFulfilled = true;
 
-            // Ist das Hauptsystem der IamApp nicht aktiv und kann man den Offline-Token verwenden?
-            if (this.IamEnvironment.PolicyManagementActive() == false &&
+            // Ist das Hauptsystem der IamApp nicht aktiv oder kann man den Offline-Token verwenden?
+            if (this.IamEnvironment.PolicyManagementActive() == false ||
                 this.IamEnvironment.CanUseOfflineToken(ConfigDb))
             {
                 // dann kann man den Rechteverwalter nicht verwenden

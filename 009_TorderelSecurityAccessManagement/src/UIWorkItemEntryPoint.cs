@@ -335,6 +335,10 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.DapEntryPlugIn
                                 .ResourceDescriptionEntry.Displayname);
                     }
                 }
+                else
+                {
+                    this.StartRechteverwaltung();
+                }
             }
         }
 
@@ -364,8 +368,9 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.DapEntryPlugIn
                     Type contentWorkItemType =
                         this.TypeCatalog.GetRegisteredType(
                             @"Torderel.Security.AccessManagement.PolicyAdministration.Workflow.MainWorkItem");
-                    // Added by type alone, without the key used in the lookup above.
-                    existingContentWorkItem = this.WorkItems.AddNew(contentWorkItemType);
+                    // Added under the key used in the lookup above.
+                    existingContentWorkItem = this.WorkItems.AddNew(contentWorkItemType,
+                        @"Torderel.Security.AccessManagement.PolicyAdministration.Workflow.MainWorkItem");
                     // If adding returned nothing, the command ends without opening anything.
                     if (existingContentWorkItem != null)
                     {

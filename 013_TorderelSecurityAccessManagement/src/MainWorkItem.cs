@@ -744,7 +744,7 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Workflow
             // Loads every identity and looks for one whose own return message is an error with the
             // manipulation id, compared ordinally.
             GetTorderelIdentitiesRequest request = new GetTorderelIdentitiesRequest();
-            TorderelIdentities torderelIdentities = identityManager.GetTorderelIdentities(request);
+            var torderelIdentities = identityManager.GetTorderelIdentities(request);
 
             var isManipulated = torderelIdentities.TorderelIdentities.Any(
                 di => di.IsError() && string.Equals(di.ReturnMessage.MessageId, "IDM29006", StringComparison.Ordinal));

@@ -6,6 +6,8 @@ namespace Torderel.Security.AccessManagement.DataContracts
     public enum ResultCategoryTypes
     {
         Failure,
-        Success
+        Success,
+        Warning,
+        OperationSucceded = Success
     }
 }

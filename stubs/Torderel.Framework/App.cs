@@ -17,11 +17,13 @@ using Torderel.Framework.Messages;
 using Torderel.Framework.PlugInModel;
 using Torderel.Framework.PresentationModel;
 using Torderel.Framework.PresentationModel.CommandBars;
+using Torderel.Framework.PresentationModel.Duration;
 using Torderel.Framework.PresentationModel.SmartParts;
 using Torderel.Framework.PresentationModel.Workspaces;
 using Torderel.Framework.RemoteServiceModel;
 using Torderel.Framework.Security;
 using Torderel.Framework.Security.Authorization;
+using Torderel.Framework.Security.IdentityManagement;
 using Torderel.Framework.SettingsModel;
 using Torderel.Framework.Validation;
 using Torderel.Framework.WorkItemModel;
@@ -55,6 +57,7 @@ namespace Torderel.Framework
             root.Services.Add<IObjectProviderManager>(new ObjectProviderManager(root));
             root.Services.Add<ISmartPartManager>(new SmartPartManager());
             root.Services.Add<IWorkspaceManager>(new WorkspaceManager());
+            root.Services.Add<IDurationService>(new DurationService());
             root.Services.Add<IMessageManager>(new MessageManager());
             root.Services.Add<IPlugInManager>(new PlugInManager(root));
             var configuration = new XmlConfigurationManager(this.ConfigurationFile);
@@ -70,7 +73,8 @@ namespace Torderel.Framework
             {
                 TorderelId = configuration.GetSetting("LogOnUser"),
                 GivenName = configuration.GetSetting("Users/User[Name=/*/LogOnUser]/GivenName"),
-                SurName = configuration.GetSetting("Users/User[Name=/*/LogOnUser]/SurName")
+                SurName = configuration.GetSetting("Users/User[Name=/*/LogOnUser]/SurName"),
+                IamRole = (IamRole)Enum.Parse(typeof(IamRole), configuration.GetSetting("Users/User[Name=/*/LogOnUser]/IamRoles") ?? "None")
             };
             this.RootWorkItem = root;
         }

@@ -23,13 +23,6 @@ namespace Torderel.Arbeitsplatz.Core.Interface
     }
 }
 
-namespace Torderel.Arbeitsplatz.Presentation.Common
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
 namespace Torderel.Framework.UIContext
 {
     internal static class NamespaceMarker

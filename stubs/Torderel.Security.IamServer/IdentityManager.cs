@@ -1,12 +1,13 @@
 /*
  * Stand-in for the IAM server's identity management service: the identity providers and the
  * TORDEREL identities with their base identities, held in memory, seeded from the data file's
- * IdentityManagement section.
+ * IdentityManagement section; its settings name no rescue program version.
  */
 using System;
 using System.Linq;
 using Torderel.Framework.PlugInModel;
 using Torderel.Framework.Security.IdentityManagement;
+using Torderel.Security.Iam.InternalContracts;
 using Torderel.Security.IdentityManagement;
 using Torderel.Security.IdentityManagement.DataContracts;
 using Torderel.Security.IdentityManagement.Messages;
@@ -14,7 +15,7 @@ using Torderel.Security.IdentityManagement.Messages;
 namespace Torderel.Security.IamServer
 {
     [Service(typeof(IIdentityManager))]
-    public class IdentityManager : IIdentityManager
+    public class IdentityManager : IInternalIdentityManager
     {
         private readonly IdentityProviderInfos providers = new IdentityProviderInfos();
         private readonly TorderelIdentities identities = new TorderelIdentities();
@@ -32,19 +33,23 @@ namespace Torderel.Security.IamServer
             }));
         }
 
+        public IdentityManagerSettings Settings { get; } = new IdentityManagerSettings();
+
         public TorderelIdentityResponse GetTorderelIdentity(TorderelIdentityRequest request)
         {
             return new TorderelIdentityResponse { TorderelIdentity = this.identities.Single(i => i.Identifier == request.TorderelIdentityIdentifier) };
         }
 
         /// <summary>
-        /// All identities, or those with a base identity at the request's provider.
+        /// All identities, or those with a base identity at the request's provider; the list carries
+        /// the error of its first identity in error (e.g. IDM29006, changed group memberships).
         /// </summary>
         public GetTorderelIdentitiesResponse GetTorderelIdentities(GetTorderelIdentitiesRequest request)
         {
             var provider = request.ProviderAndIdentityIdentifier.ProviderIdentifier;
             var found = new TorderelIdentities();
             found.AddRange(this.identities.Where(i => provider == null || i.BaseIdentities.Any(b => b.ProviderIdentifier.ProviderType == provider.ProviderType)));
+            found.ReturnMessage = found.FirstOrDefault(i => i.IsError())?.ReturnMessage;
             return new GetTorderelIdentitiesResponse { TorderelIdentities = found };
         }
 

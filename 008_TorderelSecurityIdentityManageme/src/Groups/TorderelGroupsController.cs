@@ -22,6 +22,7 @@ using Torderel.Framework.StateModel;
 using Torderel.Security.Iam.Contracts.Extensions;
 using Torderel.Security.IdentityManagement.ClientInterfaces;
 using Torderel.Security.IdentityManagement.DataContracts;
+using DependencyAttribute = Torderel.Framework.ObjectBuilder.DependencyAttribute;
 
 namespace Torderel.Security.IdentityManagement.Presentation.Groups
 {
@@ -65,7 +66,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.Groups
 
         private IIamManager IamManager { get; set; }
 
-        [State("TorderelGroups")]
+        [State(Globals.StateKeys.TorderelGroups.List)]
         public IEnumerable<TorderelGroup> TorderelGroups
         {
             get => _torderelGroups;
@@ -94,7 +95,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.Groups
         /// Handles changes published under the same TorderelGroups key and routes the new value
         /// through the setter, so the list is rebuilt.
         /// </summary>
-        [StateChanged("TorderelGroups", ThreadOption.Sender)]
+        [StateChanged(Globals.StateKeys.TorderelGroups.List, ThreadOption.Sender)]
         public void TorderelGroupsStateChanged(object sender, StateChangedEventArgs e)
         {
             TorderelGroups = (IEnumerable<TorderelGroup>)e.NewValue;

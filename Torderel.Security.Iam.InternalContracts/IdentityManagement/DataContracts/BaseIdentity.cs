@@ -13,5 +13,15 @@ namespace Torderel.Security.IdentityManagement.DataContracts
         public string Identifier { get; set; }
 
         public ProviderIdentifier ProviderIdentifier { get; set; }
+
+        public IdentityAttributes IdentityAttributes { get; set; } = new IdentityAttributes();
+
+        /// <summary>
+        /// The attribute's value as text; empty when the attribute is missing.
+        /// </summary>
+        public string GetStringValue(string name)
+        {
+            return System.Convert.ToString(this.IdentityAttributes[name, false]?.Value);
+        }
     }
 }

@@ -7,5 +7,9 @@ namespace Torderel.Security.IdentityManagement.DataContracts
 {
     public class TorderelIdentities : List<TorderelIdentity>
     {
+        /// <summary>
+        /// The server's message about the list as a whole; null when there is none.
+        /// </summary>
+        public ReturnMessage ReturnMessage { get; set; }
     }
 }

@@ -63,6 +63,11 @@ namespace Torderel.Framework.ActionModel
             return status;
         }
 
+        public IAction GetAction(string action)
+        {
+            return this.Actions.Contains(action) ? new Action(this, action) : null;
+        }
+
         public void Execute(string action)
         {
             if (this.GetStatus(action).Executable)
@@ -73,6 +78,25 @@ namespace Torderel.Framework.ActionModel
                 }
             }
             this.QueryStatus();
+        }
+
+        private sealed class Action : IAction
+        {
+            private readonly ActionManager manager;
+            private readonly string name;
+
+            public Action(ActionManager manager, string name)
+            {
+                this.manager = manager;
+                this.name = name;
+            }
+
+            public CommandStatusQueryResult Status => this.manager.GetStatus(this.name);
+
+            public void Execute()
+            {
+                this.manager.Execute(this.name);
+            }
         }
 
         private IEnumerable<KeyValuePair<TAttribute, MethodInfo>> Methods<TAttribute>()

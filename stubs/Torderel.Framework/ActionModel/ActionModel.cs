@@ -59,5 +59,17 @@ namespace Torderel.Framework.ActionModel
     public interface IActionManager
     {
         void QueryStatus();
+
+        /// <summary>
+        /// The active page's command, or null when it offers none of that name.
+        /// </summary>
+        IAction GetAction(string action);
+    }
+
+    public interface IAction
+    {
+        CommandStatusQueryResult Status { get; }
+
+        void Execute();
     }
 }

@@ -22,6 +22,8 @@ namespace Torderel.Arbeitsplatz.Core.Context
     public interface IContextMasterService
     {
         IContext ActiveContext { get; }
+
+        void RemoveContext(IContext context);
     }
 
     /// <summary>

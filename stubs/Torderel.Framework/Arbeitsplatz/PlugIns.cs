@@ -1,7 +1,7 @@
 /*
  * Stand-in for the workplace host's plug-in contract: prerequisites that lock function keys, the
- * user-interface entry point the host executes commands on, and the object provider manager that
- * opens a page by its object key.
+ * user-interface entry point the host executes commands on, the object provider manager that opens
+ * a page by its object key, and the type catalog.
  */
 using System.Collections.Generic;
 using Torderel.Framework.PresentationModel.SmartParts;
@@ -51,5 +51,13 @@ namespace Torderel.Arbeitsplatz.Core.PlugIns
     public interface IObjectProviderManager
     {
         void RunObject(string objectKey);
+    }
+
+    /// <summary>
+    /// The host's registered types by id; null for an unknown id.
+    /// </summary>
+    public interface ITypeCatalog
+    {
+        System.Type GetRegisteredType(string id);
     }
 }

@@ -99,6 +99,8 @@ namespace Torderel.ConfigDB
             this.save = save;
         }
 
+        public string InstallDirectory => (string)this.element.Attribute("InstallDirectory");
+
         public IEnumerable<IConfigAvailableDirectory> GetAvailableDirectories()
         {
             return this.element.Elements("Directory").Select(d => new ConfigAvailableDirectory((string)d.Attribute("PathDnc"))).ToList();

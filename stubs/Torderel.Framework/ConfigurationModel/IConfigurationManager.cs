@@ -3,7 +3,7 @@
  */
 namespace Torderel.Framework.ConfigurationModel
 {
-    public interface IConfigurationManager
+    public interface IConfigurationManager : IConfigurationContextManager
     {
         /// <summary>
         /// The text of the setting at the element path below the root (e.g. "PolicyManagementActive"); null when absent.

@@ -5,6 +5,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -13,7 +14,9 @@ using Torderel.Arbeitsplatz.Core.Business;
 using Torderel.Arbeitsplatz.Core.Context;
 using Torderel.Arbeitsplatz.Core.PlugIns;
 using Torderel.Framework.ActionModel;
+using Torderel.Framework.PresentationModel;
 using Torderel.Framework.PresentationModel.SmartParts;
+using Torderel.Framework.PresentationModel.Workspaces;
 using Torderel.Framework.WorkItemModel;
 
 namespace Torderel.Framework.Host
@@ -21,6 +24,18 @@ namespace Torderel.Framework.Host
     public class ContextMasterService : IContextMasterService
     {
         public IContext ActiveContext { get; set; }
+
+        /// <summary>
+        /// Closes the context's page.
+        /// </summary>
+        public void RemoveContext(IContext context)
+        {
+            ((Context)context).Close();
+            if (this.ActiveContext == context)
+            {
+                this.ActiveContext = null;
+            }
+        }
     }
 
     public class ObjectProviderManager : IObjectProviderManager
@@ -52,15 +67,16 @@ namespace Torderel.Framework.Host
             var type = TypeCatalog.Find<WorkItemAttribute>(attribute => attribute.Id, this.objects[objectKey]);
             var workItem = (WorkItem)this.rootWorkItem.Items.AddNew(type, objectKey);
             var visualizer = (IContextContentVisualizer)workItem;
+            var context = new Context(visualizer, this.rootWorkItem.Services.Get<ActionManager>(true)) { Workspace = ((UIWorkItem)this.rootWorkItem).Workspaces[this.WorkspaceKey] };
+            // The licence check may need what Init resolves (e.g. the message manager).
+            visualizer.Init(context);
             if (!visualizer.IsLicenseAvailable())
             {
                 workItem.Terminate();
                 return;
             }
-            var context = new Context(visualizer, this.rootWorkItem.Services.Get<ActionManager>(true));
             this.contexts.Add(context);
             this.rootWorkItem.Services.Get<ContextMasterService>(true).ActiveContext = context;
-            visualizer.Init(context);
             visualizer.Show(this.WorkspaceKey);
             context.Actions.Active = visualizer.ActionContextInfo;
             context.RefreshData();
@@ -76,6 +92,7 @@ namespace Torderel.Framework.Host
             {
                 this.rootWorkItem.Services.Get<ContextMasterService>(true).ActiveContext = context;
                 context.Actions.Active = context.Visualizer.ActionContextInfo;
+                context.Visualizer.OnContentActivated();
             }
         }
     }
@@ -93,6 +110,22 @@ namespace Torderel.Framework.Host
         internal IContextContentVisualizer Visualizer { get; }
 
         internal ActionManager Actions { get; }
+
+        internal IWorkspace Workspace { get; set; }
+
+        /// <summary>
+        /// Closes the page: its views leave the workspace and its work item ends.
+        /// </summary>
+        internal void Close()
+        {
+            var workItem = (WorkItem)this.Visualizer;
+            this.Visualizer.OnContextClosing(new CancelEventArgs());
+            foreach (var smartPart in workItem.Items.OfType<ISmartPart>().ToList())
+            {
+                this.Workspace.Close(smartPart);
+            }
+            workItem.Terminate();
+        }
 
         /// <summary>
         /// Loads the page's data off the user interface thread and binds it on that thread; without

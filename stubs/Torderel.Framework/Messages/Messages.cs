@@ -27,6 +27,43 @@ namespace Torderel.Framework.Messages
         TResult Show<TResult>(object owner, string messageId, params object[] args);
     }
 
+    /// <summary>
+    /// A message looked up by its id.
+    /// </summary>
+    public interface IMessageObject
+    {
+        string MessageId { get; }
+    }
+
+    public static class MessageManagerExtensions
+    {
+        private sealed class MessageObject : IMessageObject
+        {
+            public string MessageId { get; set; }
+        }
+
+        /// <summary>
+        /// The message of the id; null when no resource has its text.
+        /// </summary>
+        public static IMessageObject GetMessageObject(this IMessageManager messageManager, string messageId)
+        {
+            return MessageManager.GetText(messageId) == messageId ? null : new MessageObject { MessageId = messageId };
+        }
+
+        public static void Show(this IMessageManager messageManager, object owner, IMessageObject message)
+        {
+            messageManager.Show(owner, message.MessageId);
+        }
+
+        /// <summary>
+        /// Asks a question that belongs to no window.
+        /// </summary>
+        public static TResult Show<TResult>(this IMessageManager messageManager, string messageId)
+        {
+            return messageManager.Show<TResult>(null, messageId);
+        }
+    }
+
     public class MessageManager : IMessageManager
     {
         public void Show(object owner, string messageId, params object[] args)
@@ -54,7 +91,17 @@ namespace Torderel.Framework.Messages
             {
                 foreach (var name in assembly.GetManifestResourceNames().Where(n => n.EndsWith(".resources")))
                 {
-                    using (var reader = new ResourceReader(assembly.GetManifestResourceStream(name)))
+                    ResourceReader reader;
+                    try
+                    {
+                        reader = new ResourceReader(assembly.GetManifestResourceStream(name));
+                    }
+                    catch (NotSupportedException)
+                    {
+                        // Written for another reader, as resources with images are; messages are strings.
+                        continue;
+                    }
+                    using (reader)
                     {
                         foreach (DictionaryEntry entry in reader)
                         {

@@ -26,4 +26,14 @@ namespace Torderel.Framework.ObjectBuilder
     {
         public NotPresentBehavior NotPresentBehavior { get; set; } = NotPresentBehavior.CreateNew;
     }
+
+    /// <summary>
+    /// An object told when the builder has built it up and when its work item tears it down.
+    /// </summary>
+    public interface IBuilderAware
+    {
+        void OnBuiltUp(string id);
+
+        void OnTearingDown();
+    }
 }

@@ -34,6 +34,7 @@ namespace Torderel.Framework.ObjectBuilder
             }
             owner.Items.Add(instance, id);
             BuildUp(instance, context);
+            (instance as IBuilderAware)?.OnBuiltUp(id);
             child?.Initialize();
             return instance;
         }

@@ -18,6 +18,8 @@ namespace Torderel.Framework.PlugInModel
     {
         void LoadPlugIn(IConfigurationContext context, string plugInName);
 
+        void LoadPlugIn(string plugInName);
+
         void ActivatePlugIns();
 
         /// <summary>
@@ -66,6 +68,7 @@ namespace Torderel.Framework.PlugInModel
         private readonly WorkItem rootWorkItem;
         private readonly HashSet<string> loaded = new HashSet<string>();
         private readonly HashSet<string> active = new HashSet<string>();
+        private readonly HashSet<string> assemblies = new HashSet<string>();
 
         public PlugInManager(WorkItem rootWorkItem)
         {
@@ -74,11 +77,16 @@ namespace Torderel.Framework.PlugInModel
 
         public void LoadPlugIn(IConfigurationContext context, string plugInName)
         {
-            if (!this.loaded.Add(plugInName))
+            var assemblyName = this.rootWorkItem.Services.Get<IConfigurationManager>(true).GetSetting("Components/Component[@Key='" + plugInName + "']");
+            if (assemblyName == null)
+            {
+                throw new PlugInException("The component " + plugInName + " is not installed.");
+            }
+            // An assembly that several components name registers its services once.
+            if (!this.loaded.Add(plugInName) | !this.assemblies.Add(assemblyName))
             {
                 return;
             }
-            var assemblyName = this.rootWorkItem.Services.Get<IConfigurationManager>(true).GetSetting("Components/Component[@Key='" + plugInName + "']");
             // A service that needs another service of the plug-in is built after that one.
             var pending = new Queue<Type>(TypeCatalog.Types(Assembly.Load(assemblyName)).Where(t => t.IsDefined(typeof(ServiceAttribute), false)));
             for (var misses = 0; pending.Count > 0;)
@@ -95,6 +103,11 @@ namespace Torderel.Framework.PlugInModel
                     pending.Enqueue(type);
                 }
             }
+        }
+
+        public void LoadPlugIn(string plugInName)
+        {
+            this.LoadPlugIn(null, plugInName);
         }
 
         public PlugInCollection PlugIns { get; } = new PlugInCollection();
@@ -116,6 +129,14 @@ namespace Torderel.Framework.PlugInModel
         {
             this.PlugIns.ForEach(info => this.LoadPlugIn(null, info.PlugInName));
             this.active.UnionWith(this.loaded);
+        }
+    }
+
+    public class PlugInException : Exception
+    {
+        public PlugInException(string message)
+            : base(message)
+        {
         }
     }
 }

@@ -2,6 +2,7 @@
  * Stand-in for the host framework's principal of the logged-on user.
  */
 using System.Security.Principal;
+using Torderel.Framework.Security.IdentityManagement;
 
 namespace Torderel.Framework.Security
 {
@@ -23,5 +24,10 @@ namespace Torderel.Framework.Security
         public string GivenName { get; set; }
 
         public string SurName { get; set; }
+
+        /// <summary>
+        /// The user's IAM roles; null until they are known.
+        /// </summary>
+        public IamRole? IamRole { get; set; }
     }
 }

@@ -42,6 +42,8 @@ namespace Torderel.Framework.Shell
             this.Workspace.Selected += (sender, e) => objectProviderManager.Activate(e.TabPage?.Controls[0]);
             this.actionManager = rootWorkItem.Services.Get<ActionManager>(true);
             this.actionManager.StatusChanged += (sender, e) => this.ShowCommands();
+            // The pages end (and keep their layouts) while their windows still exist.
+            this.FormClosed += (sender, e) => rootWorkItem.Terminate();
         }
 
         public TabWorkspace Workspace { get; }

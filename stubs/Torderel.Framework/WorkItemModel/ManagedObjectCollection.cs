@@ -44,6 +44,8 @@ namespace Torderel.Framework.WorkItemModel
             this.items.Add(new KeyValuePair<string, object>(id ?? Guid.NewGuid().ToString(), item));
         }
 
+        public object this[string id] => this.Get(id);
+
         public object Get(string id)
         {
             return this.items.FirstOrDefault(pair => pair.Key == id).Value;
@@ -110,6 +112,16 @@ namespace Torderel.Framework.WorkItemModel
             where T : WorkItem
         {
             return this.owner.Items.AddNew<T>(id);
+        }
+
+        public WorkItem AddNew(Type type)
+        {
+            return this.AddNew(type, null);
+        }
+
+        public WorkItem AddNew(Type type, string id)
+        {
+            return (WorkItem)this.owner.Items.AddNew(type, id);
         }
 
         public WorkItem Get(string id)

@@ -5,6 +5,8 @@
  */
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
 using Torderel.Framework.EventModel;
 using Torderel.Framework.ObjectBuilder;
 using Torderel.Framework.StateModel;
@@ -19,7 +21,7 @@ namespace Torderel.Framework.WorkItemModel
         Terminated
     }
 
-    public class WorkItem
+    public class WorkItem : IDisposable
     {
         /// <summary>
         /// Undo actions of the wiring done by the builder (state and event handlers), run on Terminate.
@@ -43,6 +45,11 @@ namespace Torderel.Framework.WorkItemModel
         public ServiceCollection Services { get; }
 
         public ManagedObjectCollection Items { get; }
+
+        /// <summary>
+        /// The smart parts built in this work item, by id.
+        /// </summary>
+        public ManagedObjectCollection SmartParts => this.Items;
 
         public WorkItemCollection WorkItems { get; }
 
@@ -81,14 +88,6 @@ namespace Torderel.Framework.WorkItemModel
             this.OnActivated();
         }
 
-        public void Deactivate()
-        {
-            if (this.Status == WorkItemStatus.Active)
-            {
-                this.Status = WorkItemStatus.Inactive;
-            }
-        }
-
         /// <summary>
         /// Ends the work item, its children and its objects' wiring; later calls do nothing.
         /// </summary>
@@ -99,10 +98,14 @@ namespace Torderel.Framework.WorkItemModel
                 return;
             }
             this.Status = WorkItemStatus.TearingDown;
-            this.OnTerminating();
+            this.OnTerminating(new CancelEventArgs());
             foreach (var child in new List<WorkItem>(this.WorkItems))
             {
                 child.Terminate();
+            }
+            foreach (var item in this.Items.OfType<IBuilderAware>().ToList())
+            {
+                item.OnTearingDown();
             }
             this.TearDownActions.ForEach(action => action());
             this.TearDownActions.Clear();
@@ -125,8 +128,24 @@ namespace Torderel.Framework.WorkItemModel
             this.Activated?.Invoke(this, EventArgs.Empty);
         }
 
-        protected virtual void OnTerminating()
+        protected virtual void OnTerminating(CancelEventArgs args)
         {
+        }
+
+        public void Dispose()
+        {
+            this.Dispose(true);
+        }
+
+        /// <summary>
+        /// Disposing a work item ends it.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                this.Terminate();
+            }
         }
     }
 }

@@ -113,6 +113,7 @@ namespace Torderel.Security.Tests.Dcpm
             server.Execute("DELETE FROM " + Table + " WHERE [consultantId] = @id", "@id", 1234);
 
             Execute("View.Refresh");
+            DcpmHost.Pump(() => grid.Rows.Count == 1);
 
             Assert.Equal(new[] { "5678 XYZ9876 " }, Rows());
         }
@@ -168,9 +169,9 @@ namespace Torderel.Security.Tests.Dcpm
                 Manager.CreatePasswordEntry(entry);
             }
             entryPoint.Execute("Torderel.Security.Dcpm.Presentation.ConsultantNumberPasswordList", null);
-            Application.DoEvents();
             var view = (PasswordListView)shell.Workspace.SelectedTab.Controls[0];
             grid = view.Controls.OfType<ExtendedGrid>().Single();
+            DcpmHost.Pump(() => grid.Rows.Count == entries.Length);
             return view;
         }
 

@@ -21,8 +21,6 @@ namespace Torderel.Security.Tests.DiagnoseIAM
             var entry = (IToolPageEntry)workItem;
 
             entry.ActivateEntryPoint();
-            Assert.Equal(WorkItemStatus.Active, workItem.Status);
-            workItem.Deactivate();
             entry.ActivateEntryPoint();
 
             Assert.Equal(1, runs);

@@ -16,7 +16,6 @@ using Torderel.Framework.Security.IdentityManagement;
 using Torderel.Framework.ServiceModel;
 using Torderel.Framework.Windows.Controls.ComplexControls;
 using Torderel.Framework.Windows.Controls.ExtendedControls;
-using Torderel.Framework.Windows.Controls.ExtendedGrid;
 using Torderel.Framework.Windows.Controls.Interface;
 using Torderel.Security.Iam.InternalContracts;
 using Torderel.Security.IdentityManagement.ClientInterfaces;

@@ -4,6 +4,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using Torderel.Framework.ActionModel;
 using Torderel.Framework.EventModel;
@@ -36,6 +37,7 @@ namespace Torderel.Framework.PresentationModel.CommandBars
     public class CommandBarHost : ICommandBarHost, ICommandBarControlTemplate
     {
         private readonly ActionManager actionManager;
+        private readonly List<ControlTemplate> templates = new List<ControlTemplate>();
 
         public CommandBarHost(ActionManager actionManager)
         {
@@ -45,17 +47,24 @@ namespace Torderel.Framework.PresentationModel.CommandBars
         public event EventHandler<DataEventArgs<ICommandBarControlTemplate>> BeforeContextMenuShowing;
 
         /// <summary>
+        /// The entries of the host's context menu; each keeps the text given to it.
+        /// </summary>
+        public IEnumerable<ControlTemplate> ControlTemplates => this.templates;
+
+        /// <summary>
         /// The context menu of a control: the active page's commands, as their status allows.
         /// </summary>
         public ContextMenuStrip CreateContextMenu()
         {
+            var actions = this.actionManager.Actions.ToList();
+            this.templates.AddRange(actions.Where(action => !this.templates.Exists(t => t.Name == action)).Select(action => new ControlTemplate { Name = action, Text = this.actionManager.GetText(action) }));
             this.BeforeContextMenuShowing?.Invoke(this, new DataEventArgs<ICommandBarControlTemplate>(this));
             var menu = new ContextMenuStrip();
-            foreach (var action in this.actionManager.Actions)
+            foreach (var template in this.templates.Where(t => actions.Contains(t.Name)))
             {
-                var status = this.actionManager.GetStatus(action);
-                var command = action;
-                menu.Items.Add(new ToolStripMenuItem(this.actionManager.GetText(action), null, (sender, e) => this.actionManager.Execute(command))
+                var status = this.actionManager.GetStatus(template.Name);
+                var command = template.Name;
+                menu.Items.Add(new ToolStripMenuItem(template.Text, null, (sender, e) => this.actionManager.Execute(command))
                 {
                     Enabled = status.Executable,
                     Visible = status.Visible

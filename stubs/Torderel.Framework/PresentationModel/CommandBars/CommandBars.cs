@@ -3,6 +3,7 @@
  * offers the commands of the active action context.
  */
 using System;
+using System.Collections.Generic;
 using Torderel.Framework.EventModel;
 using Torderel.Framework.WorkItemModel;
 
@@ -16,6 +17,17 @@ namespace Torderel.Framework.PresentationModel.CommandBars
 
     public interface ICommandBarControlTemplate
     {
+        IEnumerable<ControlTemplate> ControlTemplates { get; }
+    }
+
+    /// <summary>
+    /// An entry of a command bar: the command it runs and its text.
+    /// </summary>
+    public class ControlTemplate
+    {
+        public string Name { get; set; }
+
+        public string Text { get; set; }
     }
 
     public interface ICommandBarHost

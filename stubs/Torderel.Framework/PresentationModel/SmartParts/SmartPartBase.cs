@@ -1,13 +1,14 @@
 /*
  * Stand-in for the host framework's smart part base: a WinForms user control that a workspace
- * shows and tears down.
+ * shows and its work item tears down.
  */
 using System.Windows.Forms;
+using Torderel.Framework.ObjectBuilder;
 using Torderel.Framework.ServiceModel;
 
 namespace Torderel.Framework.PresentationModel.SmartParts
 {
-    public class SmartPartBase : UserControl, ISmartPart
+    public class SmartPartBase : UserControl, ISmartPart, IBuilderAware
     {
         public string Key { get; set; }
 
@@ -25,6 +26,10 @@ namespace Torderel.Framework.PresentationModel.SmartParts
 
         [ServiceDependency(Required = false)]
         public ISmartPartManager SmartPartManager { get; set; }
+
+        public void OnBuiltUp(string id)
+        {
+        }
 
         public virtual void OnTearingDown()
         {

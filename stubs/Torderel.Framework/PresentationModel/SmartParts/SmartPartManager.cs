@@ -3,7 +3,12 @@
  * owner work item.
  */
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using Torderel.Framework.Host;
+using Torderel.Framework.PresentationModel.Workspaces;
 using Torderel.Framework.WorkItemModel;
 
 namespace Torderel.Framework.PresentationModel.SmartParts
@@ -23,7 +28,23 @@ namespace Torderel.Framework.PresentationModel.SmartParts
             {
                 smartPartBase.Key = key;
             }
+            // Workspaces inside the view are registered in its owner under their names.
+            foreach (var workspace in Descendants(smartPart as Control).OfType<IWorkspace>())
+            {
+                ((UIWorkItem)owner).Workspaces.Add(workspace, ((Control)workspace).Name);
+            }
             return smartPart;
+        }
+
+        public T AddNewSmartPart<T>(string key, WorkItem owner)
+        {
+            var type = TypeCatalog.LoadedAssemblies.SelectMany(TypeCatalog.Types).First(t => typeof(T).IsAssignableFrom(t) && t.IsDefined(typeof(SmartPartAttribute), false));
+            return (T)this.AddNewSmartPart(type.GetCustomAttribute<SmartPartAttribute>().Id, key, owner);
+        }
+
+        private static IEnumerable<Control> Descendants(Control control)
+        {
+            return control == null ? Enumerable.Empty<Control>() : control.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Descendants(child)));
         }
     }
 }

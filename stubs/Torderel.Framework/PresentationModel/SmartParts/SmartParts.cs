@@ -26,9 +26,29 @@ namespace Torderel.Framework.PresentationModel.SmartParts
         ISmartPartInfo GetSmartPartInfo(Type smartPartInfoType);
     }
 
+    /// <summary>
+    /// A smart part shown in a window of its own.
+    /// </summary>
+    public interface IWindow
+    {
+    }
+
     public interface ISmartPartManager
     {
         ISmartPart AddNewSmartPart(string smartPartId, string key, WorkItem owner);
+
+        /// <summary>
+        /// Builds the smart part that implements <typeparamref name="T"/>.
+        /// </summary>
+        T AddNewSmartPart<T>(string key, WorkItem owner);
+    }
+
+    /// <summary>
+    /// How a list's rows are selected: by the grid's own selection.
+    /// </summary>
+    public enum SelectionMode
+    {
+        Grid
     }
 
     [AttributeUsage(AttributeTargets.Class)]

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the host framework's single-document workspace: shows a smart part modally in a
- * dialog window; closing the window closes the smart part.
+ * dialog window, sized as its window information says; closing the window closes the smart part.
  */
 using System;
 using System.Windows.Forms;
@@ -63,6 +63,13 @@ namespace Torderel.Framework.PresentationModel.Workspaces
             var windowInfo = info as WindowSmartPartInfo;
             this.window.AcceptButton = windowInfo?.AcceptButton;
             this.window.CancelButton = windowInfo?.CancelButton;
+            if (windowInfo?.MinimumSize.IsEmpty == false)
+            {
+                this.window.FormBorderStyle = FormBorderStyle.Sizable;
+                this.window.MinimumSize = windowInfo.MinimumSize;
+            }
+            // The smart part may set its size while it loads.
+            this.window.Shown += (sender, e) => this.window.ClientSize = windowInfo?.Size.IsEmpty == false ? windowInfo.Size : this.window.ClientSize;
             this.window.FormClosed += (sender, e) => this.SmartPartClosed?.Invoke(this, new WorkspaceEventArgs(smartPart));
             this.window.ShowDialog();
         }

@@ -4,6 +4,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.Linq;
@@ -62,9 +63,18 @@ namespace Torderel.Framework.Windows.Controls
         public DefaultSettingsLoadingOption DefaultSettingsLoadingOptions { get; set; }
 
         /// <summary>
-        /// Shown in the empty grid.
+        /// Shown in the empty grid while ShowNoDataPrompt is set.
         /// </summary>
         public string NoDataPrompt { get; set; }
+
+        public bool ShowNoDataPrompt { get; set; } = true;
+
+        /// <summary>
+        /// ExtendLastColumn: the last column fills the grid's width.
+        /// </summary>
+        public AutoFitStyle AutoFitStyle { get; set; }
+
+        public bool AllowGroupBy { get; set; }
 
         public string InputDataPrompt { get; set; }
 
@@ -72,6 +82,11 @@ namespace Torderel.Framework.Windows.Controls
         /// The printed document's name.
         /// </summary>
         public string NameOfResult { get; set; }
+
+        /// <summary>
+        /// Printed at the top right of every page.
+        /// </summary>
+        public string NameOfProgram { get; set; }
 
         public bool PrintOrientationLandscape { get; set; }
 
@@ -119,6 +134,11 @@ namespace Torderel.Framework.Windows.Controls
 
         public Selection Selection => new Selection(this.SelectedRows.Cast<DataGridViewRow>().OrderBy(row => row.Index).Select(row => new GridRow(row)).ToList());
 
+        public IEnumerable<GridRow> GetRows()
+        {
+            return this.Rows.Cast<DataGridViewRow>().Select(row => new GridRow(row)).ToList();
+        }
+
         public IList<GridRow> GetVisibleRows(int band)
         {
             return this.Rows.Cast<DataGridViewRow>().Where(row => row.Visible).Select(row => new GridRow(row)).ToList();
@@ -136,6 +156,22 @@ namespace Torderel.Framework.Windows.Controls
         {
             var column = this.Columns[key];
             return column == null ? null : new GridColumn(column);
+        }
+
+        /// <summary>
+        /// Sorts the rows again by the sorted column, if any.
+        /// </summary>
+        public void RefreshSort(int band)
+        {
+            if (this.SortedColumn != null)
+            {
+                this.Sort(this.SortedColumn, this.SortOrder == SortOrder.Descending ? ListSortDirection.Descending : ListSortDirection.Ascending);
+            }
+        }
+
+        public void RefreshNoDataPrompt()
+        {
+            this.Invalidate();
         }
 
         /// <summary>
@@ -184,6 +220,7 @@ namespace Torderel.Framework.Windows.Controls
             {
                 var lineHeight = this.Font.GetHeight(e.Graphics);
                 e.Graphics.DrawString(header.Text, this.Font, Brushes.Black, e.MarginBounds.Left, e.MarginBounds.Top);
+                e.Graphics.DrawString(this.NameOfProgram, this.Font, Brushes.Black, e.MarginBounds.Right, e.MarginBounds.Top, new StringFormat { Alignment = StringAlignment.Far });
                 e.Graphics.DrawString(footer.Text, this.Font, Brushes.Black, e.MarginBounds.Left, e.MarginBounds.Bottom - lineHeight);
                 var y = e.MarginBounds.Top + 2 * lineHeight;
                 PrintLine(e, y, column => column.HeaderText);
@@ -258,7 +295,7 @@ namespace Torderel.Framework.Windows.Controls
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            if (this.Rows.Count == 0 && !string.IsNullOrEmpty(this.NoDataPrompt))
+            if (this.Rows.Count == 0 && this.ShowNoDataPrompt && !string.IsNullOrEmpty(this.NoDataPrompt))
             {
                 TextRenderer.DrawText(e.Graphics, this.NoDataPrompt, this.Font, this.ClientRectangle, SystemColors.GrayText);
             }
@@ -270,6 +307,11 @@ namespace Torderel.Framework.Windows.Controls
             {
                 this.layoutPending = false;
                 this.InitializeLayout?.Invoke(this, EventArgs.Empty);
+                var last = this.Columns.Cast<DataGridViewColumn>().Where(column => column.Visible).OrderBy(column => column.DisplayIndex).LastOrDefault();
+                if (this.AutoFitStyle == AutoFitStyle.ExtendLastColumn && last != null)
+                {
+                    last.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+                }
             }
         }
 

@@ -9,6 +9,20 @@ using System.Windows.Forms;
 
 namespace Torderel.Framework.Windows.Controls
 {
+    public enum Alignment
+    {
+        NotSet,
+        Center,
+        Left,
+        Right
+    }
+
+    public enum AutoFitStyle
+    {
+        None,
+        ExtendLastColumn
+    }
+
     public enum AlphaNumericComparisonMode
     {
         Default
@@ -101,6 +115,29 @@ namespace Torderel.Framework.Windows.Controls
             get { return this.column.DisplayIndex; }
             set { this.column.DisplayIndex = value; }
         }
+
+        public bool Visible
+        {
+            get { return this.column.Visible; }
+            set { this.column.Visible = value; }
+        }
+
+        public int Width
+        {
+            get { return this.column.Width; }
+            set { this.column.Width = value; }
+        }
+
+        /// <summary>
+        /// Where the cells' values stand; NotSet leaves the grid's default.
+        /// </summary>
+        public Alignment DataAlignment
+        {
+            get { return (Alignment)Array.IndexOf(Alignments, this.column.DefaultCellStyle.Alignment); }
+            set { this.column.DefaultCellStyle.Alignment = Alignments[(int)value]; }
+        }
+
+        private static readonly DataGridViewContentAlignment[] Alignments = { DataGridViewContentAlignment.NotSet, DataGridViewContentAlignment.MiddleCenter, DataGridViewContentAlignment.MiddleLeft, DataGridViewContentAlignment.MiddleRight };
     }
 
     public class Selection

@@ -1,0 +1,24 @@
+/*
+ * Shows groups read-only in a modal window. The groups and the attributes shown of them are put
+ * into the state (StateKeys.ShowGroupsReadOnlyWorkItem*) before the work item runs.
+ */
+using Torderel.Framework.PresentationModel;
+using Torderel.Framework.PresentationModel.SmartParts;
+using Torderel.Framework.PresentationModel.Workspaces;
+
+namespace Torderel.Security.IdentityManagement.Presentation
+{
+    public sealed class ShowGroupsReadOnlyWorkItem : UIWorkItem
+    {
+        private const string ViewId = "Torderel.Security.IdentityManagement.Presentation.ShowGroupsReadonlyModalView";
+
+        protected override void OnRunStarted()
+        {
+            base.OnRunStarted();
+            var workspaces = this.Services.Get<IWorkspaceManager>(true);
+            var workspace = workspaces.AddNewWorkspace(null, "Torderel.Framework.PresentationModel.Workspaces.SdiWorkspace", this);
+            workspace.Show(this.Services.Get<ISmartPartManager>(true).AddNewSmartPart(ViewId, ViewId, this));
+            workspaces.RemoveWorkspace(workspace, this);
+        }
+    }
+}

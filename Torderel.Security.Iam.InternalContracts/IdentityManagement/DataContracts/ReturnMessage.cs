@@ -1,0 +1,17 @@
+/*
+ * The IAM server's message about an answer or one of its items, e.g. the error IDM29006 of an
+ * identity whose group memberships were changed outside IAM.
+ */
+using Torderel.Security.IdentityManagement.DataContracts.Enumerations;
+
+namespace Torderel.Security.IdentityManagement.DataContracts
+{
+    public class ReturnMessage
+    {
+        public string MessageId { get; set; }
+
+        public ReturnMessageType MessageType { get; set; }
+
+        public string MessageText { get; set; }
+    }
+}

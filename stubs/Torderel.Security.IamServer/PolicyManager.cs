@@ -1,0 +1,101 @@
+/*
+ * Stand-in for the policy-management plug-in's policy manager and for the rights administration's
+ * business logic (component Torderel.Security.AccessManagement.PolicyAdministration.BusinessLogic.Component):
+ * the workplace's resource tree (InvalidRight marks a right in an invalid version), each subject's
+ * right per resource and who is online, held in memory in the data file's PolicyManagement
+ * section. The subjects are the identity service's identities and the IAM manager's groups.
+ */
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Xml.Linq;
+using Torderel.Framework.PlugInModel;
+using Torderel.Framework.ServiceModel;
+using Torderel.Security.AccessManagement.DataContracts;
+using Torderel.Security.AccessManagement.Interfaces;
+using Torderel.Security.AccessManagement.PolicyAdministration;
+using Torderel.Security.AccessManagement.PolicyAdministration.Data;
+using Torderel.Security.AccessManagement.PolicyManagement;
+using Torderel.Security.IdentityManagement;
+using Torderel.Security.IdentityManagement.DataContracts;
+using Torderel.Security.IdentityManagement.Messages;
+
+namespace Torderel.Security.IamServer
+{
+    [Service(typeof(IPolicyManager))]
+    [Service(typeof(IPolicyAdministrationManager))]
+    public class PolicyManager : IPolicyManager, IPolicyAdministrationManager
+    {
+        private readonly XElement section = IamServerData.Section("PolicyManagement");
+        private PolicyOverview cache;
+
+        public PolicyManager()
+        {
+            ResourceTreesContainer.Nodes.Clear();
+            ResourceTreesContainer.Nodes.AddRange(this.section.Descendants("Resource").Select(r => new ResourceNode
+            {
+                Identifier = (string)r.Attribute("Identifier"),
+                ComponentId = (string)r.AncestorsAndSelf("Resource").Last().Attribute("Identifier"),
+                ResourcePath = string.Join("\\", r.AncestorsAndSelf("Resource").Reverse().Select(a => (string)a.Attribute("Displayname"))),
+                ResourceDescriptionEntry = new ResourceDescriptionEntry { Displayname = (string)r.Attribute("Displayname") }
+            }));
+        }
+
+        [ServiceDependency]
+        public IIdentityManager IdentityManager { get; set; }
+
+        [ServiceDependency]
+        public IIamManager IamManager { get; set; }
+
+        public bool DapHasInvalidRight => this.section.Descendants("Resource").Any(r => r.Attribute("InvalidRight") != null);
+
+        /// <summary>
+        /// The overview of the current data; kept until the caches are cleared.
+        /// </summary>
+        public PolicyOverview GetPolicyOverview()
+        {
+            lock (this.section)
+            {
+                if (this.cache != null)
+                {
+                    return this.cache;
+                }
+                var overview = new PolicyOverview();
+                var names = this.IdentityManager.GetTorderelIdentities(new GetTorderelIdentitiesRequest()).TorderelIdentities.ToDictionary(i => i.Identifier, i => i.Givenname + " " + i.Surname);
+                this.IamManager.GetTorderelGroups().ToList().ForEach(g => names.Add(g.Identifier, g.GetStringValue("name")));
+                Func<string, string> name = id => names.TryGetValue(id, out var found) ? found : id;
+                names.ToList().ForEach(subject => overview.Subjects.Rows.Add(subject.Key, subject.Value));
+                ResourceTreesContainer.Nodes.ForEach(n => overview.Resources.Rows.Add(n.Identifier, n.ResourceDescriptionEntry.Displayname, n.ResourcePath));
+                foreach (var right in this.section.Elements("Right"))
+                {
+                    var node = ResourceTreesContainer.FindNodeByResourceId((string)right.Attribute("Resource"));
+                    var effect = (string)right.Attribute("Effect") == "Deny" ? Common.Effect_Deny : (bool?)right.Attribute("Restricted") == true ? Common.Effect_RestrictedPermit : Common.Effect_Permit;
+                    overview.Rights.Rows.Add((string)right.Attribute("Subject"), name((string)right.Attribute("Subject")), node.Identifier, node.ResourceDescriptionEntry.Displayname, node.ResourcePath, effect);
+                }
+                foreach (var online in this.section.Elements("Online"))
+                {
+                    overview.Online.Rows.Add((string)online.Attribute("Subject"), name((string)online.Attribute("Subject")), (string)online.Attribute("Computer"), ((DateTime)online.Attribute("Since")).ToString("g", CultureInfo.CurrentCulture));
+                }
+                return this.cache = overview;
+            }
+        }
+
+        public void ClearCaches()
+        {
+            lock (this.section)
+            {
+                this.cache = null;
+            }
+        }
+
+        /// <summary>
+        /// Converts the resource's right from its invalid version; fails for a resource whose right is valid.
+        /// </summary>
+        public OperationResult RepairInvalidRight(string resourceId)
+        {
+            var resource = this.section.Descendants("Resource").FirstOrDefault(r => (string)r.Attribute("Identifier") == resourceId && r.Attribute("InvalidRight") != null);
+            resource?.SetAttributeValue("InvalidRight", null);
+            return new OperationResult { ResultCategory = resource == null ? ResultCategoryTypes.Failure : ResultCategoryTypes.Success };
+        }
+    }
+}
