@@ -15,3 +15,24 @@ namespace Torderel.Security.Iam.ClientInterfaces
     {
     }
 }
+
+namespace Torderel.Security.Iam.Presentation
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Torderel.Security.IdentityManagement.ClientInterfaces.Exceptions
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Torderel.Security.IdentityManagement.DataContracts.Messages
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

@@ -22,6 +22,7 @@ using Torderel.Security.IAM.DiagnosePlugin.Globals;
 using Torderel.Security.IdentityManagement.ClientInterfaces.ViewStateExchanger;
 using Am = Torderel.Security.AccessManagement.PolicyAdministration.DapEntryPlugIn;
 using Dcpm = Torderel.Security.Dcpm.DapEntryPlugIn;
+using Idm = Torderel.Security.IdentityManagement.Presentation;
 
 namespace Security.Example
 {
@@ -43,11 +44,27 @@ namespace Security.Example
             shell.AddFunction("Rechenzentrums-Passwörter", "Torderel.Security.Dcpm.ContentPage",
                 root.Items.AddNew<Dcpm.PrerequisitesEntryPoint>().GetPrerequisites(),
                 () => EntryPoint<Dcpm.UIWorkItemEntryPoint>(root).Execute("Torderel.Security.Dcpm.Presentation.ConsultantNumberPasswordList", null));
+            objectProviders.Register(Idm.UIWorkItemEntryPoint.TorderelGroupsCommand, "Torderel.Security.IdentityManagement.Presentation.Groups.TorderelGroupsWorkItem");
+            shell.AddFunction("TORDEREL-Gruppen", () => EntryPoint<Idm.UIWorkItemEntryPoint>(root).Execute(Idm.UIWorkItemEntryPoint.TorderelGroupsCommand, null));
+            shell.AddFunction("Meine TORDEREL-Gruppen", () => EntryPoint<Idm.UIWorkItemEntryPoint>(root).Execute(Idm.UIWorkItemEntryPoint.ShowGroupsReadOnlyCommand, null));
+            objectProviders.Register(Idm.UIWorkItemEntryPoint.TorderelIdentitiesCommand, Idm.IdentityLists.TorderelIdentitiesWorkItem.Id);
+            objectProviders.Register(Idm.UIWorkItemEntryPoint.BaseIdentitiesCommand, Idm.IdentityLists.ProviderBaseIdentitiesWorkItem.Id);
+            objectProviders.Register(Idm.UIWorkItemEntryPoint.DataCenterBaseIdentitiesCommand, Idm.IdentityLists.DataCenterBaseIdentitiesWorkItem.Id);
+            objectProviders.Register(Idm.UIWorkItemEntryPoint.AdminProtocolCommand, Idm.IdentityLists.AdminProtocolWorkItem.Id);
+            shell.AddFunction("TORDEREL-Identitäten", () => EntryPoint<Idm.UIWorkItemEntryPoint>(root).Execute(Idm.UIWorkItemEntryPoint.TorderelIdentitiesCommand, null));
+            shell.AddFunction("Basis-Identitäten", () => EntryPoint<Idm.UIWorkItemEntryPoint>(root).Execute(Idm.UIWorkItemEntryPoint.BaseIdentitiesCommand, null));
+            shell.AddFunction("RZ-Benutzer", () => EntryPoint<Idm.UIWorkItemEntryPoint>(root).Execute(Idm.UIWorkItemEntryPoint.DataCenterBaseIdentitiesCommand, null));
+            shell.AddFunction("Administrationsprotokoll", () => EntryPoint<Idm.UIWorkItemEntryPoint>(root).Execute(Idm.UIWorkItemEntryPoint.AdminProtocolCommand, null));
             root.Services.Add<ISelectedIdentifiersExchanger>(new SelectedIdentifiersExchanger());
             objectProviders.Register("Torderel.Security.AccessManagement.PolicyAdministration.ContentPage", "Torderel.Security.AccessManagement.PolicyAdministration.Workflow.MainWorkItem");
             shell.AddFunction("Rechteverwaltung", "Torderel.Security.AccessManagement.PolicyAdministration.ContentPage",
                 root.Items.AddNew<Am.PrerequisitesEntryPoint>().GetPrerequisites(),
                 () => EntryPoint<Am.UIWorkItemEntryPoint>(root).Execute("Torderel.Security.AccessManagement.PolicyAdministration.ContentPage", null));
+            root.Services.Get<QuickInfoManager>(true).Register("TorderelRole", "Torderel.Security.AccessManagement.PolicyAdministration.Workflow.RoleDetailsWorkItem");
+            shell.AddFunction("Rollendetails", () => EntryPoint<Am.UIWorkItemEntryPoint>(root).Execute("Torderel.Security.AccessManagement.PolicyAdministration.PolicyQuickInfoPage", null));
+            root.Services.Get<ContextLinkManager>(true).Register("TorderelRole", "Historie der Rolle", "Torderel.Security.AccessManagement.PolicyAdministration.PolicyQuickInfoPage",
+                "Torderel.Security.AccessManagement.PolicyAdministration.Workflow.ContextLinksValidators.HistoryTorderelRoleContextLinksValidator",
+                () => EntryPoint<Am.UIWorkItemEntryPoint>(root).Execute("Torderel.Security.AccessManagement.PolicyAdministration.PolicyQuickInfoPage", null));
             shell.AddFunction("IAM-Diagnose", () => DiagnoseToolPage(app).ActivateEntryPoint());
             shell.AddFunction("Lokales Arbeiten einrichten", () => MessageBox.Show(shell, LocalWorking(), "Lokales Arbeiten einrichten"));
             Application.Run(shell);

@@ -98,10 +98,10 @@ namespace Torderel.Security.IdentityManagement.Presentation
 		}
 
 		/// <summary>
-		/// Uses the same container check as ParentContainer, so a non-empty filter must be at least
-		/// 3 characters long and contain "=". Null or empty passes.
+		/// A non-empty filter must consist of parenthesized expressions, each with "=". Null or
+		/// empty passes.
 		/// </summary>
-		[CustomValidator(typeof(OptionsValidator), "ParentContainerExists", CustomValidationCreationType.Customized, 
+		[CustomValidator(typeof(OptionsValidator), "LdapFilterValid", CustomValidationCreationType.Customized, 
             ValidationNullable = true,
             ValidationMessageId = "IMU00800")]
 		public string LdapFilter

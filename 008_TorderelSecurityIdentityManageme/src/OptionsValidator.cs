@@ -1,13 +1,15 @@
 /*
- * Custom validation handlers named in the OptionsController attributes. Each check shows a wait
- * cursor and restores it in a finally block, so a throwing lookup still resets the cursor. Cheap
+ * Custom validation handlers named in the OptionsController attributes. Each directory check shows a
+ * wait cursor and restores it in a finally block, so a throwing lookup still resets the cursor. Cheap
  * format checks come before the directory lookup. The group-name checks read AdReadOnly and
  * MultiDomainEnvironment from the controller, so the current mode and read-only setting decide
  * whether a lookup happens at all.
  */
+using System.Linq;
 using Torderel.Framework.PresentationModel.Duration;
 using Torderel.Framework.ServiceModel;
 using Torderel.Framework.Validation;
+using Torderel.Security.IdentityManagement.DataContracts;
 
 namespace Torderel.Security.IdentityManagement.Presentation
 {
@@ -65,6 +67,13 @@ namespace Torderel.Security.IdentityManagement.Presentation
 			{
 				DurationService.ResetBehavior(Behavior.WaitCursor);
 			}
+		}
+
+		public void LdapFilterValid(object sender, CustomValidationEventArgs e)
+		{
+			var filter = e.TargetObjectValue as string;
+			var entries = new IdentityManagerSettings { LdapFilter = filter }.GetLdapFilterEntries();
+			e.IsValid = string.IsNullOrEmpty(filter) || (string.Concat(entries) == filter.Trim() && entries.All(entry => entry.Contains("=")));
 		}
 
 		public void GroupNameExistsSingleDomain(object sender, CustomValidationEventArgs e)

@@ -26,6 +26,7 @@ using Torderel.Security.IdentityManagement.ClientInterfaces;
 using Torderel.Security.IdentityManagement.DataContracts;
 using Torderel.Security.Iam.InternalContracts;
 using Infragistics.Win.UltraWinGrid;
+using DependencyAttribute = Torderel.Framework.ObjectBuilder.DependencyAttribute;
 
 namespace Torderel.Security.IdentityManagement.Presentation
 {

@@ -1,7 +1,10 @@
 /*
  * The identity-management plug-in's start: the host executes its commands here. The groups command
- * opens the TORDEREL groups tab through the object provider manager; the read-only groups command
- * shows the TORDEREL groups of the logged-on user's identity in the read-only groups dialog.
+ * opens the TORDEREL groups tab through the object provider manager, as do the commands of the lists
+ * (TORDEREL identities, base identities, data-centre users, administration history); the read-only
+ * groups command shows the TORDEREL groups of the logged-on user's identity in the read-only groups
+ * dialog; the Windows-network command edits an identity's (by default the logged-on user's)
+ * directory account in the identity editor; the options command opens the options page.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -10,6 +13,7 @@ using Torderel.Arbeitsplatz.Core.PlugIns;
 using Torderel.Framework.PresentationModel;
 using Torderel.Framework.PresentationModel.SmartParts;
 using Torderel.Framework.Security;
+using Torderel.Framework.Security.IdentityManagement;
 using Torderel.Framework.ServiceModel;
 using Torderel.Security.IdentityManagement.DataContracts;
 using Torderel.Security.IdentityManagement.Globals;
@@ -22,14 +26,40 @@ namespace Torderel.Security.IdentityManagement.Presentation
 
         public const string ShowGroupsReadOnlyCommand = "Torderel.Security.IdentityManagement.ShowGroupsReadOnly";
 
+        public const string TorderelIdentitiesCommand = "Torderel.Security.IdentityManagement.TorderelIdentities";
+
+        public const string BaseIdentitiesCommand = "Torderel.Security.IdentityManagement.BaseIdentities";
+
+        public const string DataCenterBaseIdentitiesCommand = "Torderel.Security.IdentityManagement.DataCenterBaseIdentities";
+
+        public const string AdminProtocolCommand = "Torderel.Security.IdentityManagement.AdminProtocol";
+
+        public const string WindowsNetworkIdentityCommand = "Torderel.Security.IdentityManagement.WindowsNetworkIdentity";
+
+        public const string OptionsCommand = "Torderel.Security.IdentityManagement.Options";
+
         [ServiceDependency]
         public IObjectProviderManager ObjectProviderManager { get; set; }
 
         public void Execute(string command, object[] parameters)
         {
-            if (command == TorderelGroupsCommand)
+            if (command == TorderelGroupsCommand || command == TorderelIdentitiesCommand || command == BaseIdentitiesCommand || command == DataCenterBaseIdentitiesCommand || command == AdminProtocolCommand)
             {
-                this.ObjectProviderManager.RunObject(TorderelGroupsCommand);
+                this.ObjectProviderManager.RunObject(command);
+            }
+            else if (command == WindowsNetworkIdentityCommand)
+            {
+                var editor = this.WorkItems.AddNew<IdentityEditorWorkItem>();
+                editor.TorderelIdentityIdentifier = parameters?.FirstOrDefault() as string ?? ((TorderelPrincipal)Thread.CurrentPrincipal).TorderelId;
+                editor.ProviderType = ProviderType.WINDOWSNETWORK;
+                editor.Run();
+                editor.Terminate();
+            }
+            else if (command == OptionsCommand)
+            {
+                var options = this.WorkItems.AddNew<OptionsWorkItem>();
+                options.Run();
+                options.Terminate();
             }
             else if (command == ShowGroupsReadOnlyCommand)
             {

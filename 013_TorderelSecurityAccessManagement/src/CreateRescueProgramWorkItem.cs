@@ -1,8 +1,8 @@
 /*
- * Creates the rescue (emergency) program that the main tab offers; the offer needs an emergency
- * version in the identity management's settings, which the example's IAM server has not.
+ * Creates the rescue (emergency) program that the main tab offers, of the running workplace's
+ * version, through the policy administration service.
  */
-using System;
+using Torderel.Framework;
 using Torderel.Framework.WorkItemModel;
 
 namespace Torderel.Security.AccessManagement.PolicyAdministration.Workflow
@@ -11,7 +11,8 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Workflow
     {
         protected override void OnRunStarted()
         {
-            throw new NotSupportedException();
+            this.Services.Get<IPolicyAdministrationManager>(true).CreateRescueProgram(NukoBase.NukoVersion);
+            this.Terminate();
         }
     }
 }

@@ -40,6 +40,7 @@ using Torderel.Framework.PresentationModel.Duration;
 using Torderel.Framework.PresentationModel.SmartParts;
 using Torderel.Framework.RegisterAppContext;
 using Torderel.Framework.Security;
+using Torderel.Framework.StateModel;
 using Torderel.Framework.WorkItemModel;
 
 using Torderel.Security.AccessManagement;
@@ -932,9 +933,20 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Workflow
 		{
 			// create active object containing the context keys currently known from the framework
 			var activeObject = new ActiveObjectContext { Key = "TorderelRole", Type = "BROWSING" };
+			// the rights of the subject selected on the users page form its role
+			activeObject.Data[InternalStaticMethods.TorderelRoleIdentifierKey] = State[UserTabeWorkItem.CurrentUserSubjectIdKey] as string;
 
 			// Enabled and disable actions
 			ownContext.ActivateActiveObjects(activeObject);
+		}
+
+		/// <summary>
+		/// The role of the subject selected on the users page becomes the active object.
+		/// </summary>
+		[StateChanged(UserTabeWorkItem.CurrentUserSubjectIdKey)]
+		public void OnCurrentUserSubjectIdChanged(object sender, StateChangedEventArgs e)
+		{
+			SetInitialActiveObjectContext();
 		}
 		
 		/// <summary>register for the messagingservice</summary>

@@ -17,7 +17,6 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Workflow
         public const string PolicyOverviewKey = "Torderel.Security.AccessManagement.PolicyOverview";
 
         private readonly string viewId;
-        private IPolicyAdministrationManager policyAdministrationManager;
 
         protected TabeWorkItem(string viewId)
         {
@@ -29,14 +28,16 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Workflow
         /// </summary>
         public bool IsSelected { get; set; }
 
+        protected IPolicyAdministrationManager PolicyAdministrationManager { get; private set; }
+
         public void Init(IContext context)
         {
-            this.policyAdministrationManager = this.Services.Get<IPolicyAdministrationManager>(true);
+            this.PolicyAdministrationManager = this.Services.Get<IPolicyAdministrationManager>(true);
         }
 
         public object LoadDataAsync()
         {
-            return this.policyAdministrationManager.GetPolicyOverview();
+            return this.PolicyAdministrationManager.GetPolicyOverview();
         }
 
         public void BindData(object data)
@@ -49,7 +50,15 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Workflow
         /// </summary>
         public void InvalidRightVersionRepaired(string resourceId)
         {
-            this.policyAdministrationManager.ClearCaches();
+            this.Reload();
+        }
+
+        /// <summary>
+        /// Loads and binds the page anew from the service's current data.
+        /// </summary>
+        protected void Reload()
+        {
+            this.PolicyAdministrationManager.ClearCaches();
             this.BindData(this.LoadDataAsync());
         }
 

@@ -10,5 +10,7 @@ namespace Torderel.Security.AccessManagement
         public const string RightsConverterFailed = "Torderel.Security.AccessManagement.RightsConverterFailed";
 
         public const string RescueExpired = "Torderel.Security.AccessManagement.RescueExpired";
+
+        public const string NoDetailsForTorderelRolePa = "Torderel.Security.AccessManagement.NoDetailsForTorderelRolePa";
     }
 }

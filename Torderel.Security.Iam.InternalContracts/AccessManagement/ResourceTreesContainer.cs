@@ -42,5 +42,25 @@ namespace Torderel.Security.AccessManagement.PolicyManagement
     public class ResourceDescriptionEntry
     {
         public string Displayname { get; set; }
+
+        /// <summary>
+        /// "Function", "Data" (a data resource, whose rights may be restricted to values) or, by default, a program.
+        /// </summary>
+        public string Type { get; set; }
+
+        public bool IsProgram()
+        {
+            return !this.IsFunction() && !this.IsDataResource();
+        }
+
+        public bool IsFunction()
+        {
+            return this.Type == "Function";
+        }
+
+        public bool IsDataResource()
+        {
+            return this.Type == "Data";
+        }
     }
 }

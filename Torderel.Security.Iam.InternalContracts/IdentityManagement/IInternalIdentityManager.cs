@@ -9,5 +9,7 @@ namespace Torderel.Security.Iam.InternalContracts
     public interface IInternalIdentityManager : IIdentityManager
     {
         IdentityManagerSettings Settings { get; }
+
+        void SaveSettings(IdentityManagerSettings settings);
     }
 }

@@ -7,10 +7,11 @@ using Torderel.Framework.ConfigurationModel;
 using Torderel.Framework.Security;
 using Torderel.Framework.Security.IdentityManagement;
 using Torderel.Security.Iam.InternalContracts;
+using Torderel.Security.IdentityManagement.DataContracts;
 
 namespace Torderel.Security.IdentityManagement
 {
-    public static class Utils
+    public static partial class Utils
     {
         /// <summary>
         /// Whether the central policy management of IAM is active.
@@ -43,6 +44,14 @@ namespace Torderel.Security.IdentityManagement
         /// Whether the logged-on user administers IAM.
         /// </summary>
         public static bool IsIamAdmin => GetIamRole(false).Effective().HasFlag(IamRole.IamAdmin);
+
+        /// <summary>
+        /// The account's former Nuko identifier (its attribute "oldNukoKennung"); null when it has none.
+        /// </summary>
+        public static string GetOldNukoKennung(BaseIdentity baseIdentity)
+        {
+            return baseIdentity.IdentityAttributes["oldNukoKennung", false]?.Value as string;
+        }
 
         /// <summary>
         /// The roles in effect: none while they are not known.

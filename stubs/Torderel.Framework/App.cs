@@ -25,6 +25,7 @@ using Torderel.Framework.Security;
 using Torderel.Framework.Security.Authorization;
 using Torderel.Framework.Security.IdentityManagement;
 using Torderel.Framework.SettingsModel;
+using Torderel.Framework.ResourceDataModel;
 using Torderel.Framework.Validation;
 using Torderel.Framework.WorkItemModel;
 
@@ -55,6 +56,11 @@ namespace Torderel.Framework
             root.Services.Add(contextMasterService);
             root.Services.Add<IContextMasterService>(contextMasterService);
             root.Services.Add<IObjectProviderManager>(new ObjectProviderManager(root));
+            var quickInfoManager = new QuickInfoManager(root);
+            root.Services.Add(quickInfoManager);
+            root.Services.Add<IQuickInfoManager>(quickInfoManager);
+            root.Services.Add(new ContextLinkManager(root));
+            root.Services.Add<ITypeCatalog>(new TypeCatalog());
             root.Services.Add<ISmartPartManager>(new SmartPartManager());
             root.Services.Add<IWorkspaceManager>(new WorkspaceManager());
             root.Services.Add<IDurationService>(new DurationService());
@@ -68,13 +74,16 @@ namespace Torderel.Framework
             root.Services.Add<IAuthorizationService>(new AuthorizationService(configuration));
             root.Services.Add<ISettingsManager>(new SettingsManager(configuration.GetSetting("SettingsDirectory") ?? "Settings"));
             root.Services.Add<IValidationManager>(new ValidationManager());
+            root.Services.Add<IWorkItemManager>(new WorkItemManager());
+            root.Services.Add<IResourceDataManager>(new ResourceDataManager());
             root.Services.Add<IRestClientFactory>(new RestClientFactory(configuration));
             Thread.CurrentPrincipal = new TorderelPrincipal(configuration.GetSetting("Users/User[Name=/*/LogOnUser]/DisplayName"))
             {
                 TorderelId = configuration.GetSetting("LogOnUser"),
                 GivenName = configuration.GetSetting("Users/User[Name=/*/LogOnUser]/GivenName"),
                 SurName = configuration.GetSetting("Users/User[Name=/*/LogOnUser]/SurName"),
-                IamRole = (IamRole)Enum.Parse(typeof(IamRole), configuration.GetSetting("Users/User[Name=/*/LogOnUser]/IamRoles") ?? "None")
+                IamRole = (IamRole)Enum.Parse(typeof(IamRole), configuration.GetSetting("Users/User[Name=/*/LogOnUser]/IamRoles") ?? "None"),
+                WindowsProvider = configuration.GetSetting("Users/User[Name=/*/LogOnUser]/WindowsProvider")
             };
             this.RootWorkItem = root;
         }

@@ -29,3 +29,66 @@ namespace Torderel.Framework.UIContext
     {
     }
 }
+
+namespace Torderel.Arbeitsplatz.Core.Interface.ViewProviders
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Torderel.Framework.Toolkit
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Torderel.Framework.PresentationStateModel
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Infragistics.Win.UltraWinGrid
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Torderel.Framework.MicroKernel
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Torderel.Framework.Windows.Controls.ComplexControls
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Torderel.Framework.Windows.Controls.ExtendedControls
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Torderel.Framework.Windows.Controls.Interface
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Torderel.ConfigDB.Interfaces
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

@@ -3,6 +3,9 @@
  * framework) and their comparison.
  */
 using System;
+using System.Reflection;
+
+[assembly: AssemblyVersion("1.0.0.0")]
 
 namespace Torderel.Framework
 {

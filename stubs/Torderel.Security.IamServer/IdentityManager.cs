@@ -1,10 +1,14 @@
 /*
  * Stand-in for the IAM server's identity management service: the identity providers and the
  * TORDEREL identities with their base identities, held in memory, seeded from the data file's
- * IdentityManagement section; its settings name no rescue program version.
+ * IdentityManagement section (the providers with their endpoints, availability and policy
+ * assertions; the settings' values); its settings also hold the version of the rescue program last
+ * created (none at first).
  */
 using System;
+using System.ComponentModel;
 using System.Linq;
+using System.Xml.Linq;
 using Torderel.Framework.PlugInModel;
 using Torderel.Framework.Security.IdentityManagement;
 using Torderel.Security.Iam.InternalContracts;
@@ -15,6 +19,7 @@ using Torderel.Security.IdentityManagement.Messages;
 namespace Torderel.Security.IamServer
 {
     [Service(typeof(IIdentityManager))]
+    [Service(typeof(IInternalIdentityManager))]
     public class IdentityManager : IInternalIdentityManager
     {
         private readonly IdentityProviderInfos providers = new IdentityProviderInfos();
@@ -23,7 +28,17 @@ namespace Torderel.Security.IamServer
         public IdentityManager()
         {
             var section = IamServerData.Section("IdentityManagement");
-            this.providers.AddRange(section.Elements("Provider").Select(p => new IdentityProviderInfo { ProviderIdentifier = Provider((string)p.Attribute("Type")) }));
+            this.providers.AddRange(section.Elements("Provider").Select(p => new IdentityProviderInfo
+            {
+                ProviderIdentifier = new ProviderIdentifier { ProviderType = Provider((string)p.Attribute("Type")).ProviderType, ProviderEndpoint = (string)p.Attribute("Endpoint") },
+                Available = (bool?)p.Attribute("Available") ?? true,
+                ProviderSpecificData = new ProviderSpecificData { ProviderPolicy = new ProviderPolicy { PolicyAssertions = p.Elements("PolicyAssertion").Select(a => new PolicyAssertion { Name = (string)a.Attribute("Name"), Value = (string)a.Attribute("Value") }).ToList() } }
+            }));
+            foreach (var setting in section.Elements("Settings").Attributes())
+            {
+                var property = typeof(IdentityManagerSettings).GetProperty(setting.Name.LocalName);
+                property.SetValue(this.Settings, TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(setting.Value));
+            }
             this.identities.AddRange(section.Elements("Identity").Select(i => new TorderelIdentity
             {
                 Identifier = (string)i.Attribute("Identifier"),
@@ -33,7 +48,17 @@ namespace Torderel.Security.IamServer
             }));
         }
 
-        public IdentityManagerSettings Settings { get; } = new IdentityManagerSettings();
+        public IdentityManagerSettings Settings { get; private set; } = new IdentityManagerSettings();
+
+        public void SaveSettings(IdentityManagerSettings settings)
+        {
+            this.Settings = settings;
+        }
+
+        internal void Add(TorderelIdentity torderelIdentity)
+        {
+            this.identities.Add(torderelIdentity);
+        }
 
         public TorderelIdentityResponse GetTorderelIdentity(TorderelIdentityRequest request)
         {

@@ -6,6 +6,7 @@
  * section. The subjects are the identity service's identities and the IAM manager's groups.
  */
 using System;
+using System.Data;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
@@ -24,7 +25,7 @@ namespace Torderel.Security.IamServer
 {
     [Service(typeof(IPolicyManager))]
     [Service(typeof(IPolicyAdministrationManager))]
-    public class PolicyManager : IPolicyManager, IPolicyAdministrationManager
+    public partial class PolicyManager : IPolicyManager, IPolicyAdministrationManager
     {
         private readonly XElement section = IamServerData.Section("PolicyManagement");
         private PolicyOverview cache;
@@ -37,7 +38,7 @@ namespace Torderel.Security.IamServer
                 Identifier = (string)r.Attribute("Identifier"),
                 ComponentId = (string)r.AncestorsAndSelf("Resource").Last().Attribute("Identifier"),
                 ResourcePath = string.Join("\\", r.AncestorsAndSelf("Resource").Reverse().Select(a => (string)a.Attribute("Displayname"))),
-                ResourceDescriptionEntry = new ResourceDescriptionEntry { Displayname = (string)r.Attribute("Displayname") }
+                ResourceDescriptionEntry = new ResourceDescriptionEntry { Displayname = (string)r.Attribute("Displayname"), Type = (string)r.Attribute("Type") }
             }));
         }
 
@@ -65,12 +66,12 @@ namespace Torderel.Security.IamServer
                 this.IamManager.GetTorderelGroups().ToList().ForEach(g => names.Add(g.Identifier, g.GetStringValue("name")));
                 Func<string, string> name = id => names.TryGetValue(id, out var found) ? found : id;
                 names.ToList().ForEach(subject => overview.Subjects.Rows.Add(subject.Key, subject.Value));
-                ResourceTreesContainer.Nodes.ForEach(n => overview.Resources.Rows.Add(n.Identifier, n.ResourceDescriptionEntry.Displayname, n.ResourcePath));
+                ResourceTreesContainer.Nodes.ForEach(n => overview.Resources.Rows.Add(n.Identifier, n.ResourceDescriptionEntry.Displayname, n.ResourcePath, (bool?)this.Resource(n.Identifier).Attribute("InvalidRight") == true));
                 foreach (var right in this.section.Elements("Right"))
                 {
                     var node = ResourceTreesContainer.FindNodeByResourceId((string)right.Attribute("Resource"));
                     var effect = (string)right.Attribute("Effect") == "Deny" ? Common.Effect_Deny : (bool?)right.Attribute("Restricted") == true ? Common.Effect_RestrictedPermit : Common.Effect_Permit;
-                    overview.Rights.Rows.Add((string)right.Attribute("Subject"), name((string)right.Attribute("Subject")), node.Identifier, node.ResourceDescriptionEntry.Displayname, node.ResourcePath, effect);
+                    overview.Rights.Rows.Add((string)right.Attribute("Subject"), name((string)right.Attribute("Subject")), node.Identifier, node.ResourceDescriptionEntry.Displayname, node.ResourcePath, effect, string.Join(", ", right.Elements("Value").Select(v => v.Value)));
                 }
                 foreach (var online in this.section.Elements("Online"))
                 {
@@ -89,13 +90,21 @@ namespace Torderel.Security.IamServer
         }
 
         /// <summary>
-        /// Converts the resource's right from its invalid version; fails for a resource whose right is valid.
+        /// Converts the resource's rights from their invalid version (valid ones stay as they are); fails while
+        /// one of them belongs to a subject the IAM server no longer knows.
         /// </summary>
         public OperationResult RepairInvalidRight(string resourceId)
         {
-            var resource = this.section.Descendants("Resource").FirstOrDefault(r => (string)r.Attribute("Identifier") == resourceId && r.Attribute("InvalidRight") != null);
-            resource?.SetAttributeValue("InvalidRight", null);
-            return new OperationResult { ResultCategory = resource == null ? ResultCategoryTypes.Failure : ResultCategoryTypes.Success };
+            lock (this.section)
+            {
+                var subjects = this.GetPolicyOverview().Subjects.Rows.Cast<DataRow>().Select(s => (string)s["SubjectId"]).ToList();
+                var failed = this.section.Elements("Right").Any(r => (string)r.Attribute("Resource") == resourceId && !subjects.Contains((string)r.Attribute("Subject")));
+                if (!failed)
+                {
+                    this.Resource(resourceId).SetAttributeValue("InvalidRight", null);
+                }
+                return new OperationResult { ResultCategory = failed ? ResultCategoryTypes.Failure : ResultCategoryTypes.Success };
+            }
         }
     }
 }

@@ -282,8 +282,8 @@ namespace Torderel.Security.IdentityManagement.ClientInterfaces
             this.Grid.GetColumn(this.RelevantBand, "DisplayName").DataAlignment = Alignment.Left;
             this.Grid.GetColumn(this.RelevantBand, "Telefon").Caption = Properties.Resources.Phone;
             this.Grid.GetColumn(this.RelevantBand, "Telefon").DataAlignment = Alignment.Left;
-            this.Grid.GetColumn(this.RelevantBand, "EMail").Caption = Properties.Resources.EMail;
-            this.Grid.GetColumn(this.RelevantBand, "EMail").DataAlignment = Alignment.Left;
+            this.Grid.GetColumn(this.RelevantBand, "Email").Caption = Properties.Resources.EMail;
+            this.Grid.GetColumn(this.RelevantBand, "Email").DataAlignment = Alignment.Left;
             this.Grid.GetColumn(this.RelevantBand, "Title").Caption = Properties.Resources.Title;
             this.Grid.GetColumn(this.RelevantBand, "Title").DataAlignment = Alignment.Left;
             this.Grid.GetColumn(this.RelevantBand, "TorderelIdentityDisplayName").Caption =

@@ -1,8 +1,8 @@
 /*
  * A page of the rights administration: a list and, beside it, the rights of its selected row, taken
- * from the policy overview its work item binds. The selected row's key is kept in the work item's
- * State; a current user subject set there is selected. The splitter position is kept in the user's
- * settings.
+ * from the policy overview its work item binds. The selected row's key and the selected right are
+ * kept in the work item's State; a current user subject set there is selected. The splitter
+ * position is kept in the user's settings.
  */
 using System;
 using System.Data;
@@ -40,6 +40,7 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Presentation
             this.splitContainer1.Panel2Collapsed = this.rights.Columns.Count == 0;
             this.Controls.Add(this.splitContainer1);
             this.list.SelectionChanged += (sender, e) => this.OnListSelectionChanged();
+            this.rights.SelectionChanged += (sender, e) => this.OnRightsSelectionChanged();
             this.splitContainer1.SplitterMoved += (sender, e) => this.SaveSplitter();
         }
 
@@ -53,10 +54,15 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Presentation
         public void OnPolicyOverviewChanged(object sender, StateChangedEventArgs e)
         {
             var selected = this.WorkItem.State[this.selectionKey];
+            var selectedRight = this.rights.CurrentRow?.Index;
             var overview = (DataSet)e.NewValue;
-            this.rights.DataSource = new DataView(overview.Tables["Rights"]);
+            this.rights.DataSource = new DataView(this.RightsOf(overview));
             this.list.DataSource = overview.Tables[this.table];
             this.Select(selected);
+            if (selectedRight < this.rights.Rows.Count)
+            {
+                this.rights.CurrentCell = this.rights.Rows[selectedRight.Value].Cells[0];
+            }
         }
 
         [StateChanged("Torderel.Security.AccessManagement.CurrentUserSubjectId")]
@@ -76,6 +82,14 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Presentation
                 this.list.CurrentCell = row.Cells[0];
             }
             this.OnListSelectionChanged();
+        }
+
+        /// <summary>
+        /// The rights shown beside the list, filtered by the selected row's key.
+        /// </summary>
+        protected virtual DataTable RightsOf(DataSet overview)
+        {
+            return overview.Tables["Rights"];
         }
 
         protected override void OnLoad(EventArgs e)
@@ -103,6 +117,15 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Presentation
             }
         }
 
+        private void OnRightsSelectionChanged()
+        {
+            var right = (this.rights.CurrentRow?.DataBoundItem as DataRowView)?.Row;
+            if (right != this.WorkItem.State["Torderel.Security.AccessManagement.SelectedRight"])
+            {
+                this.WorkItem.State["Torderel.Security.AccessManagement.SelectedRight"] = right;
+            }
+        }
+
         private void SaveSplitter()
         {
             if (this.settingsRead)
@@ -111,7 +134,7 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Presentation
             }
         }
 
-        private static DataGridView Grid(string name, string[] columns)
+        internal static DataGridView Grid(string name, params string[] columns)
         {
             var grid = new DataGridView
             {

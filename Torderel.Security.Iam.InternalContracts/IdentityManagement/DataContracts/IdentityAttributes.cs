@@ -8,6 +8,11 @@ namespace Torderel.Security.IdentityManagement.DataContracts
     public class IdentityAttributes : List<IdentityAttribute>
     {
         /// <summary>
+        /// The attribute of the name; null when it is missing.
+        /// </summary>
+        public IdentityAttribute this[string name] => this[name, false];
+
+        /// <summary>
         /// The attribute of the name; a missing one is added when <paramref name="create"/> is set, otherwise null.
         /// </summary>
         public IdentityAttribute this[string name, bool create]

@@ -13,5 +13,13 @@ namespace Torderel.Security.IdentityManagement.DataContracts
         public ReturnMessageType MessageType { get; set; }
 
         public string MessageText { get; set; }
+
+        /// <summary>
+        /// Whether the account carries an error.
+        /// </summary>
+        public static bool IsError(BaseIdentity baseIdentity)
+        {
+            return baseIdentity.ReturnMessage?.MessageType == ReturnMessageType.Error;
+        }
     }
 }

@@ -1,6 +1,7 @@
 /*
  * Stand-in for the workplace host's contexts: a content page (its visualizer work item) with its
- * active objects, and the contract the host drives the page through.
+ * active objects, and the contracts the host drives the page and the quick info of its active
+ * object through.
  */
 using System;
 using System.Collections.Generic;
@@ -87,6 +88,40 @@ namespace Torderel.Arbeitsplatz.Core.Context
 
     public interface IContextItemVisualizer
     {
+    }
+
+    /// <summary>
+    /// The details of a page's active object, shown in the quick-info workspace: initialised and
+    /// shown once, then loaded off the user interface thread and bound on it for each change of the
+    /// active objects.
+    /// </summary>
+    public interface IQuickInfoVisualizer
+    {
+        void Init(IContext context);
+
+        void Show(string workspaceKey);
+
+        void ShowLoadPrompt();
+
+        object LoadDataAsync(IReadOnlyList<IActiveObjectContext> activeObjects, CancellationToken cancellationToken);
+
+        string GetDetailTitle();
+
+        void BindData(object data);
+
+        void HidePrompt();
+
+        void OnError(Exception exception);
+
+        void OnContextClosing(CancelEventArgs arguments);
+    }
+
+    public interface IQuickInfoManager
+    {
+        /// <summary>
+        /// Shows the quick info of the active page's active object, and from then on follows it.
+        /// </summary>
+        void ShowQuickInfo();
     }
 
     /// <summary>

@@ -8,6 +8,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Data;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Torderel.Framework.EventModel;
 using Torderel.Framework.PresentationModel.SmartParts;
@@ -149,8 +150,7 @@ namespace Torderel.Arbeitsplatz.Presentation.Common.Smartparts
             set
             {
                 this.dataSource = value;
-                this.grid.DataMember = (value as DataSet)?.Tables[0].TableName ?? string.Empty;
-                this.grid.DataSource = value;
+                this.grid.DataSource = (value as DataSet)?.Tables[0].DefaultView ?? value;
             }
         }
 
@@ -189,11 +189,20 @@ namespace Torderel.Arbeitsplatz.Presentation.Common.Smartparts
         }
 
         /// <summary>
-        /// Shows the list, or while a text is searched for, a copy of it with the matching items.
+        /// Shows the list, or while a text is searched for, a copy of it with the matching items (of a
+        /// table, its rows are filtered).
         /// </summary>
         private void Search()
         {
             var text = this.search.Text;
+            var view = this.grid.DataSource as DataView;
+            if (view != null)
+            {
+                var pattern = Regex.Replace(text, @"[\[\]*%]", "[$0]").Replace("'", "''");
+                view.RowFilter = text.Length == 0 ? string.Empty : string.Join(" OR ", this.searchColumnKeys.Select(key => "CONVERT([" + key + "], 'System.String') LIKE '%" + pattern + "%'"));
+                this.SimpleSearchTextChanged?.Invoke(this, new DataEventArgs<string>(text));
+                return;
+            }
             var list = (IList)this.dataSource;
             var found = (IList)Activator.CreateInstance(typeof(BindingList<>).MakeGenericType(ListBindingHelper.GetListItemType(list)));
             foreach (var item in list.Cast<object>().Where(item => this.searchColumnKeys.Any(key => Convert.ToString(TypeDescriptor.GetProperties(item)[key].GetValue(item)).IndexOf(text, StringComparison.CurrentCultureIgnoreCase) >= 0)))

@@ -1,7 +1,8 @@
 /*
- * Stand-in for the host framework's collection extensions.
+ * Stand-in for the host framework's collection extensions (and the data row's).
  */
 using System.Collections.Generic;
+using System.Data;
 
 namespace Torderel.Framework.Collections
 {
@@ -13,6 +14,11 @@ namespace Torderel.Framework.Collections
             {
                 collection.Add(item);
             }
+        }
+
+        public static bool ContainsColumn(this DataRow row, string columnName)
+        {
+            return row.Table.Columns.Contains(columnName);
         }
     }
 }

@@ -1,7 +1,7 @@
 /*
  * Stand-in for the workplace host's object provider manager and contexts: it opens the content
  * page registered for an object key and drives it (licence, Init, Show, load off the user interface
- * thread, bind on it), and keeps the page's active objects.
+ * thread, bind on it), and keeps the page's active objects, whose quick info follows them.
  */
 using System;
 using System.Collections.Generic;
@@ -67,7 +67,11 @@ namespace Torderel.Framework.Host
             var type = TypeCatalog.Find<WorkItemAttribute>(attribute => attribute.Id, this.objects[objectKey]);
             var workItem = (WorkItem)this.rootWorkItem.Items.AddNew(type, objectKey);
             var visualizer = (IContextContentVisualizer)workItem;
-            var context = new Context(visualizer, this.rootWorkItem.Services.Get<ActionManager>(true)) { Workspace = ((UIWorkItem)this.rootWorkItem).Workspaces[this.WorkspaceKey] };
+            var context = new Context(visualizer, this.rootWorkItem.Services.Get<ActionManager>(true))
+            {
+                Workspace = ((UIWorkItem)this.rootWorkItem).Workspaces[this.WorkspaceKey],
+                QuickInfos = this.rootWorkItem.Services.Get<QuickInfoManager>(true)
+            };
             // The licence check may need what Init resolves (e.g. the message manager).
             visualizer.Init(context);
             if (!visualizer.IsLicenseAvailable())
@@ -93,6 +97,7 @@ namespace Torderel.Framework.Host
                 this.rootWorkItem.Services.Get<ContextMasterService>(true).ActiveContext = context;
                 context.Actions.Active = context.Visualizer.ActionContextInfo;
                 context.Visualizer.OnContentActivated();
+                context.QuickInfos.Update(context);
             }
         }
     }
@@ -113,6 +118,8 @@ namespace Torderel.Framework.Host
 
         internal IWorkspace Workspace { get; set; }
 
+        internal QuickInfoManager QuickInfos { get; set; }
+
         /// <summary>
         /// Closes the page: its views leave the workspace and its work item ends.
         /// </summary>
@@ -120,6 +127,7 @@ namespace Torderel.Framework.Host
         {
             var workItem = (WorkItem)this.Visualizer;
             this.Visualizer.OnContextClosing(new CancelEventArgs());
+            this.QuickInfos.Close(this);
             foreach (var smartPart in workItem.Items.OfType<ISmartPart>().ToList())
             {
                 this.Workspace.Close(smartPart);
@@ -134,14 +142,11 @@ namespace Torderel.Framework.Host
         public void RefreshData()
         {
             var prepared = this.Visualizer.PrepareLoadDataAsync(null, CancellationToken.None);
-            var userInterface = SynchronizationContext.Current;
-            var load = Task.Run(() => this.Visualizer.LoadDataAsync(prepared, null, CancellationToken.None));
-            if (userInterface == null)
+            LoadAndBind(() => this.Visualizer.LoadDataAsync(prepared, null, CancellationToken.None), data =>
             {
-                this.Bind(load);
-                return;
-            }
-            load.ContinueWith(task => userInterface.Post(state => this.Bind(task), null));
+                this.Visualizer.BindData(data);
+                this.Actions.QueryStatus();
+            }, this.Visualizer.OnError);
         }
 
         public IEnumerable<IActiveObjectContext> GetActiveObjects()
@@ -155,22 +160,34 @@ namespace Torderel.Framework.Host
             this.activeObjects.Add(activeObject);
             (this.Visualizer.ActionContextInfo?.Handler as IActionContextAwareHandler)?.SetActionObjectContext(this.activeObjects.ToList());
             this.Visualizer.OnActiveObjectChangeCompleted();
+            this.QuickInfos.Update(this);
             this.Actions.QueryStatus();
         }
 
-        private void Bind(Task<object> load)
+        /// <summary>
+        /// Loads off the user interface thread and binds on it (a failed load goes to the error
+        /// handler); without a user interface the load is waited for.
+        /// </summary>
+        internal static void LoadAndBind(Func<object> load, Action<object> bind, Action<Exception> onError)
         {
-            try
+            var userInterface = SynchronizationContext.Current;
+            Action<Task<object>> done = task =>
             {
-                load.Wait();
-            }
-            catch (AggregateException exception)
+                if (task.IsFaulted)
+                {
+                    onError(task.Exception.InnerException);
+                    return;
+                }
+                bind(task.Result);
+            };
+            var loading = Task.Run(load);
+            if (userInterface == null)
             {
-                this.Visualizer.OnError(exception.InnerException);
+                ((IAsyncResult)loading).AsyncWaitHandle.WaitOne();
+                done(loading);
                 return;
             }
-            this.Visualizer.BindData(load.Result);
-            this.Actions.QueryStatus();
+            loading.ContinueWith(task => userInterface.Post(state => done(task), null));
         }
     }
 }

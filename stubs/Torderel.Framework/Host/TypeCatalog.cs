@@ -1,15 +1,17 @@
 /*
  * Stand-in for the host's type catalog: the types of the program's folder, where the host finds
- * plug-ins' work items, smart parts and resources by their ids.
+ * plug-ins' work items, smart parts and resources by their ids; as a service, the work items by id.
  */
 using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Torderel.Arbeitsplatz.Core.PlugIns;
+using Torderel.Framework.WorkItemModel;
 
 namespace Torderel.Framework.Host
 {
-    public static class TypeCatalog
+    public class TypeCatalog : ITypeCatalog
     {
         private static readonly Lazy<Assembly[]> Assemblies = new Lazy<Assembly[]>(() =>
         {
@@ -29,6 +31,11 @@ namespace Torderel.Framework.Host
             where TAttribute : Attribute
         {
             return LoadedAssemblies.SelectMany(Types).FirstOrDefault(t => t.GetCustomAttributes<TAttribute>(false).Any(a => id(a) == value));
+        }
+
+        public Type GetRegisteredType(string id)
+        {
+            return Find<WorkItemAttribute>(attribute => attribute.Id, id);
         }
 
         internal static Type[] Types(Assembly assembly)

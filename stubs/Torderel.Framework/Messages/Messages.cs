@@ -20,6 +20,13 @@ namespace Torderel.Framework.Messages
         No
     }
 
+    public enum MessageSeverity
+    {
+        Information,
+        Warning,
+        Error
+    }
+
     public interface IMessageManager
     {
         void Show(object owner, string messageId, params object[] args);

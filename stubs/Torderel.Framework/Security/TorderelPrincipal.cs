@@ -29,5 +29,10 @@ namespace Torderel.Framework.Security
         /// The user's IAM roles; null until they are known.
         /// </summary>
         public IamRole? IamRole { get; set; }
+
+        /// <summary>
+        /// The provider of the user's Windows account, e.g. "LDAP://…" for a domain or "WinNT://…" for a local account.
+        /// </summary>
+        public string WindowsProvider { get; set; }
     }
 }

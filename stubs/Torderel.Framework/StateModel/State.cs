@@ -32,10 +32,6 @@ namespace Torderel.Framework.StateModel
             return this.values.ContainsKey(key);
         }
 
-        public void Remove(string key)
-        {
-            this.values.Remove(key);
-        }
     }
 
     public class StateChangedEventArgs : EventArgs

@@ -13,9 +13,24 @@ namespace Torderel.Framework.Validation
     {
         public IValidationResultCollection Validate(object target)
         {
+            return this.Validate(target, target.GetType().GetProperties(), null);
+        }
+
+        public IValidationResultCollection ValidateMember(object target, string memberName)
+        {
+            return this.ValidateMember(target, memberName, null);
+        }
+
+        public IValidationResultCollection ValidateMember(object target, string memberName, object newValue)
+        {
+            return this.Validate(target, new[] { target.GetType().GetProperty(memberName) }, newValue);
+        }
+
+        private IValidationResultCollection Validate(object target, IEnumerable<PropertyInfo> properties, object newValue)
+        {
             var results = new ValidationResultCollection();
             var workItem = (target as Controller)?.WorkItem;
-            foreach (var property in target.GetType().GetProperties())
+            foreach (var property in properties)
             {
                 var validators = property.GetCustomAttributes<ValidatorAttribute>().ToList();
                 if (validators.Count == 0)
@@ -23,7 +38,7 @@ namespace Torderel.Framework.Validation
                     continue;
                 }
                 var firstFailure = property.GetCustomAttribute<ValidatorCompositionAttribute>()?.ResultStyle == CompositionResultStyle.FirstFailure;
-                var value = property.GetValue(target);
+                var value = newValue ?? property.GetValue(target);
                 foreach (var validator in validators)
                 {
                     var result = new ValidationResult(target, property.Name, validator.ValidationMessageId);

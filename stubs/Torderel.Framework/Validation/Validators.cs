@@ -44,6 +44,13 @@ namespace Torderel.Framework.Validation
         /// Runs the checks on the object's properties and returns the failed ones.
         /// </summary>
         IValidationResultCollection Validate(object target);
+
+        /// <summary>
+        /// Runs the checks of one property, on the new value instead of its own when one is given.
+        /// </summary>
+        IValidationResultCollection ValidateMember(object target, string memberName);
+
+        IValidationResultCollection ValidateMember(object target, string memberName, object newValue);
     }
 
     public class ValidationResult : IValidationResult

@@ -56,11 +56,6 @@ namespace Torderel.Framework.WorkItemModel
             return (T)this.Get(id);
         }
 
-        public IEnumerable<T> FindByType<T>()
-        {
-            return this.OfType<T>();
-        }
-
         public void Remove(object item)
         {
             this.items.RemoveAll(pair => ReferenceEquals(pair.Value, item));

@@ -27,24 +27,6 @@ namespace Torderel.Framework.WorkItemModel
             this.services[serviceType] = service;
         }
 
-        public TService AddNew<TService, TRegisterAs>()
-            where TService : TRegisterAs
-        {
-            var service = (TService)this.owner.Items.AddNew(typeof(TService), null);
-            this.Add(typeof(TRegisterAs), service);
-            return service;
-        }
-
-        public void Remove<TService>()
-        {
-            this.services.Remove(typeof(TService));
-        }
-
-        public bool Contains<TService>()
-        {
-            return this.Get(typeof(TService), false) != null;
-        }
-
         public TService Get<TService>()
         {
             return this.Get<TService>(false);

@@ -89,7 +89,8 @@ namespace Torderel.Framework.WorkItemModel
         }
 
         /// <summary>
-        /// Ends the work item, its children and its objects' wiring; later calls do nothing.
+        /// Ends the work item, its children, its objects (IBuilderAware ones are told) and their wiring;
+        /// later calls do nothing.
         /// </summary>
         public void Terminate()
         {

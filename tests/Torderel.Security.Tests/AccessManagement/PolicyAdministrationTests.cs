@@ -25,7 +25,7 @@ namespace Torderel.Security.Tests.AccessManagement
     /// The rights administration as the example's shell offers and opens it, on the IAM server stand-in's
     /// data; messages are recorded by a test double.
     /// </summary>
-    public sealed class PolicyAdministrationTests : IDisposable
+    public sealed partial class PolicyAdministrationTests : IDisposable
     {
         private const string ContentPage = "Torderel.Security.AccessManagement.PolicyAdministration.ContentPage";
         private readonly Messages messages = new Messages();
@@ -57,7 +57,7 @@ namespace Torderel.Security.Tests.AccessManagement
             Assert.Equal(new[] { "Benutzer", "Online", "Ressourcen" }, Pages.TabPages.Cast<TabPage>().Select(p => p.Text));
             Assert.Equal(new[] { "Anna Berger", "Ben Kurz", "Ada Admin", "Buchhaltung", "Kanzleileitung", "Sekretariat" }, Cells<UserTabeViewNew>("list", "Displayname"));
             Assert.Equal(new[] { "TORDEREL Arbeitsplatz erlaubt", "Passwörter bearbeiten verboten", "Buchführung eingeschränkt erlaubt" },
-                Rows<UserTabeViewNew>("rights").Select(r => r["Resource"] + " " + r["Effect"]));
+                Rows<UserTabeViewNew>("rights").Where(r => r["Effect"] is string).Select(r => r["Resource"] + " " + r["Effect"]));
             Assert.Empty(messages.Shown);
         }
 

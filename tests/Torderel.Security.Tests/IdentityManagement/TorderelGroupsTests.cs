@@ -154,7 +154,7 @@ namespace Torderel.Security.Tests.IdentityManagement
         /// <summary>
         /// Handles the window that appears next, once.
         /// </summary>
-        private static void OnIdle<T>(Func<T> find, Action<T> handle)
+        internal static void OnIdle<T>(Func<T> find, Action<T> handle)
             where T : class
         {
             EventHandler idle = null;

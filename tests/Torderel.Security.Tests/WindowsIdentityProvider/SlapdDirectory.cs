@@ -17,6 +17,14 @@ namespace Torderel.Security.Tests.WindowsIdentityProvider
         private readonly Process slapd;
 
         public SlapdDirectory()
+            : this(string.Empty)
+        {
+        }
+
+        /// <summary>
+        /// With more entries (LDIF) after the replacement's data.
+        /// </summary>
+        internal SlapdDirectory(string moreData)
         {
             var root = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(root, "stubs", "ldap")))
@@ -29,6 +37,7 @@ namespace Torderel.Security.Tests.WindowsIdentityProvider
             {
                 File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
             }
+            File.AppendAllText(Path.Combine(folder, "data.ldif"), moreData);
 
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

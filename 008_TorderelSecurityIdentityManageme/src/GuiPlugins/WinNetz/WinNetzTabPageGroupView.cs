@@ -289,8 +289,9 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
                 else if (Utils.IsIdentityAdmin)
                 {
                     // The only path that starts the editable selector. It configures and runs the
-                    // selector but does not fill it; FillItemSelectorData does that.
+                    // selector, then fills it once.
                     this.LoadItemSelectorWorkItem();
+                    this.LoadAndFillData();
                 }
                 else
                 {

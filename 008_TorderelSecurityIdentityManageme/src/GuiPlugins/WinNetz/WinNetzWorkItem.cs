@@ -48,6 +48,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
     /// on every read.
     /// </summary>
     private string groupNameUniversal;
+    private string groupNameUniversalUnchecked;
     private IEnumerable<string> containerList;
     private IWindowsIdentityProvider windowsIdentityProvider;
 
@@ -257,7 +258,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
     else
     {
       IAdIdentityProvider provider = (IAdIdentityProvider)this.WindowsIdentityProvider;
-      ResponseObjects<string> responseObjects = provider.GetOrganisationUnits(false, (NetworkCredential) null);
+      ResponseObjects<string> responseObjects = provider.GetOrganisationUnits(false, Utils.DirectoryCredential);
       IEnumerable<string> objects = (IEnumerable<string>) responseObjects.Objects;
       Func<string, string> selector = (Func<string, string>) (fullOrgName => fullOrgName.Substring(this.ProviderInfo.ProviderIdentifier.ProviderEndpoint.Length + "/".Length));
       list1 = Enumerable.Select<string, string>(objects, selector).ToList<string>();
@@ -284,7 +285,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
         }
         else
         {
-          IEnumerable<string> containers = Enumerable.Select<string, string>((IEnumerable<string>) ((IAdIdentityProvider)this.WindowsIdentityProvider).GetContainers((NetworkCredential) null).Objects, (Func<string, string>) (containerFullName => containerFullName.Substring(this.ProviderInfo.ProviderIdentifier.ProviderEndpoint.Length + "/".Length)));
+          IEnumerable<string> containers = Enumerable.Select<string, string>((IEnumerable<string>) ((IAdIdentityProvider)this.WindowsIdentityProvider).GetContainers(Utils.DirectoryCredential).Objects, (Func<string, string>) (containerFullName => containerFullName.Substring(this.ProviderInfo.ProviderIdentifier.ProviderEndpoint.Length + "/".Length)));
           this.containerList = this.containerList.Union<string>(containers);
         }
         // The merged sequence is deduplicated, stripped of blank entries, passed through
@@ -308,7 +309,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
             defaultUsersContainer = Enumerable.Select<PolicyAssertion, string>(Enumerable.Where<PolicyAssertion>((IEnumerable<PolicyAssertion>) this.ProviderInfo.ProviderSpecificData.ProviderPolicy.PolicyAssertions, (Func<PolicyAssertion, bool>) (pa => pa.Name.Equals("DefaultUsersContainer") || pa.Name.Equals("DefaultTorderelUsersContainer"))), (Func<PolicyAssertion, string>) (pa => pa.Value as string));
         }
         else
-          defaultUsersContainer = Enumerable.Where<string>(this.GetContainerList(), (Func<string, bool>) (x => x.StartsWith("CN=Users")));
+          defaultUsersContainer = Enumerable.Where<string>(this.GetContainerList(), (Func<string, bool>) (x => x.StartsWith("CN=Users", StringComparison.OrdinalIgnoreCase)));
       }
       // Callers always get a sequence, empty when no default container was found.
       return defaultUsersContainer ?? Enumerable.Empty<string>();
@@ -330,9 +331,9 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
     {
       get
       {
-        if (string.IsNullOrEmpty(this.groupNameUniversal))
-          this.groupNameUniversal = this.IamManager.GetUniversalGroupName(this.ProviderInfo, false);
-        return this.groupNameUniversal;
+        if (string.IsNullOrEmpty(this.groupNameUniversalUnchecked))
+          this.groupNameUniversalUnchecked = this.IamManager.GetUniversalGroupName(this.ProviderInfo, false);
+        return this.groupNameUniversalUnchecked;
       }
     }
   }

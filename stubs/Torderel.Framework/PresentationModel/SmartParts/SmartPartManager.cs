@@ -36,6 +36,11 @@ namespace Torderel.Framework.PresentationModel.SmartParts
             return smartPart;
         }
 
+        public ISmartPart GetSmartPart(string smartPartId, WorkItem owner)
+        {
+            return owner.Items.Get(smartPartId) as ISmartPart;
+        }
+
         public T AddNewSmartPart<T>(string key, WorkItem owner)
         {
             var type = TypeCatalog.LoadedAssemblies.SelectMany(TypeCatalog.Types).First(t => typeof(T).IsAssignableFrom(t) && t.IsDefined(typeof(SmartPartAttribute), false));

@@ -38,6 +38,11 @@ namespace Torderel.Framework.PresentationModel.SmartParts
         ISmartPart AddNewSmartPart(string smartPartId, string key, WorkItem owner);
 
         /// <summary>
+        /// The smart part built under the id in the owner; null when there is none.
+        /// </summary>
+        ISmartPart GetSmartPart(string smartPartId, WorkItem owner);
+
+        /// <summary>
         /// Builds the smart part that implements <typeparamref name="T"/>.
         /// </summary>
         T AddNewSmartPart<T>(string key, WorkItem owner);

@@ -13,6 +13,7 @@ namespace Torderel.Framework.Security.IdentityManagement
         IamAdmin = 2,
         IamServer = 4,
         ActiveDirectory = 8,
-        TorderelGroupManagement = 16
+        TorderelGroupManagement = 16,
+        IdentityConfirmer = 32
     }
 }

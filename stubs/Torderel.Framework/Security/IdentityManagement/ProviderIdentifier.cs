@@ -6,11 +6,25 @@ namespace Torderel.Framework.Security.IdentityManagement
     public enum ProviderType
     {
         Windows,
-        Wma
+        Wma,
+        ActiveDirectory,
+        LocalActiveDirectory,
+        LocalComputerUsers,
+        ApplicationPool,
+        ActiveDirectoryLightweightBaseIdentity,
+        NukoCoreUser,
+        DataCenter,
+        WINDOWSNETWORK,
+        Nuko
     }
 
     public class ProviderIdentifier
     {
         public ProviderType ProviderType { get; set; }
+
+        /// <summary>
+        /// Where the provider is reached, e.g. an LDAP path.
+        /// </summary>
+        public string ProviderEndpoint { get; set; }
     }
 }

@@ -158,6 +158,11 @@ namespace Torderel.Framework.Windows.Controls
             return column == null ? null : new GridColumn(column);
         }
 
+        public IList<GridColumn> GetColumns(int band)
+        {
+            return this.Columns.Cast<DataGridViewColumn>().Select(column => new GridColumn(column)).ToList();
+        }
+
         /// <summary>
         /// Sorts the rows again by the sorted column, if any.
         /// </summary>
@@ -175,12 +180,12 @@ namespace Torderel.Framework.Windows.Controls
         }
 
         /// <summary>
-        /// The column order and widths of the grid as a <see cref="GridSettings"/>.
+        /// The column order, widths and visibility of the grid as a <see cref="GridSettings"/>.
         /// </summary>
         public object SaveSettings(ExtendedGrid grid)
         {
             var settings = new GridSettings();
-            settings.Columns.AddRange(grid.Columns.Cast<DataGridViewColumn>().Select(column => new GridColumnSettings { Key = column.Name, DisplayIndex = column.DisplayIndex, Width = column.Width }));
+            settings.Columns.AddRange(grid.Columns.Cast<DataGridViewColumn>().Select(column => new GridColumnSettings { Key = column.Name, DisplayIndex = column.DisplayIndex, Width = column.Width, Visible = column.Visible }));
             return settings;
         }
 
@@ -193,6 +198,7 @@ namespace Torderel.Framework.Windows.Controls
                 {
                     column.DisplayIndex = Math.Min(stored.DisplayIndex, grid.Columns.Count - 1);
                     column.Width = stored.Width;
+                    column.Visible = stored.Visible;
                 }
             }
         }

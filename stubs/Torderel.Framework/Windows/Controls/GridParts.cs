@@ -3,6 +3,7 @@
  * header and footer, layout settings and the values the designer sets on the grid.
  */
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
@@ -15,6 +16,12 @@ namespace Torderel.Framework.Windows.Controls
         Center,
         Left,
         Right
+    }
+
+    public enum Activation
+    {
+        AllowEdit,
+        Disabled
     }
 
     public enum AutoFitStyle
@@ -37,6 +44,12 @@ namespace Torderel.Framework.Windows.Controls
     {
         Preferred,
         Manual
+    }
+
+    public enum GridColumnStyle
+    {
+        Default,
+        CheckBox
     }
 
     public enum GridPrintMode
@@ -98,6 +111,8 @@ namespace Torderel.Framework.Windows.Controls
             this.column = column;
         }
 
+        public string Key => this.column.Name;
+
         public string Caption
         {
             get { return this.column.HeaderText; }
@@ -137,7 +152,89 @@ namespace Torderel.Framework.Windows.Controls
             set { this.column.DefaultCellStyle.Alignment = Alignments[(int)value]; }
         }
 
+        /// <summary>
+        /// Disabled cells are read-only.
+        /// </summary>
+        public Activation CellActivation
+        {
+            get { return this.column.ReadOnly ? Activation.Disabled : Activation.AllowEdit; }
+            set { this.column.ReadOnly = value == Activation.Disabled; }
+        }
+
+        /// <summary>
+        /// A fixed column stays in place while the grid scrolls sideways.
+        /// </summary>
+        public bool Fixed
+        {
+            get { return this.column.Frozen; }
+            set { this.column.Frozen = value; }
+        }
+
+        public IComparer SortComparer
+        {
+            get { return this.Options.SortComparer; }
+            set { this.Options.SortComparer = value; }
+        }
+
+        public IComparer GroupByComparer
+        {
+            get { return this.Options.GroupByComparer; }
+            set { this.Options.GroupByComparer = value; }
+        }
+
+        public bool ExcludeFromSettingsDialog
+        {
+            get { return this.Options.ExcludeFromSettingsDialog; }
+            set { this.Options.ExcludeFromSettingsDialog = value; }
+        }
+
+        public GridColumnStyle ColumnStyle
+        {
+            get { return this.Options.ColumnStyle; }
+            set { this.Options.ColumnStyle = value; }
+        }
+
+        private ColumnOptions Options => (ColumnOptions)(this.column.Tag ?? (this.column.Tag = new ColumnOptions()));
+
+        /// <summary>
+        /// The values the column's cells choose from, each with its text.
+        /// </summary>
+        public void SetValueList(ValueListItem[] items)
+        {
+            this.Options.ValueList = items;
+        }
+
         private static readonly DataGridViewContentAlignment[] Alignments = { DataGridViewContentAlignment.NotSet, DataGridViewContentAlignment.MiddleCenter, DataGridViewContentAlignment.MiddleLeft, DataGridViewContentAlignment.MiddleRight };
+    }
+
+    /// <summary>
+    /// Options of a column that the stand-in keeps without acting on them: it neither sorts nor
+    /// groups its bound lists, has no settings dialog and shows bool values as check boxes anyway.
+    /// </summary>
+    internal class ColumnOptions
+    {
+        internal IComparer SortComparer { get; set; }
+
+        internal IComparer GroupByComparer { get; set; }
+
+        internal bool ExcludeFromSettingsDialog { get; set; }
+
+        internal GridColumnStyle ColumnStyle { get; set; }
+
+        internal ValueListItem[] ValueList { get; set; }
+    }
+
+    public class ValueListItem
+    {
+        public ValueListItem(object value, string text)
+        {
+            this.Value = value;
+            this.Text = text;
+        }
+
+        public object Value { get; }
+
+        public string Text { get; }
     }
 
     public class Selection
@@ -179,7 +276,7 @@ namespace Torderel.Framework.Windows.Controls
     }
 
     /// <summary>
-    /// A grid's column order and widths, stored by the settings manager.
+    /// A grid's column order, widths and visibility, stored by the settings manager.
     /// </summary>
     public class GridSettings
     {
@@ -193,5 +290,7 @@ namespace Torderel.Framework.Windows.Controls
         public int DisplayIndex { get; set; }
 
         public int Width { get; set; }
+
+        public bool Visible { get; set; } = true;
     }
 }
