@@ -47,6 +47,8 @@ namespace Security.Example
             objectProviders.Register(Idm.UIWorkItemEntryPoint.TorderelGroupsCommand, "Torderel.Security.IdentityManagement.Presentation.Groups.TorderelGroupsWorkItem");
             shell.AddFunction("TORDEREL-Gruppen", () => EntryPoint<Idm.UIWorkItemEntryPoint>(root).Execute(Idm.UIWorkItemEntryPoint.TorderelGroupsCommand, null));
             shell.AddFunction("Meine TORDEREL-Gruppen", () => EntryPoint<Idm.UIWorkItemEntryPoint>(root).Execute(Idm.UIWorkItemEntryPoint.ShowGroupsReadOnlyCommand, null));
+            shell.AddFunction("Windows-Netzwerkkonto", () => EntryPoint<Idm.UIWorkItemEntryPoint>(root).Execute(Idm.UIWorkItemEntryPoint.WindowsNetworkIdentityCommand, null));
+            shell.AddFunction("Optionen der Identitätsverwaltung", () => EntryPoint<Idm.UIWorkItemEntryPoint>(root).Execute(Idm.UIWorkItemEntryPoint.OptionsCommand, null));
             objectProviders.Register(Idm.UIWorkItemEntryPoint.TorderelIdentitiesCommand, Idm.IdentityLists.TorderelIdentitiesWorkItem.Id);
             objectProviders.Register(Idm.UIWorkItemEntryPoint.BaseIdentitiesCommand, Idm.IdentityLists.ProviderBaseIdentitiesWorkItem.Id);
             objectProviders.Register(Idm.UIWorkItemEntryPoint.DataCenterBaseIdentitiesCommand, Idm.IdentityLists.DataCenterBaseIdentitiesWorkItem.Id);
