@@ -184,20 +184,5 @@ namespace Torderel.Security.Tests.AccessManagement
             return Rows<TView>(grid).Select(r => r[column]).ToList();
         }
 
-        private sealed class Messages : IMessageManager
-        {
-            public readonly List<string> Shown = new List<string>();
-
-            public void Show(object owner, string messageId, params object[] args)
-            {
-                Shown.Add(messageId);
-            }
-
-            public TResult Show<TResult>(object owner, string messageId, params object[] args)
-            {
-                Shown.Add(messageId);
-                return (TResult)(object)MessageResult.Yes;
-            }
-        }
     }
 }

@@ -52,6 +52,25 @@ namespace Torderel.Security.Tests.Dcpm
             Application.DoEvents();
         }
 
+        /// <summary>
+        /// Handles the window that appears next, once.
+        /// </summary>
+        public static void OnIdle<T>(Func<T> find, Action<T> handle)
+            where T : class
+        {
+            EventHandler idle = null;
+            idle = (sender, e) =>
+            {
+                T window = find();
+                if (window != null)
+                {
+                    Application.Idle -= idle;
+                    handle(window);
+                }
+            };
+            Application.Idle += idle;
+        }
+
         public void Dispose()
         {
             App.EndRun();

@@ -226,20 +226,5 @@ namespace Torderel.Security.Tests.Dcpm
             return Convert.ToInt32(server.Execute("SELECT COUNT(*) FROM " + Table));
         }
 
-        private sealed class Messages : IMessageManager
-        {
-            public readonly List<string> Shown = new List<string>();
-
-            public void Show(object owner, string messageId, params object[] args)
-            {
-                Shown.Add(messageId);
-            }
-
-            public TResult Show<TResult>(object owner, string messageId, params object[] args)
-            {
-                Shown.Add(messageId);
-                return (TResult)(object)MessageResult.Yes;
-            }
-        }
     }
 }

@@ -190,7 +190,7 @@ namespace Torderel.Security.Tests.IdentityManagement
         /// </summary>
         private static void AnswerNames(string firstName, string lastName)
         {
-            TorderelGroupsTests.OnIdle(() => Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<NamesDialogView>()).FirstOrDefault(), dialog =>
+            DcpmHost.OnIdle(() => Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<NamesDialogView>()).FirstOrDefault(), dialog =>
             {
                 dialog.Controls.Find("firstName", true)[0].Text = firstName;
                 dialog.Controls.Find("lastName", true)[0].Text = lastName;

@@ -42,7 +42,7 @@ namespace Torderel.Security.Tests.IdentityManagement
             var group = new TorderelGroup();
             group.IdentityAttributes["name", true].Value = "Lohn";
             Iam.SaveTorderelGroup(group);
-            Pump(() => Rows().Count() == 4);
+            DcpmHost.Pump(() => Rows().Count() == 4);
 
             Assert.Equal("Lohn  TORDEREL 0", Rows().Last());
         }
@@ -81,7 +81,7 @@ namespace Torderel.Security.Tests.IdentityManagement
         {
             Open("anna");
             string printed = null;
-            OnIdle(() => Application.OpenForms.OfType<PrintPreviewDialog>().FirstOrDefault(), preview =>
+            DcpmHost.OnIdle(() => Application.OpenForms.OfType<PrintPreviewDialog>().FirstOrDefault(), preview =>
             {
                 printed = preview.Document.DocumentName;
                 preview.Close();
@@ -97,7 +97,7 @@ namespace Torderel.Security.Tests.IdentityManagement
         {
             Open("anna");
             IEnumerable<string> shown = null;
-            OnIdle(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Controls.OfType<ReadonlyGroupsModalView>().Any()), dialog =>
+            DcpmHost.OnIdle(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Controls.OfType<ReadonlyGroupsModalView>().Any()), dialog =>
             {
                 var readonlyGrid = (ExtendedGrid)dialog.Controls[0].Controls[0].Controls.OfType<IListBrowserSmartPart>().Single().PlatformGrid;
                 shown = readonlyGrid.Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText)
@@ -133,7 +133,7 @@ namespace Torderel.Security.Tests.IdentityManagement
             entryPoint.Execute(UIWorkItemEntryPoint.TorderelGroupsCommand, null);
             var view = (TorderelGroupsView)shell.Workspace.SelectedTab.Controls[0];
             grid = (ExtendedGrid)view.Controls.OfType<IListBrowserSmartPart>().Single().PlatformGrid;
-            Pump(() => grid.Rows.Count > 0);
+            DcpmHost.Pump(() => grid.Rows.Count > 0);
         }
 
         private void Execute(string action)
@@ -142,40 +142,14 @@ namespace Torderel.Security.Tests.IdentityManagement
             Application.DoEvents();
         }
 
-        private static void Pump(Func<bool> done)
-        {
-            for (int i = 0; i < 300 && !done(); i++)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-        }
 
-        /// <summary>
-        /// Handles the window that appears next, once.
-        /// </summary>
-        internal static void OnIdle<T>(Func<T> find, Action<T> handle)
-            where T : class
-        {
-            EventHandler idle = null;
-            idle = (sender, e) =>
-            {
-                T window = find();
-                if (window != null)
-                {
-                    Application.Idle -= idle;
-                    handle(window);
-                }
-            };
-            Application.Idle += idle;
-        }
 
         /// <summary>
         /// Fills the next group dialog and presses OK.
         /// </summary>
         private static void AnswerDialog(string name, string description)
         {
-            OnIdle(() => Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<TorderelGroupView>()).FirstOrDefault(), dialog =>
+            DcpmHost.OnIdle(() => Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<TorderelGroupView>()).FirstOrDefault(), dialog =>
             {
                 if (name != null)
                 {

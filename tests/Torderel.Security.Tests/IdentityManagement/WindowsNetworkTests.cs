@@ -39,7 +39,7 @@ namespace Torderel.Security.Tests.IdentityManagement
         {
             Start("anna", settings => settings.AdditionalParentContainer = additionalContainer,
                 string.Concat(containers.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(name => "\ndn: cn=" + name + ",dc=example,dc=com\nobjectClass: container\ncn: " + name + "\n")));
-            OnIdle(() => Open<IdentityEditorView>(), editor => Click(editor, "OK"));
+            DcpmHost.OnIdle(() => Open<IdentityEditorView>(), editor => Click(editor, "OK"));
 
             entryPoint.Execute(UIWorkItemEntryPoint.WindowsNetworkIdentityCommand, new object[] { "ben" });
 
@@ -66,7 +66,7 @@ namespace Torderel.Security.Tests.IdentityManagement
             Start(user);
             Control groups = null;
             IEnumerable<string> rows = null;
-            OnIdle(() => Open<IdentityEditorView>(), editor =>
+            DcpmHost.OnIdle(() => Open<IdentityEditorView>(), editor =>
             {
                 groups = ShowGroups(editor).Controls[0];
                 var grids = Descendants(groups).OfType<DataGridView>().ToList();
@@ -85,7 +85,7 @@ namespace Torderel.Security.Tests.IdentityManagement
         {
             Start("anna");
             var errors = new List<string>();
-            OnIdle(() => Open<IdentityEditorView>(), editor =>
+            DcpmHost.OnIdle(() => Open<IdentityEditorView>(), editor =>
             {
                 var deck = ShowGroups(editor);
                 var view = (WinNetzTabPageGroupView)deck.Parent.Parent.Parent;
@@ -113,7 +113,7 @@ namespace Torderel.Security.Tests.IdentityManagement
         {
             Start(user);
             IEnumerable<string> shown = null;
-            OnIdle(() => Open<OptionsView>(), view =>
+            DcpmHost.OnIdle(() => Open<OptionsView>(), view =>
             {
                 shown = view.Controls[0].Controls.Cast<Control>().Where(c => !(c is Label)).Select(c => c.Name).ToList();
                 Click(view, "Cancel");
@@ -129,7 +129,7 @@ namespace Torderel.Security.Tests.IdentityManagement
         {
             Start("anna");
             string[] errors = null;
-            OnIdle(() => Open<OptionsView>(), view =>
+            DcpmHost.OnIdle(() => Open<OptionsView>(), view =>
             {
                 var errorProvider = (ErrorProvider)typeof(OptionsView).GetField("errors", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
                 var fields = new[] { "ParentContainer", "UniversalGroupName", "LdapFilter" }.Select(name => view.Controls.Find(name, true)[0]).ToList();
@@ -214,39 +214,6 @@ namespace Torderel.Security.Tests.IdentityManagement
             Application.DoEvents();
         }
 
-        /// <summary>
-        /// Handles the window that appears next, once.
-        /// </summary>
-        private static void OnIdle<T>(Func<T> find, Action<T> handle)
-            where T : class
-        {
-            EventHandler idle = null;
-            idle = (sender, e) =>
-            {
-                T window = find();
-                if (window != null)
-                {
-                    Application.Idle -= idle;
-                    handle(window);
-                }
-            };
-            Application.Idle += idle;
-        }
 
-        private sealed class Messages : IMessageManager
-        {
-            public readonly List<string> Shown = new List<string>();
-
-            public void Show(object owner, string messageId, params object[] args)
-            {
-                Shown.Add(messageId);
-            }
-
-            public TResult Show<TResult>(object owner, string messageId, params object[] args)
-            {
-                Shown.Add(messageId);
-                return default(TResult);
-            }
-        }
     }
 }
