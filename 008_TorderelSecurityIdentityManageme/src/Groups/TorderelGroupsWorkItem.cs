@@ -8,28 +8,24 @@
  */
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 using System.Threading;
 using Torderel.Arbeitsplatz.Core.Context;
 using Torderel.Framework.ActionModel;
 using Torderel.Framework.EventModel;
-using Torderel.Framework.PresentationModel;
-using Torderel.Framework.PresentationModel.SmartParts;
 using Torderel.Framework.Security.IdentityManagement;
 using Torderel.Framework.WorkItemModel;
 using Torderel.Security.Iam.InternalContracts.Properties;
 using Torderel.Security.IdentityManagement.ClientInterfaces;
 using Torderel.Security.IdentityManagement.DataContracts;
 using Torderel.Security.IdentityManagement.Globals;
+using Torderel.Security.IdentityManagement.Presentation.IdentityLists;
 
 namespace Torderel.Security.IdentityManagement.Presentation.Groups
 {
     [WorkItem("Torderel.Security.IdentityManagement.Presentation.Groups.TorderelGroupsWorkItem")]
-    public sealed class TorderelGroupsWorkItem : UIWorkItem, ITorderelGroupsWorkItem, IContextContentVisualizer
+    public sealed class TorderelGroupsWorkItem : ContentPageWorkItem, ITorderelGroupsWorkItem
     {
-        private const string ViewId = "Torderel.Security.IdentityManagement.Presentation.TorderelGroupsView";
-
         private IIamManager iamManager;
 
         public event EventHandler<Guid> OnSelectedGroupIdentifierChanged;
@@ -41,17 +37,9 @@ namespace Torderel.Security.IdentityManagement.Presentation.Groups
 
         public IEnumerable<TorderelGroup> TorderelGroups => (IEnumerable<TorderelGroup>)(this.State[StateKeys.TorderelGroups.List] ?? (this.State[StateKeys.TorderelGroups.List] = this.iamManager.GetTorderelGroups()));
 
-        public ActionContextInfo ActionContextInfo => new ActionContextInfo(this, this);
+        public override string ExecuteKey => UIWorkItemEntryPoint.TorderelGroupsCommand;
 
-        public string EditObject => null;
-
-        public ContextContentExceptionTicketInfos ExceptionTicketInfos => null;
-
-        public string ExecuteKey => UIWorkItemEntryPoint.TorderelGroupsCommand;
-
-        public string PluginName => "Torderel.Security.IdentityManagement";
-
-        public ContextContentServiceKontaktInfos ServiceKontaktInfos => null;
+        protected override string ViewId => "Torderel.Security.IdentityManagement.Presentation.TorderelGroupsView";
 
         private bool IsGroupManager => Utils.GetIamRole(false).Effective().HasFlag(IamRole.TorderelGroupManagement);
 
@@ -104,85 +92,32 @@ namespace Torderel.Security.IdentityManagement.Presentation.Groups
             this.Services.Get<IActionManager>(true).QueryStatus();
         }
 
-        public void Init(IContext context)
+        public override void Init(IContext context)
         {
+            base.Init(context);
             this.iamManager = this.Services.Get<IIamManager>(true);
             this.Items.RegisterDependency(typeof(IIamManager), null, this.iamManager);
         }
 
-        public bool IsLicenseAvailable()
-        {
-            return true;
-        }
-
-        public void Show(string workspaceKey)
+        public override void Show(string workspaceKey)
         {
             this.Items.RegisterDependency(typeof(TorderelGroupsController), null, this.Items.AddNew<TorderelGroupsController>());
-            this.Workspaces[workspaceKey].Show(this.Services.Get<ISmartPartManager>(true).AddNewSmartPart(ViewId, ViewId, this));
+            base.Show(workspaceKey);
         }
 
-        public object LoadDataAsync(object promptUiBeforeLoadDataResult, CompanyStructuresDetails companyStructuresDetails, CancellationToken cancellationToken)
+        public override object LoadDataAsync(object promptUiBeforeLoadDataResult, CompanyStructuresDetails companyStructuresDetails, CancellationToken cancellationToken)
         {
             return this.iamManager.GetTorderelGroups();
         }
 
-        public void BindData(object data)
+        public override void BindData(object data)
         {
             this.State[StateKeys.TorderelGroups.List] = data;
         }
 
-        public void OnError(Exception exception)
-        {
-            throw new AggregateException(exception);
-        }
-
-        public string GetTitle()
+        public override string GetTitle()
         {
             return Resources.TorderelGroupsTabTitle;
-        }
-
-        public object PrepareLoadDataAsync(CompanyStructuresDetails companyStructuresDetails, CancellationToken cancellationToken) => null;
-
-        public object PromptUiBeforeLoadData(BeforeLoadDataParameter beforeLoadDataParameter) => null;
-
-        public bool IsCompanyStructuresAware() => false;
-
-        public string GetStatusBarText(StatusBarSection section) => string.Empty;
-
-        public void ClearData()
-        {
-        }
-
-        public void OnContentActivated()
-        {
-        }
-
-        public void OnContextClosing(CancelEventArgs arguments)
-        {
-        }
-
-        public void OnCanceled()
-        {
-        }
-
-        public void OnActiveObjectChangeCompleted()
-        {
-        }
-
-        public void SetCustomParameter(Dictionary<string, object> customParameter)
-        {
-        }
-
-        public void ShowLoadPrompt()
-        {
-        }
-
-        public void SaveSettings()
-        {
-        }
-
-        public void HidePrompt()
-        {
         }
 
         private void RunGroupDialog(TorderelGroup torderelGroup)

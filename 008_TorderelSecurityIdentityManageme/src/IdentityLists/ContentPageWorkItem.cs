@@ -1,5 +1,5 @@
 /*
- * The base of the identity management's list pages, content pages of the workplace: Show builds
+ * The base of the identity management's content pages of the workplace: Show builds
  * the page's view (titled by the page), the data is loaded off the user interface thread and bound
  * into the state its controller reads; a page has no licence, prompt or settings of its own. The
  * selected objects become the context's active objects, and the names dialog serves the pages'
@@ -36,7 +36,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.IdentityLists
 
         protected abstract string ViewId { get; }
 
-        public void Init(IContext context)
+        public virtual void Init(IContext context)
         {
             this.Context = context;
         }
