@@ -1,6 +1,6 @@
 /*
- * Written for the missing product type: the marker interface that GetInstance returns. Callers
- * cast it to IAdIdentityProvider, IExchangeIdentityProvider or ILocalIdentityProvider.
+ * The marker interface that GetInstance returns. Callers cast it to IAdIdentityProvider,
+ * IExchangeIdentityProvider or ILocalIdentityProvider.
  */
 namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
 {

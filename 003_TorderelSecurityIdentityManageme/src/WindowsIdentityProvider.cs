@@ -365,6 +365,8 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
                 attributesToLoad |= AdUser.Attributes.DistinguishedName;
             }
 
+            // The duplicate check below compares SIDs, so the SID is always loaded.
+            attributesToLoad |= AdUser.Attributes.Sid;
             var properties = attributesToLoad.GetAttributeList().ToArray();
 
             // resultCounter counts down from the limit across all containers. Once enough users
@@ -435,8 +437,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
                             // A user already taken from an earlier container is recognised by SID
                             // and not added again. This happens when one searched container lies
                             // inside another searched with Subtree. Each check is a linear scan of
-                            // the collected list. object.Equals treats two null SIDs as equal, so
-                            // only the first user without a SID is kept.
+                            // the collected list.
                             if (!adUsersResponse.Objects.Any(adUserFromList => object.Equals(adUserFromList.Sid, adUser.Sid)))
                             {
                                 // The container is set only when it was asked for. Without the

@@ -164,14 +164,22 @@ namespace Torderel.Security.Iam
             // such as "\\SRV\share\Data\IAM" for the path "\\srv\share\Data".
             var paths = available.Where(d => d.PathDnc.StartsWith(path, StringComparison.OrdinalIgnoreCase)).ToList();
 
+            // Of several matches, such as "\\srv\Data" and "\\srv\Data2" for the path "\\srv\Data",
+            // an exact match is the one directory.
+            var exact = paths.Where(d => d.PathDnc.Equals(path, StringComparison.OrdinalIgnoreCase)).ToList();
+            if (exact.Count == 1)
+            {
+                return exact;
+            }
+
             // Found only one match. Return it.
             if (paths.Count == 1)
             {
                 return paths;
             }
 
-            // When no directory matches, or several do, every directory from the server is
-            // returned.
+            // When no directory matches, or several do without an exact one, every directory from
+            // the server is returned.
             return available;
         }
 
@@ -206,9 +214,8 @@ namespace Torderel.Security.Iam
         private static void SetDataDirectoryForComponent(IConfigDBManager configDbManager, string path, string component)
         {
             var config = CheckDataDirectoriesForComponent(configDbManager, path, component).ToList();
-            // Both checks are needed. With registered "\\srv\Data" and "\\srv\Data2", the path
-            // "\\srv\Data" is a prefix of both, so the check returns two entries and this call
-            // throws even though one entry is an exact match.
+            // Both checks are needed: the check returns every directory of the server when it finds
+            // no single match.
             if (config.Count != 1 || !config.First().PathDnc.Equals(path, StringComparison.OrdinalIgnoreCase))
             {
                 throw new ArgumentException("Invalid data path", nameof(path));

@@ -1,9 +1,8 @@
 /*
  * Hosts a single framework App instance and hands out services resolved from its root work item,
  * caching each one after the first successful lookup. Initialize starts the App only once, and
- * Cleanup ends it and clears the reference. The claim-service and configuration getters call
- * Initialize themselves. The authorization getter does not, so it needs a running App from an
- * earlier call. Before resolving the authorization manager, that getter makes sure a
+ * Cleanup ends it and clears the reference and the cached services. Every getter calls Initialize
+ * itself. Before resolving the authorization manager, that getter makes sure a
  * policy-management plug-in is registered and active.
  */
 using System;
@@ -56,8 +55,12 @@ namespace Torderel.Security.Iam
             if (null != dflApp)
             {
                 dflApp.EndRun();
-                // Clearing the reference lets a later Initialize start a fresh App.
+                // Clearing the reference lets a later Initialize start a fresh App, whose services
+                // are looked up again.
                 dflApp = null;
+                this.claimService = null;
+                this.authorizationManager = null;
+                this.configDBManager = null;
             }
         }
 
@@ -84,6 +87,7 @@ namespace Torderel.Security.Iam
         {
             get
             {
+                this.Initialize();
                 // Only a non-null manager is cached. A null result is looked up again on the next
                 // read.
                 if (this.authorizationManager != null)

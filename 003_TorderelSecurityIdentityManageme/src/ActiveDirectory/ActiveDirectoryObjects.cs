@@ -484,6 +484,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                         else
                         {
                             state.Break();
+                            return;
                         }
 
                         using (var groupentry = new DirectoryEntry(groupurl, user, password))
@@ -565,6 +566,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                         else
                         {
                             state.Break();
+                            return;
                         }
 
                         using (var groupentry = new DirectoryEntry(groupurl, user, password))
@@ -1198,13 +1200,12 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
             SingleKeyAttribute inputuserkeys = null,
             NetworkCredential networkCredential = null)
         {
-            // Without a user key the user of the calling process is checked; the group key is read
-            // without a null check.
+            // The user key is required; the group key is read without a null check.
             var domain = networkCredential.GetDomainName();
             var userkeys = inputuserkeys;
             if (inputuserkeys == null)
             {
-                userkeys = new SingleKeyAttribute { Sid = WindowsIdentity.GetCurrent().User };
+                throw new ArgumentNullException(nameof(inputuserkeys));
             }
 
             var ldapserver = "LDAP://" + domain;

@@ -1,7 +1,7 @@
 /*
- * Written for the missing product extension methods: credential parts (a null credential means the
- * current user in the current domain), Exchange names from directory values, values of search
- * results, and the attribute names behind attribute flags.
+ * Extension methods of the provider: credential parts (a null credential means the current user
+ * in the current domain), Exchange names from directory values, values of search results, and the
+ * attribute names behind attribute flags.
  */
 using System;
 using System.Collections.Generic;
@@ -11,6 +11,7 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Security.Principal;
+using System.Text;
 using System.Text.RegularExpressions;
 
 namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.Common
@@ -56,12 +57,14 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.Common
         }
 
         /// <summary>
-        /// The objectSid of the result, null when it was not loaded.
+        /// The objectSid of the result, null when it was not loaded. Mono's System.DirectoryServices
+        /// gives binary values as text (the bytes read as UTF-8).
         /// </summary>
         internal static SecurityIdentifier GetSecurityIdentifier(this SearchResult searchResult)
         {
             var values = searchResult.Properties["objectSid"];
-            return values == null || values.Count == 0 ? null : new SecurityIdentifier((byte[])values[0], 0);
+            return values == null || values.Count == 0 ? null
+                : new SecurityIdentifier(values[0] as byte[] ?? Encoding.UTF8.GetBytes((string)values[0]), 0);
         }
 
         /// <summary>

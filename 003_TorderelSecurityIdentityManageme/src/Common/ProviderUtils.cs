@@ -1,6 +1,5 @@
 /*
- * Written for the missing product type: conversions between directory values and their text or
- * binary forms.
+ * Converts directory values to their text or binary forms and back.
  */
 using System;
 using System.Linq;

@@ -1,5 +1,5 @@
 /*
- * Written for the missing product type: what one directory list query answers.
+ * Holds what one directory list query answers: the users or groups found and their count.
  */
 using Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDirectory.DataContracts;
 

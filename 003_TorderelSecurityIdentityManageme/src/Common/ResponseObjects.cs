@@ -1,5 +1,5 @@
 /*
- * Written for the missing product type: a list of answered objects and whether more were found.
+ * Holds a list of answered objects and whether more were found.
  */
 using System.Collections.Generic;
 

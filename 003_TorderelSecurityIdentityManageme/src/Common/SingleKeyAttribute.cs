@@ -1,6 +1,6 @@
 /*
- * Written for the missing product type: the one key (GUID, SID or logon name) that names a user or
- * group; the first one set wins in that order.
+ * Holds the one key (GUID, SID or logon name) that names a user or group; the first one set wins
+ * in that order.
  */
 using System;
 using System.Security.Principal;

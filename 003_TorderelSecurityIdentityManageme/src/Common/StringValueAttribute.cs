@@ -1,5 +1,5 @@
 /*
- * Written for the missing product type: names the directory attribute behind an attribute flag.
+ * Names the directory attribute behind an attribute flag.
  */
 using System;
 

@@ -1,5 +1,5 @@
 /*
- * Written for the missing product type: the userAccountControl bits the provider reads.
+ * Lists the userAccountControl bits the provider reads.
  */
 namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.Common
 {

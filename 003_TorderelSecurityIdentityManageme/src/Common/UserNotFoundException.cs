@@ -1,5 +1,5 @@
 /*
- * Written for the missing product type: thrown when no directory user has the given key.
+ * Is thrown when no directory user has the given key, naming that key.
  */
 using System;
 

@@ -1,5 +1,5 @@
 /*
- * Written for the missing product type: reads local groups.
+ * Reads the local groups a filter takes.
  */
 using System.Collections.Generic;
 using Torderel.Security.IdentityManagement.WindowsIdentityProvider.Common.Filter;

@@ -1,5 +1,6 @@
 /*
- * Written for the missing product type: reads local users and checks local group membership.
+ * Reads the local users a filter takes and checks whether a user is a direct member of a local
+ * group.
  */
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 /*
- * Written for the missing local-account code: reaches the local users and groups of this Windows
- * machine through the WinNT provider of System.DirectoryServices.
+ * Reaches the local users and groups of this Windows machine through the WinNT provider of
+ * System.DirectoryServices, and builds the filter for one key.
  */
 using System;
 using System.Collections.Generic;
@@ -50,6 +50,11 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.Local
             if (keys.Sid != null)
             {
                 filter.ObjectSids.Add(keys.Sid);
+            }
+            else if (keys.Logonname.Contains(@"\"))
+            {
+                // A qualified name (MACHINE\name) is taken as it is, as WindowsIdentityProvider does.
+                filter.LogonNames.Add(keys.Logonname);
             }
             else
             {

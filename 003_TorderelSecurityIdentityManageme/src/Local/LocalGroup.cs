@@ -1,5 +1,6 @@
 /*
- * Written for the missing product type: a local group of this machine.
+ * Holds a local group of this machine (SID and name), read from its WinNT entry as far as the
+ * caller asks.
  */
 using System;
 using System.Collections.Generic;

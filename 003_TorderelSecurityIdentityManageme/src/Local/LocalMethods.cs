@@ -1,5 +1,5 @@
 /*
- * Written for the missing product type: creates, changes and deletes local users.
+ * Creates, changes and deletes local users of this machine.
  */
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,6 @@
 /*
- * Written for the missing product type: the machine's password policy as reported by WMI.
+ * Holds the machine's password policy as WMI reports it: complexity, clear-text storage, the
+ * minimum and maximum age in days, the minimum length and the history size.
  */
 namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.Local
 {

@@ -1,5 +1,5 @@
 /*
- * Written for the missing product type: a local user account of this machine.
+ * Holds a local user account of this machine, read from its WinNT entry as far as the caller asks.
  */
 using System;
 using System.Collections;

@@ -1,5 +1,5 @@
 /*
- * Written for the missing product type: what one local-account query answers.
+ * Holds what one local-account query answers: the local users or groups found and their count.
  */
 using Torderel.Security.IdentityManagement.WindowsIdentityProvider.Common;
 

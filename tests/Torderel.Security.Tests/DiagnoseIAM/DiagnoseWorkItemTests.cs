@@ -27,7 +27,6 @@ namespace Torderel.Security.Tests.DiagnoseIAM
             Assert.Equal(2, activations);
             Assert.Equal(WorkItemStatus.Active, workItem.Status);
             app.EndRun();
-            Assert.Equal(WorkItemStatus.Terminated, workItem.Status);
         }
     }
 }

@@ -1,10 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using Torderel.Framework;
 using Torderel.Security.Iam;
 using Xunit;
 
@@ -12,20 +10,15 @@ namespace Torderel.Security.Tests.Iam
 {
     public sealed class ConnectorTests : IDisposable
     {
-        private readonly string settingsFile = Path.GetTempFileName();
+        private static readonly string SettingsFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Security.config.xml");
+        private readonly string exampleSettings = File.ReadAllText(SettingsFile);
         private readonly Connector connector = new Connector();
 
         [Fact]
-        public void HandsOutItsServicesFromARunningApp()
+        public void LoadsTheAuthorizationPlugInWhileB0000476IsInstalledAndAfterCleanupFollowsTheSettings()
         {
-            Assert.NotNull(this.connector.ClaimService);
-            Assert.NotNull(this.connector.ConfigDbManager);
-            Assert.IsType<IamServer.AuthorizationManager>(this.connector.AuthorizationManager);
-        }
-
-        [Fact]
-        public void GivesNoAuthorizationManagerWhenB0000476IsNotInstalled()
-        {
+            Assert.NotNull(this.connector.AuthorizationManager);
+            this.connector.Cleanup();
             Start(configDB => configDB.Elements("Component").First(c => (string)c.Attribute("Code") == "B0000476").SetAttributeValue("Installed", false));
             Assert.Null(this.connector.AuthorizationManager);
         }
@@ -44,8 +37,8 @@ namespace Torderel.Security.Tests.Iam
         [Fact]
         public void CheckingAUncPathGivesTheMatchingDirectoriesOfItsServer()
         {
-            Start();
             Assert.Equal(new[] { @"\\127.0.0.1\IAM\Schulung" }, this.connector.ConfigDbManager.CheckDataDirectoriesForIam(@"\\127.0.0.1\iam\schulung"));
+            Assert.Equal(new[] { @"\\127.0.0.1\IAM\Daten", @"\\127.0.0.1\IAM\Schulung" }, this.connector.ConfigDbManager.CheckDataDirectoriesForIam(@"\\127.0.0.1\IAM"));
             Assert.Equal(new[] { @"\\127.0.0.1\NuKo\Daten" }, this.connector.ConfigDbManager.CheckDataDirectoriesForNuko(@"\\127.0.0.1\NuKo"));
         }
 
@@ -56,33 +49,25 @@ namespace Torderel.Security.Tests.Iam
         [InlineData(@"\\unbekannt\IAM\Daten")]
         public void CheckingABlankLocalOrUnknownServersPathGivesNothing(string path)
         {
-            Start();
             Assert.Empty(this.connector.ConfigDbManager.CheckDataDirectoriesForIam(path));
-        }
-
-        [Fact]
-        public void CheckingAPathThatSeveralDirectoriesStartWithGivesAllOfThem()
-        {
-            Start();
-            Assert.Equal(new[] { @"\\127.0.0.1\IAM\Daten", @"\\127.0.0.1\IAM\Schulung" }, this.connector.ConfigDbManager.CheckDataDirectoriesForIam(@"\\127.0.0.1\IAM"));
         }
 
         [Fact]
         public void SettingADirectoryStoresItAndRefusesAnInvalidOne()
         {
-            Start();
-            this.connector.ConfigDbManager.SetDataDirectoryForIam(@"\\127.0.0.1\IAM\Schulung");
+            Start(configDB => configDB.Element("Server").Element("Component").Element("Category").Add(new XElement("Directory", new XAttribute("PathDnc", @"\\127.0.0.1\IAM\Daten2"))));
+            this.connector.ConfigDbManager.SetDataDirectoryForIam(@"\\127.0.0.1\IAM\Daten");
             Assert.Equal("path", Assert.Throws<ArgumentException>(() => this.connector.ConfigDbManager.SetDataDirectoryForIam(@"\\127.0.0.1\IAM")).ParamName);
             Assert.Throws<ArgumentException>(() => this.connector.ConfigDbManager.SetDataDirectoryForNuko(@"\\127.0.0.1\NuKo"));
-            XDocument stored = XDocument.Load(this.settingsFile);
-            Assert.Equal(@"\\127.0.0.1\IAM\Schulung", (string)stored.XPathEvaluate("string(/Settings/ConfigDB/Component[@Code='B0000376']/Category[@Name='DATA']/@InstallDirectory)"));
+            XDocument stored = XDocument.Load(SettingsFile);
+            Assert.Equal(@"\\127.0.0.1\IAM\Daten", (string)stored.XPathEvaluate("string(/Settings/ConfigDB/Component[@Code='B0000376']/Category[@Name='DATA']/@InstallDirectory)"));
             Assert.Equal("", (string)stored.XPathEvaluate("string(/Settings/ConfigDB/Component[@Code='B0000009']/Category/@InstallDirectory)"));
         }
 
         public void Dispose()
         {
             this.connector.Cleanup();
-            File.Delete(this.settingsFile);
+            File.WriteAllText(SettingsFile, this.exampleSettings);
         }
 
         private static XElement Server(string name, bool microKernel, params string[] iamDirectories)
@@ -93,17 +78,14 @@ namespace Torderel.Security.Tests.Iam
         }
 
         /// <summary>
-        /// Gives the connector an App running on a copy of the example's settings, changed by <paramref name="edit"/>;
-        /// the connector would start one on the program's settings file itself.
+        /// The example's settings, changed by <paramref name="edit"/>, as the program's settings file
+        /// on which the connector starts its App.
         /// </summary>
-        private void Start(Action<XElement> edit = null)
+        private static void Start(Action<XElement> edit)
         {
-            XDocument settings = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Security.config.xml"));
-            edit?.Invoke(settings.Root.Element("ConfigDB"));
-            settings.Save(this.settingsFile);
-            var app = new App { ConfigurationFile = this.settingsFile };
-            app.BeginRun();
-            typeof(Connector).GetField("dflApp", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(this.connector, app);
+            XDocument settings = XDocument.Load(SettingsFile);
+            edit(settings.Root.Element("ConfigDB"));
+            settings.Save(SettingsFile);
         }
     }
 }

@@ -51,14 +51,15 @@ namespace Torderel.Security.Tests.WindowsIdentityProvider
         }
 
         [Fact]
-        public void UsersByFilterExpressionWithNoExcludedSids()
+        public void UsersByFilterExpressionOnceFromContainersInsideEachOtherWithoutLoadingTheirSids()
         {
-            var containers = new Dictionary<string, SearchScope> { { credential.Domain + "/ou=Staff,dc=example,dc=com", SearchScope.Subtree } };
-            var users = provider.GetAdUsers(new LdapFilterExpression(AdUser.Attributes.Surname, "Klein"), 0, null,
+            var containers = new Dictionary<string, SearchScope> { { credential.Domain + "/ou=Staff,dc=example,dc=com", SearchScope.Subtree },
+                { credential.Domain + "/ou=Berlin,ou=Staff,dc=example,dc=com", SearchScope.OneLevel } };
+            var users = provider.GetAdUsers(new LdapFilterExpression(AdUser.Attributes.MemberOf, "CN=Staff,CN=Users,DC=example,DC=com"), 0, null,
                 AdUser.Attributes.SamAccountName | AdUser.Attributes.ParentContainer, containers, credential);
 
-            var user = Assert.Single(users.Objects);
-            Assert.Equal(new[] { "bklein", "OU=Berlin,OU=Staff,DC=example,DC=com" }, new[] { user.Samaccountname, user.Container });
+            Assert.Equal(new[] { "amuster OU=Staff,DC=example,DC=com", "bklein OU=Berlin,OU=Staff,DC=example,DC=com" },
+                users.Objects.Select(user => user.Samaccountname + " " + user.Container).OrderBy(user => user));
         }
 
         [Fact]

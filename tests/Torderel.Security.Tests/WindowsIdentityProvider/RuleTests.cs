@@ -1,12 +1,9 @@
-using System;
 using System.Collections.Generic;
 using System.DirectoryServices;
 using System.Linq;
 using System.Security.Principal;
 using Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDirectory.Comparer;
 using Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDirectory.DataContracts;
-using Torderel.Security.IdentityManagement.WindowsIdentityProvider.Common;
-using Torderel.Security.IdentityManagement.WindowsIdentityProvider.Common.Filter;
 using Xunit;
 
 namespace Torderel.Security.Tests.WindowsIdentityProvider
@@ -18,14 +15,6 @@ namespace Torderel.Security.Tests.WindowsIdentityProvider
     {
         private static readonly SecurityIdentifier SidA = new SecurityIdentifier("S-1-5-21-1-2-3-1105");
         private static readonly SecurityIdentifier SidB = new SecurityIdentifier("S-1-5-21-1-2-3-1106");
-
-        [Fact]
-        public void FilterStringsOfExpressions()
-        {
-            // With its parentheses, as both consumers (GetAdUsers and GetAdUsersOrGroups) insert it.
-            Assert.Equal("(primaryGroupID=513)", new LdapFilterExpression(AdUser.Attributes.PrimaryGroupID, "513").FilterString);
-            Assert.Equal(@"(sn=a\2a\28b\29\5c)", new LdapFilterExpression(AdUser.Attributes.Surname, @"a*(b)\").FilterString);
-        }
 
         [Fact]
         public void SortComparersUseTheKeysInOrderWithTheirDirections()
@@ -56,32 +45,6 @@ namespace Torderel.Security.Tests.WindowsIdentityProvider
             group.SetMemberUsers(new List<AdUser> { new AdUser { Samaccountname = "amuster", Sid = SidA }, new AdUser { Samaccountname = "AMUSTER", Sid = SidA }, new AdUser { Samaccountname = "bklein", Sid = SidB } });
             group.MemberUsersDistinct();
             Assert.Equal(new[] { "amuster", "bklein" }, group.GetMemberUsers().Select(member => member.Samaccountname));
-        }
-
-        [Fact]
-        public void LocalFilterTakesMachineQualifiedNamesAndSids()
-        {
-            Assert.True(new LocalFilter().IsMatch("anyone", SidB));
-
-            var filter = new LocalFilter();
-            filter.LogonNames.Add(Environment.MachineName + @"\AMuster");
-            filter.ObjectSids.Add(SidB);
-            Assert.True(filter.IsMatch("amuster", SidA));
-            Assert.True(filter.IsMatch("bklein", SidB));
-            Assert.False(filter.IsMatch("cweiss", SidA));
-
-            var doubleBackslash = new LocalFilter();
-            doubleBackslash.LogonNames.Add(Environment.MachineName + @"\\amuster");
-            Assert.False(doubleBackslash.IsMatch("amuster", SidA));
-        }
-
-        [Fact]
-        public void UserNotFoundTextNamesTheKeyUsed()
-        {
-            var guid = new Guid("0f8fad5b-d9cb-469f-a165-70867728950e");
-            Assert.Equal("No user with GUID '0f8fad5b-d9cb-469f-a165-70867728950e' was found.", UserNotFoundException.GetUserNotFoundException(new SingleKeyAttribute { Guid = guid, Sid = SidA }).Message);
-            Assert.Equal("No user with SID 'S-1-5-21-1-2-3-1105' was found.", UserNotFoundException.GetUserNotFoundException(new SingleKeyAttribute { Sid = SidA, Logonname = "amuster" }).Message);
-            Assert.Equal("No user with logon name 'amuster' was found.", UserNotFoundException.GetUserNotFoundException(new SingleKeyAttribute { Logonname = "amuster" }).Message);
         }
     }
 }

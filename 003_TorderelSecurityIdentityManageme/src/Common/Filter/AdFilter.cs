@@ -1,6 +1,6 @@
 /*
- * Written for the missing product type: which directory users or groups a list or count query
- * asks for. Keys of one kind or of several kinds are OR-ed; the expression is AND-ed to them.
+ * Says which directory users or groups a list or count query asks for. Keys of one kind or of
+ * several kinds are OR-ed; the expression is AND-ed to them.
  */
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 /*
- * Written for the missing product type: one attribute condition as an LDAP filter with its
- * parentheses, e.g. (primaryGroupID=513); the value is escaped.
+ * Builds one attribute condition as an LDAP filter with its parentheses, e.g. (primaryGroupID=513);
+ * the value is escaped.
  */
 using System.Linq;
 using Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDirectory.DataContracts;

@@ -1,6 +1,6 @@
 /*
- * Written for the missing product type: which local accounts a query asks for. An empty filter
- * takes every account; otherwise an account is taken when its MACHINE\name or its SID is listed.
+ * Says which local accounts a query asks for. An empty filter takes every account; otherwise an
+ * account is taken when its MACHINE\name or its SID is listed.
  */
 using System;
 using System.Collections.Generic;

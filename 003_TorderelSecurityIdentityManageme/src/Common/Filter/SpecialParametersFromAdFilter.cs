@@ -1,5 +1,6 @@
 /*
- * Written for the missing product type: the search settings of an AdFilter.
+ * Holds the search settings of an AdFilter: containers, distinct attribute, page size, time-outs,
+ * sub-domains and sort keys.
  */
 using System;
 using System.Collections.Generic;
