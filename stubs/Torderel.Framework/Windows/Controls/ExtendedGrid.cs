@@ -108,7 +108,7 @@ namespace Torderel.Framework.Windows.Controls
 
         public object GotoSearchStrategy { get; set; }
 
-        public object SimpleSearchProvider { get; set; }
+        public ISimpleSearchProvider SimpleSearchProvider { get; set; }
 
         public bool GridSettingsChanged { get; set; }
 

@@ -1,6 +1,7 @@
 /*
  * Stand-in for the host framework's grid parts: rows, columns, selection, event arguments, print
- * header and footer, layout settings and the values the designer sets on the grid.
+ * header and footer, layout settings, the simple search provider and the values the designer sets
+ * on the grid.
  */
 using System;
 using System.Collections;
@@ -292,5 +293,21 @@ namespace Torderel.Framework.Windows.Controls
         public int Width { get; set; }
 
         public bool Visible { get; set; } = true;
+    }
+
+    /// <summary>
+    /// Searches and filters a grid's rows by the text of the search box.
+    /// </summary>
+    public interface ISimpleSearchProvider
+    {
+        void SimpleSearch(string filterText, string[] columnKeys);
+
+        void SimpleSearch(string filterText, ColumnInfo[] searchColumns, bool hideChildRows);
+
+        void ResetFilter();
+    }
+
+    public class ColumnInfo
+    {
     }
 }
