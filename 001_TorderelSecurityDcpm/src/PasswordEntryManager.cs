@@ -3,7 +3,7 @@
  * u_iam_rz_passwords table, where each row holds the consultant number and an encrypted binary
  * blob. Each write entry point first refuses in offline-token mode. It then opens a write
  * connection with a transaction and hands off to an overload that takes an explicit connection and
- * transaction, committing only when the result is Success. The explicit overloads
+ * transaction, committing only when the result is SuccessWithUserMessage. The explicit overloads
  * check authorization, validate, stamp editor and time, convert each entry to binary data tagged
  * with the database id, encrypt it and run the SQL. Reads decrypt each blob and check that it
  * belongs to its row, while offline mode serves reads from a token file.
@@ -279,10 +279,10 @@ namespace Torderel.Security.Dcpm
             {
                 OperationResult result = CreatePasswordEntry(passwordEntry, iamConnection.Connection,
                     iamConnection.Transaction);
-                // Only Success leads to a commit. For any other result, the using
+                // Only SuccessWithUserMessage leads to a commit. For any other result, the using
                 // block disposes the connection without a commit call.
                 if (result.ResultCategory ==
-                    ResultCategoryTypes.Success)
+                    ResultCategoryTypes.SuccessWithUserMessage)
                 {
                     iamConnection.CommitTransactionForPasswordAdministration();
                 }
@@ -342,7 +342,7 @@ namespace Torderel.Security.Dcpm
                     OnPasswordEntryAdded(ReadPasswordEntry(passwordEntry.ConsultantNumber,
                         sqlConnection, sqlTransaction).PasswordEntry);
                 }
-                operationResult.ResultCategory = ResultCategoryTypes.Success;
+                operationResult.ResultCategory = ResultCategoryTypes.SuccessWithUserMessage;
             }
             catch (SqlException ex)
             {
@@ -357,7 +357,7 @@ namespace Torderel.Security.Dcpm
         public OperationResult CreatePasswordEntries(IList<PasswordEntry> passwordEntries)
         {
             // Same flow as the single-entry wrapper: refuse offline, open a write connection,
-            // delegate, and commit only on Success.
+            // delegate, and commit only on SuccessWithUserMessage.
             if (IamEnvironment.CanUseOfflineToken(ConfigDb))
             {
                 return new OperationResult(ResultCategoryTypes.Failure, "CNP04006",
@@ -369,7 +369,7 @@ namespace Torderel.Security.Dcpm
                 OperationResult result = CreatePasswordEntries(passwordEntries, iamConnection.Connection,
                     iamConnection.Transaction);
                 if (result.ResultCategory ==
-                    ResultCategoryTypes.Success)
+                    ResultCategoryTypes.SuccessWithUserMessage)
                 {
                     iamConnection.CommitTransactionForPasswordAdministration();
                 }
@@ -407,7 +407,7 @@ namespace Torderel.Security.Dcpm
             // authorization check and the guards have passed.
             if (passwordEntries.Count == 0)
             {
-                operationResult.ResultCategory = ResultCategoryTypes.Success;
+                operationResult.ResultCategory = ResultCategoryTypes.SuccessWithUserMessage;
                 return operationResult;
             }
 
@@ -444,7 +444,7 @@ namespace Torderel.Security.Dcpm
                     return operationResult;
                 }
 
-                operationResult.ResultCategory = ResultCategoryTypes.Success;
+                operationResult.ResultCategory = ResultCategoryTypes.SuccessWithUserMessage;
                 if (PasswordEntryAdded != null)
                 {
                     // One SELECT runs per entry within the same transaction, so each Added event
@@ -486,7 +486,7 @@ namespace Torderel.Security.Dcpm
                 }
                 else
                 {
-                    passwordEntryResponse.Result.ResultCategory = ResultCategoryTypes.Success;
+                    passwordEntryResponse.Result.ResultCategory = ResultCategoryTypes.SuccessWithUserMessage;
                 }
 
                 return passwordEntryResponse;
@@ -536,7 +536,7 @@ namespace Torderel.Security.Dcpm
                     return passwordEntryResponse;
                 }
 
-                passwordEntryResponse.Result.ResultCategory = ResultCategoryTypes.Success;
+                passwordEntryResponse.Result.ResultCategory = ResultCategoryTypes.SuccessWithUserMessage;
             }
             catch (SqlException ex)
             {
@@ -561,7 +561,7 @@ namespace Torderel.Security.Dcpm
             {
                 OperationResult result = UpdatePasswordEntry(consultantNumber, passwordEntry,
                     iamConnection.Connection, iamConnection.Transaction);
-                if (result.ResultCategory == ResultCategoryTypes.Success)
+                if (result.ResultCategory == ResultCategoryTypes.SuccessWithUserMessage)
                 {
                     iamConnection.CommitTransactionForPasswordAdministration();
                 }
@@ -622,7 +622,7 @@ namespace Torderel.Security.Dcpm
                         "Das Beraternummer-Kennwort für die übergebene Beraternummer wurde nicht gefunden!";
                     return operationResult;
                 }
-                operationResult.ResultCategory = ResultCategoryTypes.Success;
+                operationResult.ResultCategory = ResultCategoryTypes.SuccessWithUserMessage;
 
                 if (PasswordEntryUpdated != null)
                 {
@@ -661,7 +661,7 @@ namespace Torderel.Security.Dcpm
             {
                 OperationResult result = DeletePasswordEntry(consultantNumber, iamConnection.Connection,
                     iamConnection.Transaction);
-                if (result.ResultCategory == ResultCategoryTypes.Success)
+                if (result.ResultCategory == ResultCategoryTypes.SuccessWithUserMessage)
                 {
                     iamConnection.CommitTransactionForPasswordAdministration();
                 }
@@ -709,7 +709,7 @@ namespace Torderel.Security.Dcpm
                         "Das Beraternummer-Kennwort für die übergebene Beraternummer wurde nicht gefunden!";
                     return operationResult;
                 }
-                operationResult.ResultCategory = ResultCategoryTypes.Success;
+                operationResult.ResultCategory = ResultCategoryTypes.SuccessWithUserMessage;
 
                 if (PasswordEntryDeleted != null)
                 {
@@ -737,7 +737,7 @@ namespace Torderel.Security.Dcpm
                 {
                     PasswordEntries = IamEnvironment.ReadToken<List<PasswordEntry>>(
                         IamEnvironment.DataCenterPasswordsFileName(ConfigDb)),
-                    Result = {ResultCategory = ResultCategoryTypes.Success},
+                    Result = {ResultCategory = ResultCategoryTypes.SuccessWithUserMessage},
                 };
             }
 
@@ -767,7 +767,7 @@ namespace Torderel.Security.Dcpm
                     "SELECT [consultantId], [data] " +
                     "FROM [TORDEREL].[u_iam_rz_passwords]";
                 passwordEntriesResponse.PasswordEntries = GeneratePasswordEntriesFromCommand(command);
-                passwordEntriesResponse.Result.ResultCategory = ResultCategoryTypes.Success;
+                passwordEntriesResponse.Result.ResultCategory = ResultCategoryTypes.SuccessWithUserMessage;
             }
             catch (SqlException ex)
             {

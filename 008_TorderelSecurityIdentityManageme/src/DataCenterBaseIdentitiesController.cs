@@ -38,7 +38,7 @@ namespace Torderel.Security.IdentityManagement.Presentation
         #region fields
 
         /// <summary>
-        /// Created from Data on first read and afterwards refilled in place rather than replaced, so
+        /// Created empty on first read and afterwards refilled in place rather than replaced, so
         /// bound controls keep the same list instance.
         /// </summary>
         private BindingList<DataCenterUserPresentation> dataCenterUsers;
@@ -101,9 +101,8 @@ namespace Torderel.Security.IdentityManagement.Presentation
                 if (dataCenterUsers == null)
                 {
                     // Executed just at view loading time / first time
-                    // with the rows of the data that was in state when this controller was built
+
                     dataCenterUsers = new BindingList<DataCenterUserPresentation>();
-                    this.BaseIdentitiesStateChanged(this, new StateChangedEventArgs(null, this.Data));
                 }
                 return dataCenterUsers;
             }

@@ -8,6 +8,7 @@ namespace Torderel.Security.AccessManagement.DataContracts
         Failure,
         Success,
         Warning,
-        OperationSucceded = Success
+        OperationSucceded = Success,
+        SuccessWithUserMessage = Success
     }
 }

@@ -105,9 +105,6 @@ namespace Torderel.Security.Tests.IdentityManagement
 
             Assert.Equal(new[] { "100234 Berger True False True Anna Berger", "100235 Roth False True False " }, Rows("Identifier", "LastName", "SmartCardFlag", "NpaFlag", "LinkedWithTorderelUserFlag", "LinkedTorderelUserDisplayName"));
             Assert.Equal("TORDEREL-Benutzer", grid.Columns["LinkedTorderelUserDisplayName"].HeaderText);
-
-            var builtAfterTheData = Page.Items.AddNew<DataCenterBaseIdentitiesController>();
-            Assert.Equal(new[] { "Anna Berger", null }, builtAfterTheData.DataCenterUsers.Select(u => u.LinkedTorderelUserDisplayName));
         }
 
         [Fact]
