@@ -11,7 +11,6 @@ using System.Linq;
 using System.Threading;
 using Torderel.Arbeitsplatz.Core.PlugIns;
 using Torderel.Framework.PresentationModel;
-using Torderel.Framework.PresentationModel.SmartParts;
 using Torderel.Framework.Security;
 using Torderel.Framework.Security.IdentityManagement;
 using Torderel.Framework.ServiceModel;
@@ -75,15 +74,5 @@ namespace Torderel.Security.IdentityManagement.Presentation
                 dialog.Terminate();
             }
         }
-
-        public ISmartPart GetNaviSmartPart(string key) => null;
-
-        public void Init(IList<Prerequisite> prerequisites)
-        {
-        }
-
-        public bool IsNaviAvailable(string key) => false;
-
-        public object Request(string requestKey, string objectKey, object[] customParameters) => null;
     }
 }

@@ -35,7 +35,17 @@ namespace Torderel.Security.IdentityManagement.Presentation.Groups
 
         public Guid SelectedGroupIdentifier { get; private set; }
 
-        public IEnumerable<TorderelGroup> TorderelGroups => (IEnumerable<TorderelGroup>)(this.State[StateKeys.TorderelGroups.List] ?? (this.State[StateKeys.TorderelGroups.List] = this.iamManager.GetTorderelGroups()));
+        public IEnumerable<TorderelGroup> TorderelGroups
+        {
+            get
+            {
+                if (this.State[StateKeys.TorderelGroups.List] == null)
+                {
+                    this.State[StateKeys.TorderelGroups.List] = this.iamManager.GetTorderelGroups();
+                }
+                return (IEnumerable<TorderelGroup>)this.State[StateKeys.TorderelGroups.List];
+            }
+        }
 
         public override string ExecuteKey => UIWorkItemEntryPoint.TorderelGroupsCommand;
 

@@ -1,9 +1,8 @@
 /*
- * The base of the identity management's content pages of the workplace: Show builds
- * the page's view (titled by the page), the data is loaded off the user interface thread and bound
- * into the state its controller reads; a page has no licence, prompt or settings of its own. The
- * selected objects become the context's active objects, and the names dialog serves the pages'
- * new and edit commands.
+ * The base of the identity management's content pages of the workplace: Show builds the page's
+ * view (titled by the page), the data is loaded off the user interface thread and bound into the
+ * state its controller reads; a page has no licence of its own. The selected objects become the
+ * context's active objects, and the names dialog serves the pages' new and edit commands.
  */
 using System;
 using System.Collections.Generic;
@@ -18,21 +17,19 @@ namespace Torderel.Security.IdentityManagement.Presentation.IdentityLists
 {
     public abstract class ContentPageWorkItem : UIWorkItem, IContextContentVisualizer
     {
-        public ActionContextInfo ActionContextInfo => new ActionContextInfo(this, this);
-
-        public string EditObject => null;
-
-        public ContextContentExceptionTicketInfos ExceptionTicketInfos => null;
+        public ActionContextInfo ActionContextInfo
+        {
+            get { return new ActionContextInfo(this, this); }
+        }
 
         public abstract string ExecuteKey { get; }
 
-        public string PluginName => "Torderel.Security.IdentityManagement";
-
-        public ContextContentServiceKontaktInfos ServiceKontaktInfos => null;
-
         protected IContext Context { get; private set; }
 
-        protected IIamManager IamManager => this.Services.Get<IIamManager>(true);
+        protected IIamManager IamManager
+        {
+            get { return this.Services.Get<IIamManager>(true); }
+        }
 
         protected abstract string ViewId { get; }
 
@@ -53,7 +50,10 @@ namespace Torderel.Security.IdentityManagement.Presentation.IdentityLists
             this.Workspaces[workspaceKey].Show(view);
         }
 
-        public virtual object PrepareLoadDataAsync(CompanyStructuresDetails companyStructuresDetails, CancellationToken cancellationToken) => null;
+        public virtual object PrepareLoadDataAsync(CompanyStructuresDetails companyStructuresDetails, CancellationToken cancellationToken)
+        {
+            return null;
+        }
 
         public abstract object LoadDataAsync(object promptUiBeforeLoadDataResult, CompanyStructuresDetails companyStructuresDetails, CancellationToken cancellationToken);
 
@@ -66,16 +66,6 @@ namespace Torderel.Security.IdentityManagement.Presentation.IdentityLists
             throw new AggregateException(exception);
         }
 
-        public object PromptUiBeforeLoadData(BeforeLoadDataParameter beforeLoadDataParameter) => null;
-
-        public bool IsCompanyStructuresAware() => false;
-
-        public string GetStatusBarText(StatusBarSection section) => string.Empty;
-
-        public void ClearData()
-        {
-        }
-
         public void OnContentActivated()
         {
         }
@@ -84,27 +74,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.IdentityLists
         {
         }
 
-        public void OnCanceled()
-        {
-        }
-
         public void OnActiveObjectChangeCompleted()
-        {
-        }
-
-        public void SetCustomParameter(Dictionary<string, object> customParameter)
-        {
-        }
-
-        public void ShowLoadPrompt()
-        {
-        }
-
-        public void SaveSettings()
-        {
-        }
-
-        public void HidePrompt()
         {
         }
 

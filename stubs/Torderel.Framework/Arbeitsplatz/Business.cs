@@ -10,8 +10,6 @@ namespace Torderel.Arbeitsplatz.Core.Business
     {
         string Key { get; }
 
-        string Type { get; }
-
         IDictionary<string, string> Data { get; }
     }
 

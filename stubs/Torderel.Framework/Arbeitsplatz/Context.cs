@@ -35,29 +35,15 @@ namespace Torderel.Arbeitsplatz.Core.Context
     {
         ActionContextInfo ActionContextInfo { get; }
 
-        string EditObject { get; }
-
-        ContextContentExceptionTicketInfos ExceptionTicketInfos { get; }
-
         string ExecuteKey { get; }
-
-        string PluginName { get; }
-
-        ContextContentServiceKontaktInfos ServiceKontaktInfos { get; }
 
         void BindData(object data);
 
-        void ClearData();
-
         bool IsLicenseAvailable();
-
-        bool IsCompanyStructuresAware();
 
         void OnContentActivated();
 
         void OnContextClosing(CancelEventArgs arguments);
-
-        void OnCanceled();
 
         void OnActiveObjectChangeCompleted();
 
@@ -65,25 +51,13 @@ namespace Torderel.Arbeitsplatz.Core.Context
 
         object PrepareLoadDataAsync(CompanyStructuresDetails companyStructuresDetails, CancellationToken cancellationToken);
 
-        object PromptUiBeforeLoadData(BeforeLoadDataParameter beforeLoadDataParameter);
-
         object LoadDataAsync(object promptUiBeforeLoadDataResult, CompanyStructuresDetails companyStructuresDetails, CancellationToken cancellationToken);
-
-        string GetStatusBarText(StatusBarSection section);
 
         string GetTitle();
 
         void Init(IContext context);
 
-        void SetCustomParameter(Dictionary<string, object> customParameter);
-
-        void ShowLoadPrompt();
-
-        void SaveSettings();
-
         void Show(string workspaceKey);
-
-        void HidePrompt();
     }
 
     public interface IContextItemVisualizer

@@ -1,20 +1,11 @@
 /*
- * Stand-in for the workplace host's object entry points: a work item the host activates for an
- * object, e.g. from a context link.
+ * Stand-in for the workplace host's object entry points: the mark of a work item the host may
+ * activate for an object (e.g. from a context link), and the parameter type of that activation.
  */
-using System.Collections.Generic;
-
 namespace Torderel.Arbeitsplatz.IEO.PlugIn
 {
     public interface IObjectProviderEntryPoint
     {
-        void ActivateEntryPoint();
-
-        void DeActivateEntryPoint();
-
-        void SetActivationActionParameter(ObjectActivationActionParameter parameter);
-
-        void SetCustomParameter(Dictionary<string, object> parameter);
     }
 
     public class ObjectActivationActionParameter

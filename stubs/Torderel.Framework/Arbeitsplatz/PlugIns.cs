@@ -4,7 +4,6 @@
  * a page by its object key, and the type catalog.
  */
 using System.Collections.Generic;
-using Torderel.Framework.PresentationModel.SmartParts;
 
 namespace Torderel.Arbeitsplatz.Core.PlugIns
 {
@@ -38,14 +37,6 @@ namespace Torderel.Arbeitsplatz.Core.PlugIns
     public interface IUIWorkItemEntryPoint
     {
         void Execute(string command, object[] parameters);
-
-        ISmartPart GetNaviSmartPart(string key);
-
-        void Init(IList<Prerequisite> prerequisites);
-
-        bool IsNaviAvailable(string key);
-
-        object Request(string requestKey, string objectKey, object[] customParameters);
     }
 
     public interface IObjectProviderManager

@@ -7,7 +7,5 @@ namespace Torderel.Framework.SettingsModel
     public interface ISettings
     {
         bool IsDirty { get; set; }
-
-        void PrepareSaving();
     }
 }

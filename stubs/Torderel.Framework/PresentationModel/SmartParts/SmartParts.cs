@@ -17,8 +17,6 @@ namespace Torderel.Framework.PresentationModel.SmartParts
     public interface ISmartPartInfo
     {
         string Title { get; set; }
-
-        string Description { get; set; }
     }
 
     public interface ISmartPartInfoProvider
