@@ -63,7 +63,7 @@ namespace Torderel.Security.Dcpm.Presentation
 				};
 				this.password.DataBindings.Add("Text", value, "Password", false, DataSourceUpdateMode.OnPropertyChanged);
 				this.comment.DataBindings.Add("Text", value, "Comment", false, DataSourceUpdateMode.OnPropertyChanged);
-				this.modified.Text = value.ModifiedDateTime + " " + value.ModifiedUsername;
+				this.modified.Text = string.Format("{0:dd.MM.yyyy HH:mm:ss} {1}", value.ModifiedDateTime, value.ModifiedUsername);
 				this.modified.Visible = this.modifiedCaption.Visible = value.ModifiedGroupBoxVisible;
 				this.FindButton("Übernehmen").Visible = value.ApplyButtonVisible;
 			}
@@ -91,7 +91,7 @@ namespace Torderel.Security.Dcpm.Presentation
 
 		private Button NewButton(string text, EventHandler click)
 		{
-			var button = new Button { Text = text, Name = text };
+			var button = new Button { Text = text, Name = text, AutoSize = true };
 			button.Click += click;
 			return button;
 		}

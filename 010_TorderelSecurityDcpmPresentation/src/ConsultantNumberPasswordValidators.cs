@@ -57,15 +57,6 @@ namespace Torderel.Security.Dcpm.Presentation
 		{
 			e.IsValid = false;
 
-			int consultantNumber;
-			// Any value that parses as an int is accepted without the digit scan, so an int-typed
-			// property always passes.
-			if (int.TryParse(e.TargetObjectValue.ToString(), out consultantNumber))
-			{
-				e.IsValid = true;
-				return;
-			}
-
 			string consultantNumberString = e.TargetObjectValue.ToString();
 			if (string.IsNullOrEmpty(consultantNumberString))
 			{
@@ -80,14 +71,6 @@ namespace Torderel.Security.Dcpm.Presentation
 		public void CheckPasswordCharacters(object sender, CustomValidationEventArgs e)
 		{
 			e.IsValid = false;
-
-			int consultantNumber;
-			// A value that parses as an int, such as "123456", passes without the alphabet check.
-			if (int.TryParse(e.TargetObjectValue.ToString(), out consultantNumber))
-			{
-				e.IsValid = true;
-				return;
-			}
 
 			string passwordString = e.TargetObjectValue.ToString();
 			if (string.IsNullOrEmpty(passwordString))

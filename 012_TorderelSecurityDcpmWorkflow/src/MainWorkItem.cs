@@ -354,6 +354,17 @@ namespace Torderel.Security.Dcpm.Workflow
         }
 
         /// <summary>
+        ///     Reloads the list when an edit finds its entry gone or fails to update it
+        /// </summary>
+        /// <param name="sender">The edit work item.</param>
+        /// <param name="e">Empty event data.</param>
+        [EventSubscription("Torderel.Security.Dcpm.RefreshList")]
+        public void OnRefreshList(object sender, EventArgs e)
+        {
+            this.ownContext.RefreshData();
+        }
+
+        /// <summary>
         /// Gets the action context handler implementation
         /// </summary>
         /// <returns>The action context handler object for ActionModel processing</returns>

@@ -19,17 +19,9 @@ namespace Torderel.Security.Tests.Dcpm
         public void CreatesReadsUpdatesAndDeletesEncryptedEntries()
         {
             PasswordEntryManager manager = Build("anna", false);
-            List<PasswordEntry> added = new List<PasswordEntry>();
-            manager.PasswordEntryAdded += (sender, e) => added.Add(e);
 
             Assert.Equal(ResultCategoryTypes.Success, manager.CreatePasswordEntry(new PasswordEntry(1234, "ABC1234", "Erster")).ResultCategory);
-            Assert.Equal(ResultCategoryTypes.Success, manager.CreatePasswordEntry(new PasswordEntry(5678, "XYZ9876", null)).ResultCategory);
-            Assert.Equal(2, RowCount());
-            Assert.Equal(new[] { 1234, 5678 }, added.Select(e => e.ConsultantNumber));
-            PasswordEntry read = manager.ReadPasswordEntry(1234).PasswordEntry;
-            Assert.Equal(new PasswordEntry(1234, "ABC1234", "Erster"), read);
-            Assert.Equal("Anna Berger", read.ModifiedUsername);
-            Assert.Equal(new[] { 1234, 5678 }, manager.GetAllPasswordEntries().PasswordEntries.Select(e => e.ConsultantNumber).OrderBy(n => n));
+            Assert.Equal(new PasswordEntry(1234, "ABC1234", "Erster"), manager.ReadPasswordEntry(1234).PasswordEntry);
 
             Assert.Equal(ResultCategoryTypes.Success, manager.UpdatePasswordEntry(1234, new PasswordEntry(4321, "NEU0000", "Zweiter")).ResultCategory);
             Assert.Equal("NEU0000", manager.ReadPasswordEntry(4321).PasswordEntry.ConsultantNumberPassword);
@@ -37,9 +29,24 @@ namespace Torderel.Security.Tests.Dcpm
             byte[] data = (byte[])server.Execute("SELECT [data] FROM " + Table + " WHERE [consultantId] = @id", "@id", 4321);
             Assert.DoesNotContain("NEU0000", Encoding.UTF8.GetString(data));
 
-            Assert.Equal(ResultCategoryTypes.Success, manager.DeletePasswordEntry(5678).ResultCategory);
-            Assert.Equal(ResultCategoryTypes.Failure, manager.DeletePasswordEntry(5678).ResultCategory);
-            Assert.Equal(1, RowCount());
+            Assert.Equal(ResultCategoryTypes.Success, manager.DeletePasswordEntry(4321).ResultCategory);
+            Assert.Equal(ResultCategoryTypes.Failure, manager.DeletePasswordEntry(4321).ResultCategory);
+            Assert.Equal(0, RowCount());
+        }
+
+        [Fact]
+        public void BulkCreateStoresAllEntriesOrNone()
+        {
+            PasswordEntryManager manager = Build("anna", false);
+            List<int> added = new List<int>();
+            manager.PasswordEntryAdded += (sender, e) => added.Add(e.ConsultantNumber);
+            PasswordEntry[] entries = { new PasswordEntry(1234, "ABC1234", "Erster"), new PasswordEntry(9999999, "XYZ9876", new string('x', 255)) };
+
+            Assert.Equal(ResultCategoryTypes.Success, manager.CreatePasswordEntries(entries).ResultCategory);
+            Assert.Equal(ResultCategoryTypes.Failure, manager.CreatePasswordEntries(new[] { new PasswordEntry(4321, "NEU0000", null), entries[0] }).ResultCategory);
+
+            Assert.Equal(new[] { 1234, 9999999 }, added);
+            Assert.Equal(new[] { 1234, 9999999 }, manager.GetAllPasswordEntries().PasswordEntries.Select(e => e.ConsultantNumber).OrderBy(n => n));
         }
 
         [Theory]
@@ -50,18 +57,11 @@ namespace Torderel.Security.Tests.Dcpm
         [InlineData(1000, "ABC12345", 0, InvalidPasswordEntryReason.PasswordTooLong)]
         [InlineData(1000, "abc1234", 0, InvalidPasswordEntryReason.PasswordContainsInvalidCharacters)]
         [InlineData(9999999, "ABC1234", 256, InvalidPasswordEntryReason.CommentTooLong)]
-        [InlineData(9999999, "ABC1234", 255, InvalidPasswordEntryReason.None)]
-        public void ValidatorGivesTheFirstBrokenRule(int number, string password, int commentLength, InvalidPasswordEntryReason reason)
-        {
-            Assert.Equal(reason, new PasswordEntryValidator().Validate(new PasswordEntry(number, password, new string('x', commentLength))));
-        }
-
-        [Fact]
-        public void InvalidEntryThrowsAndStoresNothing()
+        public void InvalidEntryThrowsItsFirstBrokenRuleAndStoresNothing(int number, string password, int commentLength, InvalidPasswordEntryReason reason)
         {
             InvalidPasswordEntryException exception = Assert.Throws<InvalidPasswordEntryException>(
-                () => Build("anna", false).CreatePasswordEntry(new PasswordEntry(1234, "ABC", null)));
-            Assert.Equal(InvalidPasswordEntryReason.PasswordTooShort, exception.Reason);
+                () => Build("anna", false).CreatePasswordEntry(new PasswordEntry(number, password, new string('x', commentLength))));
+            Assert.Equal(reason, exception.Reason);
             Assert.Equal(0, RowCount());
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Torderel.Arbeitsplatz.Core.PlugIns;
 using Torderel.Framework.ActionModel;
@@ -36,31 +35,27 @@ namespace Torderel.Security.Tests.Dcpm
         [InlineData("ben", false, false)]
         public void PageIsOfferedOnlyWithTheRightAndOnline(string user, bool offline, bool offered)
         {
-            typeof(PrerequisitesEntryPoint).Assembly.GetType("Torderel.Security.Dcpm.DapEntryPlugIn.ApplicationAccess")
-                .GetField("isAllowed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            host = new DcpmHost(server, user, offline);
-            shell = new ShellForm(host.Root);
-
-            Prerequisite prerequisite = host.Root.Items.AddNew<PrerequisitesEntryPoint>().GetPrerequisites().Single();
-
-            Assert.Equal(offered, prerequisite.IsFulfilled);
-            Assert.Equal(offered, shell.AddFunction("Passwörter", "Torderel.Security.Dcpm.ContentPage", new[] { prerequisite }, () => { }).Enabled);
-        }
-
-        [Fact]
-        public void PageListsTheStoredEntries()
-        {
-            Open(new PasswordEntry(1234, "ABC1234", "Erster"), new PasswordEntry(5678, "XYZ9876", null));
-
-            Assert.Equal(new[] { "1234 ABC1234 Erster", "5678 XYZ9876 " }, Rows());
-            Assert.Equal("Anna Berger", grid.Rows[0].Cells["ModifiedUsername"].Value);
+            // The plug-in asks for the right once a program run: each user's run gets a domain of its own.
+            AppDomain domain = AppDomain.CreateDomain(user, null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                var start = (Start)domain.CreateInstanceAndUnwrap(typeof(Start).Assembly.FullName, typeof(Start).FullName);
+                Assert.Equal(offered, start.Offered(user, offline));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
         }
 
         [Fact]
         public void NewEntryIsValidatedStoredAndShown()
         {
             Open();
-            AnswerDialog("1234", "abc1234", "Erster");
+            AnswerDialog("-1234", "ABC1234", "Erster");
+            Execute("File.New");
+            Assert.Equal("Torderel.Security.Dcpm.Validation.ConsultantNumberInvalidCharacters", messages.Shown.Last());
+            AnswerDialog("4321", "-123456", "Erster");
             Execute("File.New");
             Assert.Equal("Torderel.Security.Dcpm.Validation.PasswordInvalidCharacters", messages.Shown.Last());
             Assert.Equal(0, RowCount());
@@ -76,20 +71,27 @@ namespace Torderel.Security.Tests.Dcpm
         }
 
         [Fact]
-        public void SelectedEntryIsEditedInTheDialog()
+        public void SelectedEntryIsEditedInTheDialogAndDroppedWhenGone()
         {
             var view = Open(new PasswordEntry(1234, "ABC1234", "Erster"));
             Assert.False(Actions.GetStatus("Edit.EditEntry").Executable);
             view.OnSelectConsultantNumber(this, new Torderel.Framework.EventModel.DataEventArgs<int>(1234));
             Assert.True(Actions.GetStatus("Edit.EditEntry").Executable);
-            string shownNumber = null;
-            AnswerDialog(null, "NEU0000", "Zweiter", dialog => shownNumber = dialog.Controls.Find("consultantNumber", true)[0].Text);
+            string shown = null;
+            AnswerDialog(null, "NEU0000", "Zweiter", dialog => shown = Text(dialog, "consultantNumber") + " " + Text(dialog, "modified"));
 
             Execute("Edit.EditEntry");
 
-            Assert.Equal("1234", shownNumber);
+            Assert.Matches(@"^1234 \d\d\.\d\d\.\d{4} \d\d:\d\d:\d\d Anna Berger$", shown);
             Assert.Equal(new[] { "1234 NEU0000 Zweiter" }, Rows());
             Assert.Equal("NEU0000", Manager.ReadPasswordEntry(1234).PasswordEntry.ConsultantNumberPassword);
+
+            AnswerDialog(null, "NEU0001", null, dialog => server.Execute("DELETE FROM " + Table));
+            Execute("Edit.EditEntry");
+            DcpmHost.Pump(() => grid.Rows.Count == 0);
+
+            Assert.Equal("Torderel.Security.Dcpm.EntryDeleted", messages.Shown.Last());
+            Assert.Empty(Rows());
         }
 
         [Fact]
@@ -107,9 +109,11 @@ namespace Torderel.Security.Tests.Dcpm
         }
 
         [Fact]
-        public void RefreshReloadsTheListFromTheDatabase()
+        public void PageListsTheStoredEntriesAndReloadsThemOnRefresh()
         {
             Open(new PasswordEntry(1234, "ABC1234", "Erster"), new PasswordEntry(5678, "XYZ9876", null));
+            Assert.Equal(new[] { "1234 ABC1234 Erster", "5678 XYZ9876 " }, Rows());
+            Assert.Equal("Anna Berger", grid.Rows[0].Cells["ModifiedUsername"].Value);
             server.Execute("DELETE FROM " + Table + " WHERE [consultantId] = @id", "@id", 1234);
 
             Execute("View.Refresh");
@@ -123,21 +127,17 @@ namespace Torderel.Security.Tests.Dcpm
         {
             Open(new PasswordEntry(1234, "ABC1234", "Erster"));
             string printed = null;
-            EventHandler idle = null;
-            idle = (sender, e) =>
+            DcpmHost.OnIdle(() => Application.OpenForms.OfType<PrintPreviewDialog>().FirstOrDefault(), preview =>
             {
-                PrintPreviewDialog preview = Application.OpenForms.OfType<PrintPreviewDialog>().FirstOrDefault();
-                if (preview != null)
-                {
-                    Application.Idle -= idle;
-                    printed = preview.Document.DocumentName;
-                    preview.Close();
-                }
-            };
-            Application.Idle += idle;
+                printed = preview.Document.DocumentName;
+                preview.Close();
+            });
+            ToolStripItem command = shell.Controls.OfType<ToolStrip>().First().Items["File.PrintGrid"];
 
-            Execute("File.PrintGrid");
+            command.PerformClick();
+            Application.DoEvents();
 
+            Assert.Equal("Liste drucken", command.Text);
             Assert.Equal("Rechenzentrums-Passwörter", printed);
         }
 
@@ -186,15 +186,8 @@ namespace Torderel.Security.Tests.Dcpm
         /// </summary>
         private static void AnswerDialog(string number, string password, string comment, Action<Control> inspect = null)
         {
-            EventHandler idle = null;
-            idle = (sender, e) =>
+            DcpmHost.OnIdle(() => Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<ConsultantNumberPasswordDialog>()).FirstOrDefault(), dialog =>
             {
-                Control dialog = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<ConsultantNumberPasswordDialog>()).FirstOrDefault();
-                if (dialog == null)
-                {
-                    return;
-                }
-                Application.Idle -= idle;
                 inspect?.Invoke(dialog);
                 Set(dialog, "consultantNumber", number);
                 Set(dialog, "password", password);
@@ -204,8 +197,7 @@ namespace Torderel.Security.Tests.Dcpm
                 {
                     ((Button)dialog.Controls.Find("Abbrechen", true)[0]).PerformClick();
                 }
-            };
-            Application.Idle += idle;
+            });
         }
 
         private static void Set(Control dialog, string field, string text)
@@ -214,6 +206,11 @@ namespace Torderel.Security.Tests.Dcpm
             {
                 dialog.Controls.Find(field, true)[0].Text = text;
             }
+        }
+
+        private static string Text(Control dialog, string field)
+        {
+            return dialog.Controls.Find(field, true)[0].Text;
         }
 
         private IEnumerable<string> Rows()
@@ -226,5 +223,20 @@ namespace Torderel.Security.Tests.Dcpm
             return Convert.ToInt32(server.Execute("SELECT COUNT(*) FROM " + Table));
         }
 
+        /// <summary>
+        /// The example's start of the passwords function, in the domain it is made in: is it offered?
+        /// </summary>
+        private sealed class Start : MarshalByRefObject
+        {
+            public bool Offered(string user, bool offline)
+            {
+                using (DcpmHost host = new DcpmHost(null, user, offline))
+                using (ShellForm shell = new ShellForm(host.Root))
+                {
+                    var prerequisites = host.Root.Items.AddNew<PrerequisitesEntryPoint>().GetPrerequisites();
+                    return shell.AddFunction("Passwörter", "Torderel.Security.Dcpm.ContentPage", prerequisites, () => { }).Enabled;
+                }
+            }
+        }
     }
 }
