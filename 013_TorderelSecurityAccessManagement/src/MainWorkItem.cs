@@ -1095,6 +1095,8 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Workflow
             // tab even if none of the branches below matches. Each branch leaves exactly one child
             // with IsSelected true.
             selectedTabe = tabe;
+            // The State keeps it too, for the users page's commands, which only that page offers.
+            State["Torderel.Security.AccessManagement.SelectedTabe"] = tabe;
 
 			// workaround for AGL problem:
 			// tabs are visible as activated though they weren't unselected automatically

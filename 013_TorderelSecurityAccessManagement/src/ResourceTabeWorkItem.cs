@@ -2,7 +2,6 @@
  * The resources page: the workplace's resources and the subjects holding a right on the selected one.
  */
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Torderel.Security.AccessManagement.PolicyAdministration.Workflow
 {
@@ -14,11 +13,12 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Workflow
         }
 
         /// <summary>
-        /// Reloads a bound page when identities it shows have changed.
+        /// Reloads a bound page after identities or groups it shows have changed (group events name
+        /// no identities, so the list may be empty).
         /// </summary>
         public void RefreshView(IList<string> changedTorderelIdentities)
         {
-            if (changedTorderelIdentities.Any() && this.State[PolicyOverviewKey] != null)
+            if (this.State[PolicyOverviewKey] != null)
             {
                 this.BindData(this.LoadDataAsync());
             }

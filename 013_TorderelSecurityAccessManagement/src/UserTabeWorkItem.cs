@@ -51,27 +51,42 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Workflow
 
         public void OnResourceDeny()
         {
-            this.ChangeRight((subjectId, resourceId, right) => this.PolicyAdministrationManager.SetRight(subjectId, resourceId, Effect.Deny, false));
+            this.ChangeRight((subjectId, resourceId, right) =>
+            {
+                this.PolicyAdministrationManager.SetRight(subjectId, resourceId, Effect.Deny, false);
+            });
         }
 
         public void OnResourcePermit(bool restricted)
         {
-            this.ChangeRight((subjectId, resourceId, right) => this.PolicyAdministrationManager.SetRight(subjectId, resourceId, Effect.Permit, restricted));
+            this.ChangeRight((subjectId, resourceId, right) =>
+            {
+                this.PolicyAdministrationManager.SetRight(subjectId, resourceId, Effect.Permit, restricted);
+            });
         }
 
         public void OnResourceRemovePermit()
         {
-            this.ChangeRight((subjectId, resourceId, right) => this.PolicyAdministrationManager.RemoveRight(subjectId, resourceId, Effect.Permit));
+            this.ChangeRight((subjectId, resourceId, right) =>
+            {
+                this.PolicyAdministrationManager.RemoveRight(subjectId, resourceId, Effect.Permit);
+            });
         }
 
         public void OnResourceRemoveDeny()
         {
-            this.ChangeRight((subjectId, resourceId, right) => this.PolicyAdministrationManager.RemoveRight(subjectId, resourceId, Effect.Deny));
+            this.ChangeRight((subjectId, resourceId, right) =>
+            {
+                this.PolicyAdministrationManager.RemoveRight(subjectId, resourceId, Effect.Deny);
+            });
         }
 
         public void OnResourceRemoveRightsOfChildren()
         {
-            this.ChangeRight((subjectId, resourceId, right) => this.PolicyAdministrationManager.RemoveRightsOfChildren(subjectId, resourceId));
+            this.ChangeRight((subjectId, resourceId, right) =>
+            {
+                this.PolicyAdministrationManager.RemoveRightsOfChildren(subjectId, resourceId);
+            });
         }
 
         /// <summary>
@@ -79,7 +94,12 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Workflow
         /// </summary>
         public void OnNewOrdinalEntry()
         {
-            this.ChangeRight((subjectId, resourceId, right) => this.ChangeOrdinalEntry(subjectId, resourceId, this.ShowOrdinalDialog(new OrdinalDialogResult(EffectOf(right), new Collection<ResourceParameterValue>(), new Collection<ResourceParameterValue>()))));
+            this.ChangeRight((subjectId, resourceId, right) =>
+            {
+                var entry = new OrdinalDialogResult(EffectOf(right), new Collection<ResourceParameterValue>(),
+                    new Collection<ResourceParameterValue>());
+                this.ChangeOrdinalEntry(subjectId, resourceId, this.ShowOrdinalDialog(entry));
+            });
         }
 
         /// <summary>
@@ -89,15 +109,27 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Workflow
         {
             this.ChangeRight((subjectId, resourceId, right) =>
             {
-                var values = ResourceParameterValue.Parse((string)right["RestrictionValues"]);
+                var values = RestrictionValuesOf(right);
                 this.ChangeOrdinalEntry(subjectId, resourceId, this.ShowOrdinalDialog(new OrdinalDialogResult(EffectOf(right), values, values)));
             });
         }
 
         public void OnDeleteOrdinalEntry()
         {
-            this.ChangeRight((subjectId, resourceId, right) => this.ChangeOrdinalEntry(subjectId, resourceId,
-                new OrdinalDialogResult(EffectOf(right), ResourceParameterValue.Parse((string)right["RestrictionValues"]), new Collection<ResourceParameterValue>())));
+            this.ChangeRight((subjectId, resourceId, right) =>
+            {
+                var entry = new OrdinalDialogResult(EffectOf(right), RestrictionValuesOf(right), new Collection<ResourceParameterValue>());
+                this.ChangeOrdinalEntry(subjectId, resourceId, entry);
+            });
+        }
+
+        /// <summary>
+        /// The right's restriction values; none on a resource where the subject has no right (the page
+        /// lists it without values).
+        /// </summary>
+        private static Collection<ResourceParameterValue> RestrictionValuesOf(DataRow right)
+        {
+            return ResourceParameterValue.Parse(right["RestrictionValues"] as string);
         }
 
         private static Effect EffectOf(DataRow right)
@@ -122,7 +154,8 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Workflow
         {
             if (entry != null)
             {
-                this.PolicyAdministrationManager.ChangeRestrictionValues(subjectId, resourceId, entry.Effect, entry.OldResourceParameterValues, entry.NewResourceParameterValues);
+                this.PolicyAdministrationManager.ChangeRestrictionValues(subjectId, resourceId, entry.Effect,
+                    entry.OldResourceParameterValues, entry.NewResourceParameterValues);
             }
         }
 

@@ -2,7 +2,7 @@
  * Stand-in for the IAM server's identity management service: the identity providers and the
  * TORDEREL identities with their base identities, held in memory, seeded from the data file's
  * IdentityManagement section (the providers with their endpoints, availability and policy
- * assertions; the settings' values); its settings also hold the version of the rescue program last
+ * assertions; the settings' values; an identity's error, e.g. IDM29006); its settings also hold the version of the rescue program last
  * created (none at first).
  */
 using System;
@@ -14,6 +14,7 @@ using Torderel.Framework.Security.IdentityManagement;
 using Torderel.Security.Iam.InternalContracts;
 using Torderel.Security.IdentityManagement;
 using Torderel.Security.IdentityManagement.DataContracts;
+using Torderel.Security.IdentityManagement.DataContracts.Enumerations;
 using Torderel.Security.IdentityManagement.Messages;
 
 namespace Torderel.Security.IamServer
@@ -44,7 +45,8 @@ namespace Torderel.Security.IamServer
                 Identifier = (string)i.Attribute("Identifier"),
                 Givenname = (string)i.Attribute("Givenname"),
                 Surname = (string)i.Attribute("Surname"),
-                BaseIdentities = i.Elements("BaseIdentity").Select(b => new BaseIdentity { Identifier = (string)b.Attribute("Identifier"), ProviderIdentifier = Provider((string)b.Attribute("Provider")) }).ToList()
+                BaseIdentities = i.Elements("BaseIdentity").Select(b => new BaseIdentity { Identifier = (string)b.Attribute("Identifier"), ProviderIdentifier = Provider((string)b.Attribute("Provider")) }).ToList(),
+                ReturnMessage = i.Attribute("Error") == null ? null : new ReturnMessage { MessageId = (string)i.Attribute("Error"), MessageType = ReturnMessageType.Error }
             }));
         }
 

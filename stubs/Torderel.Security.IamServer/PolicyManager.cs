@@ -70,8 +70,7 @@ namespace Torderel.Security.IamServer
                 foreach (var right in this.section.Elements("Right"))
                 {
                     var node = ResourceTreesContainer.FindNodeByResourceId((string)right.Attribute("Resource"));
-                    var effect = (string)right.Attribute("Effect") == "Deny" ? Common.Effect_Deny : (bool?)right.Attribute("Restricted") == true ? Common.Effect_RestrictedPermit : Common.Effect_Permit;
-                    overview.Rights.Rows.Add((string)right.Attribute("Subject"), name((string)right.Attribute("Subject")), node.Identifier, node.ResourceDescriptionEntry.Displayname, node.ResourcePath, effect, string.Join(", ", right.Elements("Value").Select(v => v.Value)));
+                    overview.Rights.Rows.Add((string)right.Attribute("Subject"), name((string)right.Attribute("Subject")), node.Identifier, node.ResourceDescriptionEntry.Displayname, node.ResourcePath, EffectText(right), string.Join(", ", right.Elements("Value").Select(v => v.Value)));
                 }
                 foreach (var online in this.section.Elements("Online"))
                 {
@@ -79,6 +78,14 @@ namespace Torderel.Security.IamServer
                 }
                 return this.cache = overview;
             }
+        }
+
+        /// <summary>
+        /// The right's effect as the pages show it.
+        /// </summary>
+        private static string EffectText(XElement right)
+        {
+            return (string)right.Attribute("Effect") == "Deny" ? Common.Effect_Deny : (bool?)right.Attribute("Restricted") == true ? Common.Effect_RestrictedPermit : Common.Effect_Permit;
         }
 
         public void ClearCaches()

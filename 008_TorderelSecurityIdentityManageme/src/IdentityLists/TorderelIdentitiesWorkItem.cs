@@ -1,7 +1,8 @@
 /*
  * The list of TORDEREL identities, a content page: the identities are loaded from the identity
  * service (the loading flag in the state meanwhile) into the state the view shows; the selected
- * identities are the active objects; new (File.New) and edit (Edit.EditEntry) ask for the names in
+ * identities are the active objects and are handed to the rights administration through the
+ * selected-identifiers exchanger; new (File.New) and edit (Edit.EditEntry) ask for the names in
  * the names dialog and store them through the IAM manager, whose notice reloads the identity.
  */
 using System.Collections.Generic;
@@ -11,6 +12,7 @@ using Torderel.Arbeitsplatz.Core.Context;
 using Torderel.Framework.ActionModel;
 using Torderel.Framework.WorkItemModel;
 using Torderel.Security.IdentityManagement.ClientInterfaces.ContentWorkItems;
+using Torderel.Security.IdentityManagement.ClientInterfaces.ViewStateExchanger;
 using Torderel.Security.IdentityManagement.DataContracts;
 using Torderel.Security.IdentityManagement.Globals;
 using Torderel.Security.IdentityManagement.Messages;
@@ -43,6 +45,8 @@ namespace Torderel.Security.IdentityManagement.Presentation.IdentityLists
         public void ActivateSelectedObject(IList<string> selectedTorderelIdentities, int rowCount)
         {
             this.selectedIdentifiers = selectedTorderelIdentities;
+            this.Services.Get<ISelectedIdentifiersExchanger>(true)
+                .SendSelectedIdentifiers(IamTargetWorkItems.IdentityManagement, selectedTorderelIdentities);
             this.Activate("TorderelIdentity", new Dictionary<string, string> { { "Identifiers", string.Join(";", selectedTorderelIdentities) }, { "RowCount", rowCount.ToString() } });
         }
 

@@ -1,9 +1,11 @@
 /*
  * The rights administration's main tab: its pages (users, resources, online) are tab pages of the
- * workspace "tabWorkspacePolicy"; choosing one switches the main work item to it.
+ * workspace "tabWorkspacePolicy"; choosing one switches the main work item to it and has the
+ * commands' status asked anew.
  */
 using System;
 using System.Windows.Forms;
+using Torderel.Framework.ActionModel;
 using Torderel.Framework.ObjectBuilder;
 using Torderel.Framework.PresentationModel.SmartParts;
 using Torderel.Framework.PresentationModel.Workspaces;
@@ -30,6 +32,9 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Presentation
         [Dependency]
         public IMainWorkItem MainWorkItem { get; set; }
 
+        [ServiceDependency]
+        public IActionManager ActionManager { get; set; }
+
         private void OnSelectedIndexChanged(object sender, EventArgs e)
         {
             // The pages select themselves while the tab is built; the main work item records the
@@ -37,6 +42,7 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Presentation
             if (this.WorkItem.State["Torderel.Security.AccessManagement.SelectedTabe"] != null && this.tabWorkspacePolicy.SelectedTab != null)
             {
                 this.MainWorkItem.SetSelectedTabe(this.tabWorkspacePolicy.SelectedTab.Text);
+                this.ActionManager.QueryStatus();
             }
         }
     }

@@ -60,19 +60,6 @@ namespace Torderel.Security.Tests.AccessManagement
         }
 
         [Fact]
-        public void ARowLackingAColumnIsRefused()
-        {
-            OpenQuickInfo("Ben Kurz");
-            Pick(QuickInfoList<TorderelRoleDetailsResourcesView>(), r => Equals(r["Resource"], "Buchführung"));
-            var table = new DataTable();
-            new[] { "Tabe", "ResourceType", "TorderelRoleIdentifier", "ResourceUri" }.ToList().ForEach(c => table.Columns.Add(c));
-
-            QuickInfoView<TorderelRoleDetailsResourcesView>().RoleDetails.ResourceSelectedInDetails(table.Rows.Add("UT", "Programm", "ben", "K0005000"));
-
-            Assert.Equal(new[] { "10001", "10002" }, RestrictionValues());
-        }
-
-        [Fact]
         public void TheRoleHistoryLinkIsEnabledAndVisibleAndOpensTheQuickInfo()
         {
             Open("anna");

@@ -65,7 +65,8 @@ namespace Torderel.Security.Tests.AccessManagement
             Assert.Equal("", Selected()["RestrictionValues"]);
 
             Choose("Ben Kurz", "Rechteverwaltung");
-            AnswerOrdinalDialog("Ordinal.New", null, null);
+            Assert.Equal("", AnswerOrdinalDialog("Ordinal.Change", null, null));
+            EffectAfter("Ordinal.Delete");
             Assert.Equal(DBNull.Value, Selected()["Effect"]);
         }
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Torderel.Arbeitsplatz.Core.PlugIns;
+using Torderel.Arbeitsplatz.Presentation.Common;
 using Torderel.Framework.Host;
 using Torderel.Framework.Messages;
 using Torderel.Framework.PlugInModel;
@@ -16,8 +17,10 @@ using Torderel.Security.IdentityManagement.ClientInterfaces.ViewStateExchanger;
 using Torderel.Security.IdentityManagement.DataContracts;
 using Torderel.Security.IdentityManagement.DataContracts.Enumerations;
 using Torderel.Security.IdentityManagement.Messages;
+using Torderel.Security.IdentityManagement.Presentation.IdentityLists;
 using Torderel.Security.Tests.Dcpm;
 using Xunit;
+using Idm = Torderel.Security.IdentityManagement.Presentation;
 
 namespace Torderel.Security.Tests.AccessManagement
 {
@@ -29,7 +32,6 @@ namespace Torderel.Security.Tests.AccessManagement
     {
         private const string ContentPage = "Torderel.Security.AccessManagement.PolicyAdministration.ContentPage";
         private readonly Messages messages = new Messages();
-        private readonly SelectedIdentifiersExchanger exchanger = new SelectedIdentifiersExchanger();
         private DcpmHost host;
         private ShellForm shell;
 
@@ -49,9 +51,15 @@ namespace Torderel.Security.Tests.AccessManagement
         [Fact]
         public void OpensForAPolicyAdminWithTheSubjectChosenInIdentityManagement()
         {
-            exchanger.SendSelectedIdentifiers(IamTargetWorkItems.IdentityManagement, new[] { "ben" });
-
-            Open("anna");
+            Open("anna", null, () =>
+            {
+                ((ObjectProviderManager)host.Root.Services.Get<IObjectProviderManager>(true)).Register(Idm.UIWorkItemEntryPoint.TorderelIdentitiesCommand, TorderelIdentitiesWorkItem.Id);
+                host.Root.WorkItems.AddNew<Idm.UIWorkItemEntryPoint>().Execute(Idm.UIWorkItemEntryPoint.TorderelIdentitiesCommand, null);
+                var identities = (DataGridView)shell.Workspace.SelectedTab.Controls[0].Controls.OfType<IListBrowserSmartPart>().Single().PlatformGrid;
+                DcpmHost.Pump(() => identities.Rows.Count > 0);
+                identities.ClearSelection();
+                identities.Rows.Cast<DataGridViewRow>().Single(row => Equals(row.Cells["Givenname"].Value, "Ben")).Selected = true;
+            });
 
             Assert.Equal("Rechteverwaltung", shell.Workspace.SelectedTab.Text);
             Assert.Equal(new[] { "Benutzer", "Online", "Ressourcen" }, Pages.TabPages.Cast<TabPage>().Select(p => p.Text));
@@ -91,23 +99,34 @@ namespace Torderel.Security.Tests.AccessManagement
 
             Pages.SelectedIndex = 2;
             Application.DoEvents();
+            Assert.False(Command("Rights.Deny").Enabled);
             Pages.SelectedIndex = 1;
             Application.DoEvents();
+            Assert.False(Command("Ordinal.Change").Enabled);
 
             Assert.Equal(6, Rows<ResourceTabeView>("list").Count());
             Assert.Equal(new[] { "Anna Berger PC-ANNA", "Ben Kurz PC-BEN" }, Rows<OnlineTabeView>("list").Select(r => r["Subject"] + " " + r["Computer"]));
         }
 
         [Fact]
-        public void AnIdentityChangedInTheServiceIsReloadedOnTheNextActivation()
+        public void IdentitiesAndGroupsChangedInTheServiceAreReloadedOnTheNextActivation()
         {
             Open("anna");
-            host.Root.Services.Get<IIamManager>(true).SaveTorderelIdentity(new TorderelIdentity { Identifier = "ben", Givenname = "Benjamin", Surname = "Kurz" });
+            Pages.SelectedIndex = 2;
+            Application.DoEvents();
+            var iam = host.Root.Services.Get<IIamManager>(true);
+            iam.SaveTorderelIdentity(new TorderelIdentity { Identifier = "ben", Givenname = "Benjamin", Surname = "Kurz" });
             Assert.Contains("Ben Kurz", Cells<UserTabeViewNew>("list", "Displayname"));
 
-            ((ObjectProviderManager)host.Root.Services.Get<IObjectProviderManager>(true)).Activate(shell.Workspace.SelectedTab.Controls[0]);
-
+            Activate();
             Assert.Equal(new[] { "Anna Berger", "Benjamin Kurz", "Ada Admin" }, Cells<UserTabeViewNew>("list", "Displayname").Take(3));
+
+            var group = iam.GetTorderelGroups().First();
+            group.IdentityAttributes["name", true].Value = "Finanzen";
+            iam.SaveTorderelGroup(group);
+            Activate();
+            Pick((DataGridView)View<ResourceTabeView>().Controls.Find("list", true)[0], r => Equals(r["ResourceId"], "K0006000.Belege"));
+            Assert.Equal(new object[] { "Finanzen" }, Cells<ResourceTabeView>("rights", "Subject"));
         }
 
         [Fact]
@@ -130,11 +149,21 @@ namespace Torderel.Security.Tests.AccessManagement
 
         private TabControl Pages => shell.Workspace.SelectedTab.Controls.Find("tabWorkspacePolicy", true).OfType<TabControl>().Single();
 
+        private ToolStripItem Command(string action)
+        {
+            return shell.Controls.OfType<ToolStrip>().Single(bar => !(bar is MenuStrip)).Items[action];
+        }
+
+        private void Activate()
+        {
+            ((ObjectProviderManager)host.Root.Services.Get<IObjectProviderManager>(true)).Activate(shell.Workspace.SelectedTab.Controls[0]);
+        }
+
         private void Start(string user, bool offline = false, Action<XElement> edit = null)
         {
             host = new DcpmHost(null, user, offline, edit);
             host.Root.Services.Add<IMessageManager>(messages);
-            host.Root.Services.Add<ISelectedIdentifiersExchanger>(exchanger);
+            host.Root.Services.Add<ISelectedIdentifiersExchanger>(new SelectedIdentifiersExchanger());
             host.Root.Services.Get<IPlugInManager>(true).LoadPlugIn(null, "Torderel.Security.IamServer");
             shell = new ShellForm(host.Root);
         }
@@ -145,9 +174,9 @@ namespace Torderel.Security.Tests.AccessManagement
         private void Open(string user, Action<XElement> edit = null, Action arrange = null)
         {
             Start(user, false, edit);
-            arrange?.Invoke();
             ((ObjectProviderManager)host.Root.Services.Get<IObjectProviderManager>(true)).Register(ContentPage, "Torderel.Security.AccessManagement.PolicyAdministration.Workflow.MainWorkItem");
             shell.Show();
+            arrange?.Invoke();
             host.Root.WorkItems.AddNew<UIWorkItemEntryPoint>(typeof(UIWorkItemEntryPoint).FullName).Run();
             OpenPage();
         }

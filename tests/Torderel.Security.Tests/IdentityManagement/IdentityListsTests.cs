@@ -12,6 +12,7 @@ using Torderel.Framework.PlugInModel;
 using Torderel.Framework.Shell;
 using Torderel.Framework.Windows.Controls;
 using Torderel.Framework.WorkItemModel;
+using Torderel.Security.IdentityManagement.ClientInterfaces.ViewStateExchanger;
 using Torderel.Security.IdentityManagement.Globals;
 using Torderel.Security.IdentityManagement.Presentation;
 using Torderel.Security.IdentityManagement.Presentation.IdentityLists;
@@ -142,6 +143,7 @@ namespace Torderel.Security.Tests.IdentityManagement
         {
             host = new DcpmHost(null);
             host.Root.Services.Get<IPlugInManager>(true).LoadPlugIn(null, "Torderel.Security.IamServer");
+            host.Root.Services.Add<ISelectedIdentifiersExchanger>(new SelectedIdentifiersExchanger());
             shell = new ShellForm(host.Root);
             ((ObjectProviderManager)host.Root.Services.Get<IObjectProviderManager>(true)).Register(command, workItemId);
             shell.Show();
