@@ -2,8 +2,8 @@
  * Stand-in for the IAM server's identity management service: the identity providers and the
  * TORDEREL identities with their base identities, held in memory, seeded from the data file's
  * IdentityManagement section (the providers with their endpoints, availability and policy
- * assertions; the settings' values; an identity's error, e.g. IDM29006); its settings also hold the version of the rescue program last
- * created (none at first).
+ * assertions; the settings' values; an identity's error, e.g. IDM29006); its settings also hold the
+ * version of the rescue program last created (none at first).
  */
 using System;
 using System.ComponentModel;

@@ -59,7 +59,7 @@ namespace Torderel.Security.IamServer
                     this.Set(subjectId, resourceId, effect, true);
                 }
                 var right = this.Right(subjectId, resourceId);
-                if (right != null)
+                if (right != null && (oldValues.Any() || newValues.Any()))
                 {
                     right.Elements("Value").Where(v => oldValues.Any(old => old.Value == v.Value)).Remove();
                     right.Add(newValues.Select(value => new XElement("Value", value.Value)));
