@@ -21,23 +21,38 @@ namespace Torderel.Security.IdentityManagement
         /// <summary>
         /// The account the directory is read with; its domain is the directory's server.
         /// </summary>
-        public static NetworkCredential DirectoryCredential => new NetworkCredential(XmlConfigurationManager.Current.GetSetting("Directory/User"),
-            XmlConfigurationManager.Current.GetSetting("Directory/Password"), XmlConfigurationManager.Current.GetSetting("Directory/Server"));
+        public static NetworkCredential DirectoryCredential
+        {
+            get
+            {
+                return new NetworkCredential(XmlConfigurationManager.Current.GetSetting("Directory/User"),
+                    XmlConfigurationManager.Current.GetSetting("Directory/Password"), XmlConfigurationManager.Current.GetSetting("Directory/Server"));
+            }
+        }
 
         /// <summary>
         /// Whether the logged-on user administers the identities.
         /// </summary>
-        public static bool IsIdentityAdmin => IsIamAdmin;
+        public static bool IsIdentityAdmin
+        {
+            get { return IsIamAdmin; }
+        }
 
         /// <summary>
         /// Whether the logged-on user confirms identities.
         /// </summary>
-        public static bool IsIdentityConfirmer => GetIamRole(false).Effective().HasFlag(IamRole.IdentityConfirmer);
+        public static bool IsIdentityConfirmer
+        {
+            get { return GetIamRole(false).Effective().HasFlag(IamRole.IdentityConfirmer); }
+        }
 
         /// <summary>
         /// Whether the logged-on user administers the rights and nothing else.
         /// </summary>
-        public static bool IsPolicyAdminOnly => GetIamRole(false).Effective() == IamRole.PolicyAdmin;
+        public static bool IsPolicyAdminOnly
+        {
+            get { return GetIamRole(false).Effective() == IamRole.PolicyAdmin; }
+        }
 
         /// <summary>
         /// Whether the logged-on user is an IAM user without any role.
@@ -71,7 +86,9 @@ namespace Torderel.Security.IdentityManagement
         {
             get
             {
-                var version = new[] { "3", "1" }.Select(key => Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\PowerShell\" + key + @"\PowerShellEngine", "PowerShellVersion", null) as string).FirstOrDefault(v => v != null);
+                var version = new[] { "3", "1" }.Select(key => Registry.GetValue(
+                    @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\PowerShell\" + key + @"\PowerShellEngine", "PowerShellVersion", null) as string)
+                    .FirstOrDefault(v => v != null);
                 return version == null ? PowerShellVersion.NONE : (PowerShellVersion)int.Parse(version.Split('.')[0]);
             }
         }

@@ -38,12 +38,18 @@ namespace Torderel.Security.IdentityManagement
         /// <summary>
         /// Whether the logged-on user administers the rights (policies).
         /// </summary>
-        public static bool IsPolicyAdmin => GetIamRole(false).Effective().HasFlag(IamRole.PolicyAdmin);
+        public static bool IsPolicyAdmin
+        {
+            get { return GetIamRole(false).Effective().HasFlag(IamRole.PolicyAdmin); }
+        }
 
         /// <summary>
         /// Whether the logged-on user administers IAM.
         /// </summary>
-        public static bool IsIamAdmin => GetIamRole(false).Effective().HasFlag(IamRole.IamAdmin);
+        public static bool IsIamAdmin
+        {
+            get { return GetIamRole(false).Effective().HasFlag(IamRole.IamAdmin); }
+        }
 
         /// <summary>
         /// The account's former Nuko identifier (its attribute "oldNukoKennung"); null when it has none.

@@ -47,11 +47,20 @@ namespace Torderel.Security.IdentityManagement.Presentation.Groups
             }
         }
 
-        public override string ExecuteKey => UIWorkItemEntryPoint.TorderelGroupsCommand;
+        public override string ExecuteKey
+        {
+            get { return UIWorkItemEntryPoint.TorderelGroupsCommand; }
+        }
 
-        protected override string ViewId => "Torderel.Security.IdentityManagement.Presentation.TorderelGroupsView";
+        protected override string ViewId
+        {
+            get { return "Torderel.Security.IdentityManagement.Presentation.TorderelGroupsView"; }
+        }
 
-        private bool IsGroupManager => Utils.GetIamRole(false).Effective().HasFlag(IamRole.TorderelGroupManagement);
+        private bool IsGroupManager
+        {
+            get { return Utils.GetIamRole(false).Effective().HasFlag(IamRole.TorderelGroupManagement); }
+        }
 
         [ActionTarget("File.New")]
         public void AddGroup()

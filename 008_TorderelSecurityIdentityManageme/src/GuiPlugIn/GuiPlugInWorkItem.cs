@@ -51,7 +51,14 @@ namespace Torderel.Security.IdentityManagement.ClientInterfaces.GuiPlugIn
 
         public abstract string IdentityGuiSmartPartTypeCatalogKey { get; }
 
-        public virtual IdentityGuiPlugInView IdentityGuiSmartPartInstance => (IdentityGuiPlugInView)this.Services.Get<ISmartPartManager>(true).AddNewSmartPart(this.IdentityGuiSmartPartTypeCatalogKey, this.IdentityGuiSmartPartTypeCatalogKey, this);
+        public virtual IdentityGuiPlugInView IdentityGuiSmartPartInstance
+        {
+            get
+            {
+                return (IdentityGuiPlugInView)this.Services.Get<ISmartPartManager>(true).AddNewSmartPart(
+                    this.IdentityGuiSmartPartTypeCatalogKey, this.IdentityGuiSmartPartTypeCatalogKey, this);
+            }
+        }
 
         public virtual bool CanAddNew(BaseIdentity baseIdentity)
         {

@@ -39,7 +39,8 @@ namespace Torderel.Security.IdentityManagement.ClientInterfaces.GuiPlugIn
 
     public static class GuiPlugInHelper
     {
-        public static void MapValidationResultToControls(IValidationResultCollection validationResult, bool locked, Control control, ExtendedErrorProvider warningProvider, ExtendedErrorProvider errorProvider, Func<IValidationResult, string> messageMapper)
+        public static void MapValidationResultToControls(IValidationResultCollection validationResult, bool locked, Control control,
+            ExtendedErrorProvider warningProvider, ExtendedErrorProvider errorProvider, Func<IValidationResult, string> messageMapper)
         {
             RemoveErrorProviderText(control, warningProvider, errorProvider);
             SetProvidersForControl(control, locked, validationResult.ToList(), warningProvider, errorProvider, messageMapper);
@@ -59,7 +60,8 @@ namespace Torderel.Security.IdentityManagement.ClientInterfaces.GuiPlugIn
         /// <summary>
         /// Adds the results' messages to the control's warnings (locked) or errors.
         /// </summary>
-        public static void SetProvidersForControl(Control control, bool locked, List<IValidationResult> validationResults, ExtendedErrorProvider warningProvider, ExtendedErrorProvider errorProvider, Func<IValidationResult, string> messageMapper)
+        public static void SetProvidersForControl(Control control, bool locked, List<IValidationResult> validationResults,
+            ExtendedErrorProvider warningProvider, ExtendedErrorProvider errorProvider, Func<IValidationResult, string> messageMapper)
         {
             var provider = locked ? warningProvider : errorProvider;
             var messages = new[] { provider.GetError(control) }.Concat(validationResults.Select(messageMapper)).Where(message => !string.IsNullOrEmpty(message));

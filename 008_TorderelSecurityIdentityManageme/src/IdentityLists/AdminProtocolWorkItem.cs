@@ -27,9 +27,15 @@ namespace Torderel.Security.IdentityManagement.Presentation.IdentityLists
         [EventPublication(PrintTopic, PublicationScope.WorkItem)]
         public event EventHandler Print;
 
-        public override string ExecuteKey => UIWorkItemEntryPoint.AdminProtocolCommand;
+        public override string ExecuteKey
+        {
+            get { return UIWorkItemEntryPoint.AdminProtocolCommand; }
+        }
 
-        protected override string ViewId => AdminProtocolView.Id;
+        protected override string ViewId
+        {
+            get { return AdminProtocolView.Id; }
+        }
 
         public bool EditSearch
         {

@@ -15,11 +15,20 @@ namespace Torderel.Security.IdentityManagement.Presentation.IdentityLists
     {
         public const string Id = "Torderel.Security.IdentityManagement.Presentation.IdentityLists.DataCenterBaseIdentitiesWorkItem";
 
-        public override string ExecuteKey => UIWorkItemEntryPoint.DataCenterBaseIdentitiesCommand;
+        public override string ExecuteKey
+        {
+            get { return UIWorkItemEntryPoint.DataCenterBaseIdentitiesCommand; }
+        }
 
-        protected override string ViewId => DataCenterBaseIdentitiesView.Id;
+        protected override string ViewId
+        {
+            get { return DataCenterBaseIdentitiesView.Id; }
+        }
 
-        protected override ProviderIdentifier NewAccountProvider => new ProviderIdentifier { ProviderType = ProviderType.DataCenter };
+        protected override ProviderIdentifier NewAccountProvider
+        {
+            get { return new ProviderIdentifier { ProviderType = ProviderType.DataCenter }; }
+        }
 
         public override object LoadDataAsync(object promptUiBeforeLoadDataResult, CompanyStructuresDetails companyStructuresDetails, CancellationToken cancellationToken)
         {

@@ -47,7 +47,10 @@ namespace Torderel.Security.IdentityManagement.Presentation.IdentityLists
 
         protected FlowLayoutPanel Bar { get; } = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
 
-        protected int VisibleRowCount => this.Grid.GetVisibleRows(0).Count;
+        protected int VisibleRowCount
+        {
+            get { return this.Grid.GetVisibleRows(0).Count; }
+        }
 
         /// <summary>
         /// The values of the column in the selected rows.

@@ -21,11 +21,20 @@ namespace Torderel.Security.IdentityManagement.Presentation.IdentityLists
 
         private IList<IdentityProviderInfo> providers;
 
-        public override string ExecuteKey => UIWorkItemEntryPoint.BaseIdentitiesCommand;
+        public override string ExecuteKey
+        {
+            get { return UIWorkItemEntryPoint.BaseIdentitiesCommand; }
+        }
 
-        protected override string ViewId => ProviderBaseIdentitiesView.Id;
+        protected override string ViewId
+        {
+            get { return ProviderBaseIdentitiesView.Id; }
+        }
 
-        protected override ProviderIdentifier NewAccountProvider => this.providers[0].ProviderIdentifier;
+        protected override ProviderIdentifier NewAccountProvider
+        {
+            get { return this.providers[0].ProviderIdentifier; }
+        }
 
         public override void Show(string workspaceKey)
         {

@@ -26,9 +26,15 @@ namespace Torderel.Security.IdentityManagement.Presentation.IdentityLists
 
         private IList<string> selectedIdentifiers = new List<string>();
 
-        public override string ExecuteKey => UIWorkItemEntryPoint.TorderelIdentitiesCommand;
+        public override string ExecuteKey
+        {
+            get { return UIWorkItemEntryPoint.TorderelIdentitiesCommand; }
+        }
 
-        protected override string ViewId => TorderelIdentitiesView.Id;
+        protected override string ViewId
+        {
+            get { return TorderelIdentitiesView.Id; }
+        }
 
         public bool ViewGroupField
         {
@@ -40,7 +46,10 @@ namespace Torderel.Security.IdentityManagement.Presentation.IdentityLists
             set { this.State[StateKeys.EditSearch] = value; }
         }
 
-        private IIdentityManager IdentityService => this.Services.Get<IIdentityManager>(true);
+        private IIdentityManager IdentityService
+        {
+            get { return this.Services.Get<IIdentityManager>(true); }
+        }
 
         public void ActivateSelectedObject(IList<string> selectedTorderelIdentities, int rowCount)
         {

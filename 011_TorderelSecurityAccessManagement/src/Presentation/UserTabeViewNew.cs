@@ -56,7 +56,8 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Presentation
                 foreach (DataRow resource in overview.Tables["Resources"].Rows)
                 {
                     var right = overview.Tables["Rights"].Rows.Cast<DataRow>().FirstOrDefault(r => Equals(r["SubjectId"], subject["SubjectId"]) && Equals(r["ResourceId"], resource["ResourceId"]));
-                    rights.Rows.Add(subject["SubjectId"], subject["Displayname"], resource["ResourceId"], resource["Displayname"], resource["ResourcePath"], right?["Effect"], right?["RestrictionValues"], resource["InvalidRight"]);
+                    rights.Rows.Add(subject["SubjectId"], subject["Displayname"], resource["ResourceId"], resource["Displayname"],
+                        resource["ResourcePath"], right?["Effect"], right?["RestrictionValues"], resource["InvalidRight"]);
                 }
             }
             return rights;

@@ -10,15 +10,30 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Data
 {
     public partial class PolicyOverview
     {
-        public DataTable Messages => this.Tables["Messages"];
+        public DataTable Messages
+        {
+            get { return this.Tables["Messages"]; }
+        }
 
-        public TorderelRoleCommonUserTabeDataTable TorderelRoleCommonUserTabe => (TorderelRoleCommonUserTabeDataTable)this.Tables["TorderelRoleCommonUserTabe"];
+        public TorderelRoleCommonUserTabeDataTable TorderelRoleCommonUserTabe
+        {
+            get { return (TorderelRoleCommonUserTabeDataTable)this.Tables["TorderelRoleCommonUserTabe"]; }
+        }
 
-        public TorderelRoleSubjectsUserTabeDataTable TorderelRoleSubjectsUserTabe => (TorderelRoleSubjectsUserTabeDataTable)this.Tables["TorderelRoleSubjectsUserTabe"];
+        public TorderelRoleSubjectsUserTabeDataTable TorderelRoleSubjectsUserTabe
+        {
+            get { return (TorderelRoleSubjectsUserTabeDataTable)this.Tables["TorderelRoleSubjectsUserTabe"]; }
+        }
 
-        public TorderelRoleBaseRulesUserTabeDataTable TorderelRoleBaseRulesUserTabe => (TorderelRoleBaseRulesUserTabeDataTable)this.Tables["TorderelRoleBaseRulesUserTabe"];
+        public TorderelRoleBaseRulesUserTabeDataTable TorderelRoleBaseRulesUserTabe
+        {
+            get { return (TorderelRoleBaseRulesUserTabeDataTable)this.Tables["TorderelRoleBaseRulesUserTabe"]; }
+        }
 
-        public TorderelRoleHistoryUserTabeDataTable TorderelRoleHistoryUserTabe => (TorderelRoleHistoryUserTabeDataTable)this.Tables["TorderelRoleHistoryUserTabe"];
+        public TorderelRoleHistoryUserTabeDataTable TorderelRoleHistoryUserTabe
+        {
+            get { return (TorderelRoleHistoryUserTabeDataTable)this.Tables["TorderelRoleHistoryUserTabe"]; }
+        }
 
         public void NewMessagesRow(string messageId, MessageSeverity severity)
         {

@@ -23,13 +23,25 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Data
             this.Tables.Add(new TorderelRoleHistoryUserTabeDataTable());
         }
 
-        public DataTable Subjects => this.Tables["Subjects"];
+        public DataTable Subjects
+        {
+            get { return this.Tables["Subjects"]; }
+        }
 
-        public DataTable Resources => this.Tables["Resources"];
+        public DataTable Resources
+        {
+            get { return this.Tables["Resources"]; }
+        }
 
-        public DataTable Rights => this.Tables["Rights"];
+        public DataTable Rights
+        {
+            get { return this.Tables["Rights"]; }
+        }
 
-        public DataTable Online => this.Tables["Online"];
+        public DataTable Online
+        {
+            get { return this.Tables["Online"]; }
+        }
 
         private static DataTable Table(string name, params string[] columns)
         {

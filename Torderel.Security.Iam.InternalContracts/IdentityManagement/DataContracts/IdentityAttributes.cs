@@ -10,7 +10,10 @@ namespace Torderel.Security.IdentityManagement.DataContracts
         /// <summary>
         /// The attribute of the name; null when it is missing.
         /// </summary>
-        public IdentityAttribute this[string name] => this[name, false];
+        public IdentityAttribute this[string name]
+        {
+            get { return this[name, false]; }
+        }
 
         /// <summary>
         /// The attribute of the name; a missing one is added when <paramref name="create"/> is set, otherwise null.
