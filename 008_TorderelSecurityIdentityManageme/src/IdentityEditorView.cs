@@ -1,6 +1,7 @@
 /*
- * The identity editor's dialog: a provider plug-in's view above the OK and Cancel buttons; OK
- * reports that the account is to be saved.
+ * The identity editor's dialog: a provider plug-in's view above the OK and Cancel buttons; closing
+ * it with OK (its own button or one of the plug-in's) saves the account, and stays open when the
+ * account cannot be saved.
  */
 using System;
 using System.Drawing;
@@ -13,12 +14,13 @@ namespace Torderel.Security.IdentityManagement.Presentation
     public class IdentityEditorView : UserControl, ISmartPartInfoProvider
     {
         private readonly WindowSmartPartInfo info;
+        private readonly Func<bool> save;
 
-        public IdentityEditorView(Control plugInView, string title)
+        public IdentityEditorView(Control plugInView, string title, Func<bool> save)
         {
+            this.save = save;
             var ok = new Button { Name = "OK", Text = Resource.Ok, DialogResult = DialogResult.OK };
             var cancel = new Button { Name = "Cancel", Text = Resource.Cancel, DialogResult = DialogResult.Cancel };
-            ok.Click += (sender, e) => this.Saved?.Invoke(this, EventArgs.Empty);
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true };
             buttons.Controls.AddRange(new Control[] { cancel, ok });
             plugInView.Dock = DockStyle.Fill;
@@ -28,11 +30,16 @@ namespace Torderel.Security.IdentityManagement.Presentation
             this.info = new WindowSmartPartInfo { Title = title, AcceptButton = ok, CancelButton = cancel, MinimumSize = new Size(600, 400) };
         }
 
-        public event EventHandler Saved;
-
         public ISmartPartInfo GetSmartPartInfo(Type smartPartInfoType)
         {
             return smartPartInfoType.IsInstanceOfType(this.info) ? this.info : null;
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            var form = this.FindForm();
+            form.FormClosing += (sender, args) => args.Cancel = form.DialogResult == DialogResult.OK && !this.save();
         }
     }
 }

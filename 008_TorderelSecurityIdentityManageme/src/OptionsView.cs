@@ -18,7 +18,7 @@ namespace Torderel.Security.IdentityManagement.Presentation
     {
         private readonly OptionsController controller;
         private readonly Panel fields = new Panel { Dock = DockStyle.Fill, AutoScroll = true };
-        private readonly ErrorProvider errors = new ErrorProvider();
+        internal readonly ErrorProvider errors = new ErrorProvider();
         private readonly WindowSmartPartInfo info;
 
         public OptionsView(OptionsController controller, Func<IValidationResultCollection> save)
@@ -32,7 +32,14 @@ namespace Torderel.Security.IdentityManagement.Presentation
             this.Add(nameof(controller.MultiDomainEnvironment), new CheckBox(), "Checked", nameof(controller.SwitchSingleMultiDomainVisible));
             this.Add(nameof(controller.AutomaticTorderelUserCreationAllowed), new CheckBox(), "Checked", nameof(controller.AutomaticTorderelUserCreationAllowedVisible));
             this.Add(nameof(controller.NukoSync), new CheckBox(), "Checked", nameof(controller.NukoSyncVisible));
-            this.Add(nameof(controller.DefaultNukoRightsLogic), new ComboBox { DataSource = controller.NukoRightLogicTable, ValueMember = "Value", DisplayMember = "Text", DropDownStyle = ComboBoxStyle.DropDownList }, "SelectedValue", nameof(controller.DefaultNukoRightsLogicVisible));
+            var defaultNukoRightsLogic = new ComboBox
+            {
+                DataSource = controller.NukoRightLogicTable,
+                ValueMember = "Value",
+                DisplayMember = "Text",
+                DropDownStyle = ComboBoxStyle.DropDownList
+            };
+            this.Add(nameof(controller.DefaultNukoRightsLogic), defaultNukoRightsLogic, "SelectedValue", nameof(controller.DefaultNukoRightsLogicVisible));
             this.Add(nameof(controller.AdReadOnly), new CheckBox(), "Checked", nameof(controller.AdReadOnlyVisible));
             this.Add(nameof(controller.NewWindowsProvider), new CheckBox(), "Checked", nameof(controller.NewWindowsProviderVisible));
             this.Add(nameof(controller.MoreThanOneEoDatapath), new CheckBox(), "Checked", nameof(controller.MoreThanOneEoDatapathVisible));

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Torderel.Framework.Messages;
 using Torderel.Framework.MicroParts.ItemSelector;
@@ -35,16 +34,20 @@ namespace Torderel.Security.Tests.IdentityManagement
         [InlineData("", "KanzleiOU DATEVOU", "cn=DATEVOU,dc=example,dc=com")]
         [InlineData("", "KanzleiOU", "cn=KanzleiOU,dc=example,dc=com")]
         [InlineData("", "", "cn=Users,dc=example,dc=com")]
-        public void NewAccountGetsTheContainerTheUniversalGroupAndAPasswordChange(string additionalContainer, string containers, string container)
+        public void NewAccountGetsTheLogOnNameTheContainerTheUniversalGroupAndAPasswordChange(string additionalContainer, string containers, string container)
         {
             Start("anna", settings => settings.AdditionalParentContainer = additionalContainer,
                 string.Concat(containers.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(name => "\ndn: cn=" + name + ",dc=example,dc=com\nobjectClass: container\ncn: " + name + "\n")));
-            DcpmHost.OnIdle(() => Open<IdentityEditorView>(), editor => Click(editor, "OK"));
+            DcpmHost.OnIdle(() => Open<IdentityEditorView>(), editor =>
+            {
+                Enter(new[] { editor.Controls.Find("logOnName", true)[0] }, "bkurz");
+                Click(editor, "OK");
+            });
 
             entryPoint.Execute(UIWorkItemEntryPoint.WindowsNetworkIdentityCommand, new object[] { "ben" });
 
             var account = Iam.GetBaseIdentities(Provider).Single(a => a.LinkedTo == "ben");
-            Assert.Equal(new object[] { container, "Staff", true, true }, new object[] { account.GetStringValue("container"), account.GetStringValue("groupsToAdd"), account.GetBooleanValue("userMustChangePassword"), account.IamIdentityState });
+            Assert.Equal(new object[] { "bkurz", container, "Staff", true, true }, new object[] { account.GetStringValue("logonname"), account.GetStringValue("container"), account.GetStringValue("groupsToAdd"), account.GetBooleanValue("userMustChangePassword"), account.IamIdentityState });
         }
 
         [Fact]
@@ -59,51 +62,49 @@ namespace Torderel.Security.Tests.IdentityManagement
         }
 
         [Theory]
-        [InlineData("anna", typeof(ItemSelectorHorizontalGridSmartPart))]
-        [InlineData("ben", typeof(ReadonlyGroupsModalView))]
-        public void GroupsTabIsASelectorForAnIdentityAdminAndReadOnlyOtherwise(string user, Type shown)
+        [InlineData("anna", typeof(ItemSelectorHorizontalGridSmartPart), "OK")]
+        [InlineData("ben", typeof(ReadonlyGroupsModalView), "okBtn")]
+        public void GroupsTabIsASelectorForAnIdentityAdminAndReadOnlyOtherwiseAndItsOkSavesTheEditor(string user, Type shown, string ok)
         {
             Start(user);
             Control groups = null;
             IEnumerable<string> rows = null;
             DcpmHost.OnIdle(() => Open<IdentityEditorView>(), editor =>
             {
+                Enter(new[] { editor.Controls.Find("container", true)[0] }, "CN=Archive,OU=Staff,DC=example,DC=com");
                 groups = ShowGroups(editor).Controls[0];
                 var grids = Descendants(groups).OfType<DataGridView>().ToList();
                 rows = Rows(grids.FirstOrDefault(grid => grid.Name == "target") ?? grids.First()).OrderBy(row => row);
-                Click(editor, "Cancel");
+                Click(editor, ok);
             });
 
             entryPoint.Execute(UIWorkItemEntryPoint.WindowsNetworkIdentityCommand, new object[] { "anna" });
 
             Assert.IsType(shown, groups);
             Assert.Equal(new[] { "Accounting", "Staff" }, rows);
+            Assert.Equal("CN=Archive,OU=Staff,DC=example,DC=com", Stored("container"));
         }
 
         [Fact]
-        public void MovingGroupsUpdatesAndValidatesTheAssignedGroups()
+        public void OkRefusesAnAccountWithoutTheUniversalGroupAndSavesTheMovedGroups()
         {
             Start("anna");
-            var errors = new List<string>();
+            string refused = null;
             DcpmHost.OnIdle(() => Open<IdentityEditorView>(), editor =>
             {
-                var deck = ShowGroups(editor);
-                var view = (WinNetzTabPageGroupView)deck.Parent.Parent.Parent;
-                var errorProvider = (ErrorProvider)typeof(WinNetzTabPageGroupView).GetField("ErrorProvider", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
-                foreach (var move in new[] { "target Staff remove", "source Staff add", "target Accounting remove" }.Select(m => m.Split(' ')))
-                {
-                    var grid = (DataGridView)editor.Controls.Find(move[0], true)[0];
-                    grid.Rows.Cast<DataGridViewRow>().ToList().ForEach(row => row.Selected = (string)row.Cells[0].Value == move[1]);
-                    Click(editor, move[2]);
-                    errors.Add(errorProvider.GetError(deck));
-                }
+                ShowGroups(editor);
+                Move(editor, "target", "Staff", "remove");
+                Click(editor, "OK");
+                refused = Stored("groups");
+                Move(editor, "source", "Staff", "add");
+                Move(editor, "target", "Accounting", "remove");
                 Click(editor, "OK");
             });
 
             entryPoint.Execute(UIWorkItemEntryPoint.WindowsNetworkIdentityCommand, null);
 
-            Assert.Equal(new[] { "Das Konto muss Mitglied der universellen Gruppe bleiben.", string.Empty, string.Empty }, errors);
-            Assert.Equal("Staff", Iam.GetBaseIdentities(Provider).Single(a => a.LinkedTo == "anna").GetStringValue("groups"));
+            Assert.Equal(new[] { "Torderel.Security.IdentityManagement.UniversalGroupNotAssigned" }, messages.Shown);
+            Assert.Equal(new[] { "Staff:Accounting", "Staff" }, new[] { refused, Stored("groups") });
         }
 
         [Theory]
@@ -131,11 +132,10 @@ namespace Torderel.Security.Tests.IdentityManagement
             string[] errors = null;
             DcpmHost.OnIdle(() => Open<OptionsView>(), view =>
             {
-                var errorProvider = (ErrorProvider)typeof(OptionsView).GetField("errors", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
                 var fields = new[] { "ParentContainer", "UniversalGroupName", "LdapFilter" }.Select(name => view.Controls.Find(name, true)[0]).ToList();
                 Enter(fields, "Users", "Unbekannt", "department=Kanzlei");
                 Click(view, "OK");
-                errors = fields.Select(errorProvider.GetError).ToArray();
+                errors = fields.Select(view.errors.GetError).ToArray();
                 Enter(fields, "cn=Users,dc=example,dc=com", "Accounting", "(department=Kanzlei)(l=Berlin)");
                 Click(view, "OK");
             });
@@ -188,6 +188,21 @@ namespace Torderel.Security.Tests.IdentityManagement
             var deck = editor.Controls.Find("winNetzTabPageGroupDeckWorkspace", true)[0];
             DcpmHost.Pump(() => deck.Controls.Count > 0);
             return deck;
+        }
+
+        private string Stored(string attribute)
+        {
+            return Iam.GetBaseIdentities(Provider).Single(a => a.LinkedTo == "anna").GetStringValue(attribute);
+        }
+
+        /// <summary>
+        /// Selects the group in the list and presses the button that moves it.
+        /// </summary>
+        private static void Move(Control editor, string list, string group, string button)
+        {
+            var grid = (DataGridView)editor.Controls.Find(list, true)[0];
+            grid.Rows.Cast<DataGridViewRow>().ToList().ForEach(row => row.Selected = (string)row.Cells[0].Value == group);
+            Click(editor, button);
         }
 
         private static IEnumerable<Control> Descendants(Control control)

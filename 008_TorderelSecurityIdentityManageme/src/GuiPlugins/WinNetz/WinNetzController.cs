@@ -64,14 +64,42 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
         /// <summary>
         /// The members shown as warnings, as the user cannot change them: the groups while input is disabled.
         /// </summary>
-        public ICollection<string> LockedProperties => this.InputEnabled ? new string[0] : new[] { nameof(this.AssignedGroups), nameof(this.GroupNameUniversalUnchecked) };
+        public ICollection<string> LockedProperties
+        {
+            get
+            {
+                return this.InputEnabled ? new string[0] : new[] { nameof(this.AssignedGroups), nameof(this.GroupNameUniversalUnchecked) };
+            }
+        }
 
-        public Func<IValidationResult, string> ValidationMessageMapper => result => Resource.ResourceManager.GetString(result.MessageId);
+        public Func<IValidationResult, string> ValidationMessageMapper
+        {
+            get
+            {
+                return result => Resource.ResourceManager.GetString(result.MessageId);
+            }
+        }
 
         /// <summary>
         /// Whether the provider's policy makes the directory read-only.
         /// </summary>
-        public bool ConfigFileAdReadonly => this.ProviderInfo?.ProviderSpecificData?.ProviderPolicy?.PolicyAssertions?.Any(assertion => assertion.Name == "AdReadOnly" && Convert.ToBoolean(assertion.Value)) == true;
+        public bool ConfigFileAdReadonly
+        {
+            get
+            {
+                return this.ProviderInfo?.ProviderSpecificData?.ProviderPolicy?.PolicyAssertions?.Any(
+                    assertion => assertion.Name == "AdReadOnly" && Convert.ToBoolean(assertion.Value)) == true;
+            }
+        }
+
+        /// <summary>
+        /// The account's logon name.
+        /// </summary>
+        public string LogOnName
+        {
+            get { return this.BaseIdentity.GetStringValue("logonname"); }
+            set { this.BaseIdentity.SetAttribute(this.ProviderInfo, "logonname", value); }
+        }
 
         public bool UserMustChangePassword
         {
@@ -97,16 +125,34 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
             set { this.BaseIdentity.IamIdentityState = value; }
         }
 
-        public IEnumerable<string> ParentContainerList => this.State["ParentContainerList"] as IEnumerable<string> ?? new string[0];
+        public IEnumerable<string> ParentContainerList
+        {
+            get
+            {
+                return this.State["ParentContainerList"] as IEnumerable<string> ?? new string[0];
+            }
+        }
 
         /// <summary>
         /// The universal group, if the directory has it.
         /// </summary>
-        public string GroupNameUniversal => this.State["GroupNameUniversal"] as string;
+        public string GroupNameUniversal
+        {
+            get
+            {
+                return this.State["GroupNameUniversal"] as string;
+            }
+        }
 
         [CustomValidator(typeof(WinNetzValidator), nameof(WinNetzValidator.GroupExists), CustomValidationCreationType.Customized,
             ValidationNullable = true, ValidationMessageId = "Torderel.Security.IdentityManagement.UniversalGroupUnknown")]
-        public string GroupNameUniversalUnchecked => this.State["GroupNameUniversalUnchecked"] as string;
+        public string GroupNameUniversalUnchecked
+        {
+            get
+            {
+                return this.State["GroupNameUniversalUnchecked"] as string;
+            }
+        }
 
         public IList<IdentityAttributeInfo> VisibleAttributes { get; } = new List<IdentityAttributeInfo>
         {
@@ -117,22 +163,46 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
         /// <summary>
         /// The logon names of the groups queued for a new account.
         /// </summary>
-        public IEnumerable<string> AssignedGroupsToAdd => this.Names("groupsToAdd");
+        public IEnumerable<string> AssignedGroupsToAdd
+        {
+            get
+            {
+                return this.Names("groupsToAdd");
+            }
+        }
 
         /// <summary>
         /// The logon names of the assigned groups.
         /// </summary>
-        public IEnumerable<string> SelectedGroups => this.Names("groups").Union(this.AssignedGroupsToAdd, StringComparer.OrdinalIgnoreCase);
+        public IEnumerable<string> SelectedGroups
+        {
+            get
+            {
+                return this.Names("groups").Union(this.AssignedGroupsToAdd, StringComparer.OrdinalIgnoreCase);
+            }
+        }
 
         /// <summary>
         /// The assigned groups, with their directory attributes.
         /// </summary>
         [CustomValidator(typeof(WinNetzValidator), nameof(WinNetzValidator.UniversalGroupAssigned), CustomValidationCreationType.Customized,
             ValidationMessageId = "Torderel.Security.IdentityManagement.UniversalGroupNotAssigned")]
-        public IEnumerable<BaseIdentity> AssignedGroups => this.SelectedGroups.Select(name => this.AllAdGroups.FirstOrDefault(group => string.Equals(group.IamLogOnName, name, StringComparison.OrdinalIgnoreCase))
-            ?? new BaseIdentity { IamLogOnName = name }).ToList();
+        public IEnumerable<BaseIdentity> AssignedGroups
+        {
+            get
+            {
+                return this.SelectedGroups.Select(name => this.AllAdGroups.FirstOrDefault(group => string.Equals(group.IamLogOnName, name, StringComparison.OrdinalIgnoreCase))
+                    ?? new BaseIdentity { IamLogOnName = name }).ToList();
+            }
+        }
 
-        public IEnumerable<BaseIdentity> AllAdGroups => this.allAdGroups.Value;
+        public IEnumerable<BaseIdentity> AllAdGroups
+        {
+            get
+            {
+                return this.allAdGroups.Value;
+            }
+        }
 
         public void AssignedGroupAdded(BaseIdentity group)
         {

@@ -289,9 +289,8 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
                 else if (Utils.IsIdentityAdmin)
                 {
                     // The only path that starts the editable selector. It configures and runs the
-                    // selector, then fills it once.
+                    // selector but does not fill it; FillItemSelectorData does that.
                     this.LoadItemSelectorWorkItem();
-                    this.LoadAndFillData();
                 }
                 else
                 {

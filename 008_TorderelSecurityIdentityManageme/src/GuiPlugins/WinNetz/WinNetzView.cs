@@ -1,9 +1,10 @@
 /*
  * The Windows-network plug-in's view (catalog key "…Presentation.WinNetzView"): the tabs of the
  * directory account the plug-in work item edits, Common (logon name, container and whether the
- * password must be changed) and Groups (the groups tab page). It builds the plug-in's controller
- * for the account (its input is enabled unless the directory is read-only) and tells it the active
- * tab, so that a tab page sets itself up when it is first shown.
+ * password must be changed; the logon name is entered for a new account only) and Groups (the
+ * groups tab page). It builds the plug-in's controller for the account (its input is enabled unless
+ * the directory is read-only) and tells it the active tab, so that a tab page sets itself up when it
+ * is first shown; the groups tab page then loads its data.
  */
 using System.Drawing;
 using System.Linq;
@@ -29,7 +30,9 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
             controller.InputEnabled = !controller.IdentityManager.Settings.AdReadOnly;
             var common = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, Padding = new Padding(10) };
             common.Controls.Add(new Label { Text = Resource.LogOnName, AutoSize = true });
-            common.Controls.Add(new TextBox { Name = "logOnName", Text = controller.BaseIdentity.GetStringValue("logonname"), ReadOnly = true, Width = 400 });
+            var logOnName = new TextBox { Name = "logOnName", ReadOnly = controller.BaseIdentity.Identifier != null, Width = 400 };
+            logOnName.DataBindings.Add("Text", controller, nameof(controller.LogOnName), false, DataSourceUpdateMode.OnPropertyChanged);
+            common.Controls.Add(logOnName);
             common.Controls.Add(new Label { Text = Resource.Container, AutoSize = true });
             var container = new ComboBox { Name = "container", Width = 400, Enabled = controller.InputEnabled };
             container.Items.AddRange(new[] { controller.ParentContainerName }.Concat(controller.ParentContainerList).Where(name => !string.IsNullOrEmpty(name)).Distinct().ToArray());
@@ -49,6 +52,11 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
             {
                 controller.ActiveTabPage = (WinNetzTabPage)tabs.SelectedIndex;
                 tabs.SelectedTab.Invalidate(true);
+                if (controller.ActiveTabPage == WinNetzTabPage.Groups)
+                {
+                    groups.Refresh();
+                    groups.LoadAndFillData();
+                }
             };
             this.Controls.Add(tabs);
             this.Size = new Size(720, 480);

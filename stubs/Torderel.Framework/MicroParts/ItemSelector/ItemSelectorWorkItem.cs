@@ -108,8 +108,15 @@ namespace Torderel.Framework.MicroParts.ItemSelector
             this.Columns.Add(new HierarchicalColumn { Path = path, Caption = caption, Hidden = hidden });
         }
 
+        /// <summary>
+        /// Sorts the items by the column's values; a list without that column stays as it is.
+        /// </summary>
         internal void SortBy(int columnIndex)
         {
+            if (columnIndex >= this.Columns.Count)
+            {
+                return;
+            }
             var sorted = this.OrderBy(item => Convert.ToString(item.GetValue(this.Columns[columnIndex].Path)), StringComparer.CurrentCultureIgnoreCase).ToList();
             this.Clear();
             sorted.ForEach(this.Add);

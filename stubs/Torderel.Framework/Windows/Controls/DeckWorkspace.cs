@@ -1,6 +1,6 @@
 /*
- * Stand-in for the host framework's deck workspace: shows one smart part at a time, under its
- * caption (Text); it is hidden until it shows one.
+ * Stand-in for the host framework's deck workspace: shows one smart part at a time, without a
+ * caption; it is hidden until it shows one.
  */
 using System;
 using System.Windows.Forms;
@@ -9,7 +9,7 @@ using Torderel.Framework.WorkItemModel;
 
 namespace Torderel.Framework.Windows.Controls
 {
-    public class DeckWorkspace : GroupBox, IWorkspace
+    public class DeckWorkspace : Panel, IWorkspace
     {
         public event EventHandler<WorkspaceEventArgs> SmartPartClosed;
 
