@@ -54,6 +54,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
                 tabs.SelectedTab.Invalidate(true);
                 if (controller.ActiveTabPage == WinNetzTabPage.Groups)
                 {
+                    // Painting sets the tab page up (once), then its data is loaded (once).
                     groups.Refresh();
                     groups.LoadAndFillData();
                 }
