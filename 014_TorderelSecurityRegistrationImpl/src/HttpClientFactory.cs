@@ -84,10 +84,10 @@ namespace Torderel.Security.Registration.Implementation
             try
             {
                 string userName = settingsReader.GetAuthenticationRzId();
-                // The Basic credentials are the RzId, a colon and a fixed literal, encoded as
-                // ASCII and then as Base64 below; each non-ASCII character in the RzId becomes a
+                // The Basic credentials are the RzId, a colon and its password from the settings,
+                // encoded as ASCII and then as Base64 below; each non-ASCII character becomes a
                 // question mark in that encoding.
-                byte[] byteArray = Encoding.ASCII.GetBytes(string.Format("{0}:test", userName));
+                byte[] byteArray = Encoding.ASCII.GetBytes(string.Format("{0}:{1}", userName, settingsReader.GetAuthenticationPassword()));
                 httpClient = new HttpClientAdapter();
                 httpClient.BaseAddress = settingsReader.GetUriFromFile();
                 httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));

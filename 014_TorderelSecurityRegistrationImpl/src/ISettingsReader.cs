@@ -1,5 +1,5 @@
 /*
- * Gives the service address, sign-in method and data-centre ID.
+ * Gives the service address, sign-in method, data-centre ID and its password.
  */
 namespace Torderel.Security.Registration.Implementation
 {
@@ -12,5 +12,7 @@ namespace Torderel.Security.Registration.Implementation
     AuthenticationType GetAuthenticationType();
 
     string GetAuthenticationRzId();
+
+    string GetAuthenticationPassword();
   }
 }

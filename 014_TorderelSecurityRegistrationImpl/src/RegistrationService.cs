@@ -347,8 +347,13 @@ namespace Torderel.Security.Registration.Implementation
             long tendantId = 0;
             string response = String.Empty;
             // A null Location header, or one without path segments, leaves the string empty; that
-            // fails to parse and yields 0.
+            // fails to parse and yields 0. A relative Location is read against the request's
+            // address.
             var valueList = httpResponseMessage.Headers.Location;
+            if (valueList != null && !valueList.IsAbsoluteUri)
+            {
+                valueList = new Uri(httpResponseMessage.RequestMessage.RequestUri, valueList);
+            }
             if (valueList != null && valueList.Segments.Length > 0)
             {
                 // For example, a Location path /v1/tenants/4711 has the segments /, v1/, tenants/

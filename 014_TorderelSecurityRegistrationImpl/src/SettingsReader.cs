@@ -1,7 +1,7 @@
 /*
- * Builds the registration service address, the sign-in method and the data-centre ID from an XML
- * file in the assembly's folder, and falls back to built-in constants when the file or an entry is
- * missing. The constructor resolves the file path once. Each getter then checks for the file and
+ * Builds the registration service address, the sign-in method, the data-centre ID and its
+ * password from an XML file in the assembly's folder, and falls back to built-in constants when the
+ * file or an entry is missing. The constructor resolves the file path once. Each getter then checks for the file and
  * reloads it itself, so a change to the file shows on the next call. The getters keep no parsed
  * state between calls and can be called in any order.
  */
@@ -150,6 +150,24 @@ namespace Torderel.Security.Registration.Implementation
       }
 
       return rzId;
+    }
+
+    /// <summary>
+    /// Gets the password of the user RZ ID from the settings file.
+    /// </summary>
+    /// <returns>The password.</returns>
+    public string GetAuthenticationPassword()
+    {
+      string password = string.Empty;
+
+      if (File.Exists(this.settingsFilePath))
+      {
+        var doc = XDocument.Load(this.settingsFilePath);
+
+        password = doc.Root?.Element("authenticationPassword")?.Value;
+      }
+
+      return password;
     }
     #endregion
 

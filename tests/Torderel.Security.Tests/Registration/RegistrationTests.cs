@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Security.Principal;
+using System.Text;
 using System.Threading;
 using Torderel.Framework;
 using Torderel.Framework.PlugInModel;
@@ -98,18 +99,21 @@ namespace Torderel.Security.Tests.Registration
         }
 
         [Theory]
-        [InlineData(201, "", "http://127.0.0.1/v1/tenants/4711/", LawOfficeResult.Successful)]
-        [InlineData(201, "", "", LawOfficeResult.Successful)]
-        [InlineData(403, "Verboten", "", LawOfficeResult.Unknown)]
-        [InlineData(422, "Unbekannt", "", LawOfficeResult.Unknown)]
-        public void OtherAnswersGiveNoTenantId(int status, string error, string location, LawOfficeResult expected)
+        [InlineData(201, "", "http://127.0.0.1/v1/tenants/4711/", LawOfficeResult.Successful, 0L)]
+        [InlineData(201, "", "/v1/tenants/4711", LawOfficeResult.Successful, 4711L)]
+        [InlineData(201, "", "", LawOfficeResult.Successful, 0L)]
+        [InlineData(403, "Verboten", "", LawOfficeResult.Unknown, 0L)]
+        [InlineData(422, "Unbekannt", "", LawOfficeResult.Unknown, 0L)]
+        public void AnswersGiveTheTenantIdOfTheirLocation(int status, string error, string location, LawOfficeResult expected, long tenant)
         {
+            string authorization = null;
             int answerPort = RegistrationServiceReplacement.FreePort();
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + answerPort + "/");
             listener.Start();
             listener.GetContextAsync().ContinueWith(request =>
             {
+                authorization = request.Result.Request.Headers["Authorization"];
                 HttpListenerResponse response = request.Result.Response;
                 response.StatusCode = status;
                 response.AddHeader("Registration-Error", error);
@@ -117,8 +121,9 @@ namespace Torderel.Security.Tests.Registration
                 response.Close();
             });
             RegistrationServiceReplacement.Use(answerPort, "1");
-            Assert.Equal(0, service.RegisterLawOffice(1, "Anna", "Berger"));
+            Assert.Equal(tenant, service.RegisterLawOffice(1, "Anna", "Berger"));
             Assert.Equal(expected, service.RegisterLawOfficeResult);
+            Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("1:local")), authorization);
             listener.Close();
         }
 
