@@ -326,9 +326,9 @@ namespace Torderel.Security.Dcpm.Presentation
 		private void SaveTableLayout()
 		{
 			GridSettings settings = this.grdPasswordList.SaveSettings(grdPasswordList) as GridSettings;
-			// Writes only when the grid produced settings and both a settings context key and the
-			// grid key are present.
-			if ((settings != null) && (this.SettingsManager.ActiveSettingsContextKey != null) && (this.grdPasswordList.Key != null))
+			// Writes only when the grid produced settings, the optional settings manager is there and
+			// both a settings context key and the grid key are present.
+			if ((settings != null) && (this.SettingsManager != null) && (this.SettingsManager.ActiveSettingsContextKey != null) && (this.grdPasswordList.Key != null))
 			{
 				this.SettingsManager.WriteSettings(settings, this.grdPasswordList.Key);
 			}

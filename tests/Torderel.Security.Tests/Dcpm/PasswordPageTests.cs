@@ -111,7 +111,8 @@ namespace Torderel.Security.Tests.Dcpm
         [Fact]
         public void PageListsTheStoredEntriesAndReloadsThemOnRefresh()
         {
-            Open(new PasswordEntry(1234, "ABC1234", "Erster"), new PasswordEntry(5678, "XYZ9876", null));
+            var view = Open(new PasswordEntry(1234, "ABC1234", "Erster"), new PasswordEntry(5678, "XYZ9876", null));
+            view.SettingsManager = null;
             Assert.Equal(new[] { "1234 ABC1234 Erster", "5678 XYZ9876 " }, Rows());
             Assert.Equal("Anna Berger", grid.Rows[0].Cells["ModifiedUsername"].Value);
             server.Execute("DELETE FROM " + Table + " WHERE [consultantId] = @id", "@id", 1234);
@@ -120,6 +121,7 @@ namespace Torderel.Security.Tests.Dcpm
             DcpmHost.Pump(() => grid.Rows.Count == 1);
 
             Assert.Equal(new[] { "5678 XYZ9876 " }, Rows());
+            host.Dispose();
         }
 
         [Fact]
