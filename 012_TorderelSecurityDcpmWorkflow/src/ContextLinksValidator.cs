@@ -58,11 +58,10 @@ namespace Torderel.Security.Dcpm.Workflow
 
         private static bool IsConsultantNumberSelected(IEnumerable<IActiveObjectContext> objectContexts)
         {
-            // Single throws when the list is empty or holds more than one context. Only the
-            // presence of the consultant-number key is checked, not whether its value converts to
-            // a number.
-            var blaContext = objectContexts.Single();
-            var result = blaContext.Data.ContainsKey(GlobalConstants.ConsultantNumberActiveContextKey);
+            // No context, or more than one, selects nothing. Only the presence of the
+            // consultant-number key is checked, not whether its value converts to a number.
+            var blaContext = objectContexts.Count() == 1 ? objectContexts.Single() : null;
+            var result = blaContext != null && blaContext.Data.ContainsKey(GlobalConstants.ConsultantNumberActiveContextKey);
 
             return result;
         }

@@ -70,12 +70,13 @@ namespace Torderel.Security.Dcpm.Workflow
                 this.EntryToEdit = passwordEntry;
 
                 // The base dialog flow runs only after a successful read. On failure no dialog
-                // opens and only the error is shown.
+                // opens; the error is shown and the work item ends.
                 base.OnRunStarted();
             }
             else
             {
                 MessageManager.Show(this, MessageKeys.ErrorOnReadingPasswordEntry, getPasswordEntryResponse.Result.MessageId + " - " + getPasswordEntryResponse.Result.MessageText);
+                this.Terminate();
             }
         }
 

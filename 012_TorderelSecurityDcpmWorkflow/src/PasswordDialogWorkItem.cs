@@ -93,8 +93,8 @@ namespace Torderel.Security.Dcpm.Workflow
             this.workspace.SmartPartClosed += this.WorkspaceSmartPartClosed;
             this.workspace.Show(this.passwordDialogSmartPart);
 
-            // Termination is requested right after the dialog is shown, and
-            // WorkspaceSmartPartClosed requests it again when the dialog closes.
+            // The SDI workspace shows the dialog modally, so this runs once it is closed, after
+            // WorkspaceSmartPartClosed has already requested termination.
             this.Terminate();
         }
 
