@@ -394,14 +394,14 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
                 var searchScope = distinguishedName.Value;
                 try
                 {
-                    // Each container gets its own entry and searcher. Both are disposed before the
-                    // next container, so only one bind is open at a time.
+                    // Each container gets its own entry, searcher and results. All are disposed
+                    // before the next container, so only one bind is open at a time.
                     using (var directoryEntry = GetDirectoryEntry(distinguishedNameKey, networkCredential))
                     using (var searcher = GetDirectorySearcherForUser(directoryEntry, filter, properties, searchScope))
                     {
                         // GetSearchResult also sets the page size and, when possible, a size limit
                         // of one more than the requested limit.
-                        SearchResultCollection searchResults = GetSearchResult(responseObjectsLimit, excludedSids, searcher);
+                        using SearchResultCollection searchResults = GetSearchResult(responseObjectsLimit, excludedSids, searcher);
                         // A search that failed returns null and is skipped. One container that
                         // cannot be reached or is invalid does not end the whole request.
                         if (searchResults == null)
@@ -567,7 +567,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
 
         private static DirectorySearcher GetDirectorySearcherForGroup(DirectoryEntry directoryEntry, LdapFilterExpression filter, string[] attributesToLoad, SearchScope searchScope)
         {
-            var filterString = GetSearchFilterForUser(filter);
+            var filterString = GetSearchFilterForGroup(filter);
             return new DirectorySearcher(directoryEntry, filterString, attributesToLoad, searchScope);
         }
 
@@ -629,7 +629,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             string searchfilter;
             if (!string.IsNullOrEmpty(ldapFilterExpression?.FilterString))
             {
-                var ldapLogonFilter = string.Format("({0})", ldapFilterExpression.FilterString);
+                var ldapLogonFilter = ldapFilterExpression.FilterString;
                 searchfilter = string.Format("(&(objectClass=group){0})", ldapLogonFilter);
             }
             else
@@ -745,6 +745,11 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             // to or removed from the group whose PrimaryGroupToken is 1105. Membership in the
             // primary group is held by that attribute and not by the group's member list.
             var myaduser = GetAdUser(adUser.Guid, AdUser.Attributes.PrimaryGroupID, networkCredential);
+            if (myaduser == null)
+            {
+                throw new ArgumentException("Wrong Parameter 'adUser'", "adUser");
+            }
+
             // Both group checks run before ActiveDirectoryObjects is called, so a refused call
             // changes nothing in the directory.
             if (addInGroups != null && addInGroups.Any(group => group.PrimaryGroupToken == myaduser.PrimaryGroupId))

@@ -842,12 +842,11 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
             // 2 = ACCOUNTDISABLE, 64 = PASSWD_CANT_CHANGE, 65536 = DONT_EXPIRE_PASSWORD
             if (taskUser.Enabled == true)
             {
-                // Only an explicit true clears bit 2; every other value sets it, so an account
-                // ends up disabled unless Enabled is true. Example: a stored 512 becomes 514 when
-                // Enabled is false.
+                // True clears bit 2 and false sets it; a null value leaves it as it was.
+                // Example: a stored 512 becomes 514 when Enabled is false.
                 userAccountControl &= ~2;
             }
-            else
+            else if (taskUser.Enabled == false)
             {
                 userAccountControl |= 2;
             }
@@ -1930,7 +1929,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                         // Each filter requires the user key, a homeMDB equal to the escaped
                         // database DN, and a cn not starting with HealthMailbox. Precedence is
                         // GUID, then SID, then logon name.
-                        searchFilter = "(&(objectCategory=person)(objectClass=user)(objectGUID=" + userkeys.Guid + ")(homeMDB=" + EscapeLdapFilterValue(mailboxDn) + ")(!(cn=HealthMailbox*)))";
+                        searchFilter = "(&(objectCategory=person)(objectClass=user)(objectGUID=" + ProviderUtils.GetStringWithSlashFromBytes(userkeys.Guid.ToByteArray()) + ")(homeMDB=" + EscapeLdapFilterValue(mailboxDn) + ")(!(cn=HealthMailbox*)))";
                     }
                     else if (userkeys.Sid != null)
                     {

@@ -136,7 +136,11 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
             // search base is derived from it unless a distinguished name was given.
             if (string.IsNullOrEmpty(domain))
             {
-                domain = global::System.DirectoryServices.ActiveDirectory.Domain.GetCurrentDomain().Name;
+                using (var currentDomain = global::System.DirectoryServices.ActiveDirectory.Domain.GetCurrentDomain())
+                {
+                    domain = currentDomain.Name;
+                }
+
                 if (string.IsNullOrEmpty(distinguishedName))
                 {
                     distinguishedName = ProviderUtils.GetAdDistinguishedName(domain);
@@ -196,12 +200,16 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
             }
             else
             {
-                // Groups match logon names against name, and ObjectGuids in the filter produce no
-                // term for groups.
+                // Groups match logon names against name.
                 if (filter.LogonNames.Any())
                 {
                     //only for adstandardsearch
                     rangeofindexedobjects.AddRange(filter.LogonNames.Select(logname => "(name=" + EscapeLdapFilterValue(logname) + ")"));
+                }
+
+                if (filter.ObjectGuids.Any())
+                {
+                    rangeofindexedobjects.AddRange(filter.ObjectGuids.Select(guid => "(objectGUID=" + ProviderUtils.GetStringWithSlashFromBytes(guid.ToByteArray()) + ")"));
                 }
 
                 if (filter.ObjectSids.Any())

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.DirectoryServices;
 using System.Linq;
@@ -34,7 +35,7 @@ namespace Torderel.Security.Tests.WindowsIdentityProvider
         }
 
         [Fact]
-        public void EqualityComparersMakeGroupsAndMembersDistinctBySid()
+        public void EqualityComparersMakeGroupsAndMembersDistinct()
         {
             var user = new AdUser();
             user.AddGroups(new[] { new AdGroup { Name = "Staff", Sid = SidA }, new AdGroup { Name = "Staff again", Sid = SidA }, new AdGroup { Name = "Accounting", Sid = SidB } });
@@ -45,6 +46,22 @@ namespace Torderel.Security.Tests.WindowsIdentityProvider
             group.SetMemberUsers(new List<AdUser> { new AdUser { Samaccountname = "amuster", Sid = SidA }, new AdUser { Samaccountname = "AMUSTER", Sid = SidA }, new AdUser { Samaccountname = "bklein", Sid = SidB } });
             group.MemberUsersDistinct();
             Assert.Equal(new[] { "amuster", "bklein" }, group.GetMemberUsers().Select(member => member.Samaccountname));
+
+            // Text compares ignoring case, address lists by their values, a user without the value by its GUID.
+            var groups = new[] { new AdGroup { Name = "Staff", Distinguishedname = "CN=Staff,DC=example,DC=com" }, new AdGroup { Name = "STAFF", Distinguishedname = "cn=Staff,dc=example,dc=com" } };
+            foreach (var attribute in new[] { "name", "distinguishedName" })
+            {
+                Assert.Single(groups.Distinct(new ListAdGroupEqualComparer { AttributeToCompare = attribute }));
+            }
+
+            var guid = Guid.NewGuid();
+            var users = new[] { new AdUser { Samaccountname = "amuster", Guid = guid }, new AdUser { Samaccountname = "AMuster", Guid = guid } };
+            users[0].SetProxyAddresses(new object[] { "SMTP:anna.muster@example.com" });
+            users[1].SetProxyAddresses(new object[] { "SMTP:anna.muster@example.com" });
+            foreach (var attribute in new[] { "sAMAccountName", "proxyAddresses", "mail" })
+            {
+                Assert.Single(users.Distinct(new ListAdUserEqualComparer { AttributeToCompare = attribute }));
+            }
         }
     }
 }

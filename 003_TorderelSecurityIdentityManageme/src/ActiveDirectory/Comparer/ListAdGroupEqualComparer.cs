@@ -132,7 +132,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 			{
 				if (obj.Name != null)
 				{
-					return obj.Name.GetHashCode();
+					return StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Name);
 				}
 			}
 
@@ -148,7 +148,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 			{
 				if (obj.Distinguishedname != null)
 				{
-					return obj.Distinguishedname.GetHashCode();
+					return StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Distinguishedname);
 				}
 			}
 

@@ -167,7 +167,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 			{
 				if (obj.Samaccountname != null)
 				{
-					return obj.Samaccountname.GetHashCode();
+					return StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Samaccountname);
 				}
 			}
 
@@ -175,7 +175,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 			{
 				if (obj.Surname != null)
 				{
-					return obj.Surname.GetHashCode();
+					return StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Surname);
 				}
 			}
 
@@ -183,7 +183,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 			{
 				if (obj.Displayname != null)
 				{
-					return obj.Displayname.GetHashCode();
+					return StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Displayname);
 				}
 			}
 
@@ -209,7 +209,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 			{
 				if (obj.Emailaddress != null)
 				{
-					return obj.Emailaddress.GetHashCode();
+					return StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Emailaddress);
 				}
 			}
 
@@ -217,7 +217,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 			{
 				if (obj.Givenname != null)
 				{
-					return obj.Givenname.GetHashCode();
+					return StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Givenname);
 				}
 			}
 
@@ -225,7 +225,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 			{
 				if (obj.GetProxyAddresses() != null)
 				{
-					return obj.GetProxyAddresses().GetHashCode();
+					return StringComparer.OrdinalIgnoreCase.GetHashCode(string.Join("\n", obj.GetProxyAddresses()));
 				}
 			}
 
@@ -233,7 +233,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 			{
 				if (obj.Voicetelephonenumber != null)
 				{
-					return obj.Voicetelephonenumber.GetHashCode();
+					return StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Voicetelephonenumber);
 				}
 			}
 
@@ -241,7 +241,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 			// the hash; a user with no GUID, SID or account name hashes to 0.
 			if (obj.Guid != Guid.Empty)
 			{
-				return obj.Guid.ToByteArray().GetHashCode();
+				return obj.Guid.GetHashCode();
 			}
 
 			if (obj.Sid != null)

@@ -576,11 +576,10 @@ public class AdUser
                 {
                     if (searchResult.Properties[AttributeNames.MsExchHomeServerName].Count > 0)
                     {
-                        // On this path MailboxDbDistinguishedName receives the
-                        // msExchHomeServerName value. ExchangeServerName is then derived from that
-                        // value by the GetAdExchServerName string extension.
-                        MailboxDbDistinguishedName = (string)searchResult.Properties[AttributeNames.MsExchHomeServerName][0];
-                        ExchangeServerName = MailboxDbDistinguishedName.GetAdExchServerName();
+                        // Only the server name derived by the GetAdExchServerName string
+                        // extension is kept; MailboxDbDistinguishedName is set by the homeMDB branch.
+                        string mailboxDbDistinguishedName = (string)searchResult.Properties[AttributeNames.MsExchHomeServerName][0];
+                        ExchangeServerName = mailboxDbDistinguishedName.GetAdExchServerName();
                     }
                 }
             }
@@ -590,11 +589,10 @@ public class AdUser
                 {
                     if (searchResult.Properties[AttributeNames.HomeMdb].Count > 0)
                     {
-                        // Here the homeMDB value only feeds MailBoxDatabaseName, through the
-                        // GetAdExchDbName extension. MailboxDbDistinguishedName is not touched by
-                        // this branch.
-                        string dbServerAndName = (string)searchResult.Properties[AttributeNames.HomeMdb][0];
-                        MailBoxDatabaseName = dbServerAndName.GetAdExchDbName();
+                        // The homeMDB value is stored and feeds MailBoxDatabaseName through the
+                        // GetAdExchDbName extension.
+                        MailboxDbDistinguishedName = (string)searchResult.Properties[AttributeNames.HomeMdb][0];
+                        MailBoxDatabaseName = MailboxDbDistinguishedName.GetAdExchDbName();
                     }
                 }
             }
@@ -1031,8 +1029,7 @@ public class AdUser
     /// </value>
     public string MailboxDbDistinguishedName
     {
-        // The source depends on the reader. The constructor stores msExchHomeServerName here.
-        // GetAdUser and SetPropertiesDirectoryEntry store homeMDB.
+        // Every directory reader stores homeMDB here.
         get;
         internal set;
     }
