@@ -239,7 +239,7 @@ namespace Torderel.Security.IdentityManagement.Presentation
         public void Dispose()
         {
             this.Dispose(true);
-            GC.SuppressFinalize(true);
+            GC.SuppressFinalize(this);
         }
 
         /// <summary>

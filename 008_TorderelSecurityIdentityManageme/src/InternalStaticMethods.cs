@@ -72,7 +72,7 @@ namespace Torderel.Security.IdentityManagement.Presentation
 
         private static string Value(SearchResult result, string name)
         {
-            return result.Properties[name].Count == 0 ? null : (string)result.Properties[name][0];
+            return result.Properties[name] == null || result.Properties[name].Count == 0 ? null : (string)result.Properties[name][0];
         }
     }
 }

@@ -47,8 +47,8 @@ namespace Torderel.Security.IdentityManagement.Presentation
         private IList<IdentityProviderInfo> loadedProviders;
         private IList<BaseIdentity> selectedBaseIdentities;
         /// <summary>
-        /// Columns and provider infos build up inside this object's ShowBaseIdentityListArguments
-        /// as providers are loaded.
+        /// Columns build up inside this object's ShowBaseIdentityListArguments as providers are
+        /// loaded; its provider infos hold the providers of the latest load.
         /// </summary>
         private GetBaseIdentityEventArgs getBaseIdentityEventArgs;
         #endregion
@@ -98,15 +98,16 @@ namespace Torderel.Security.IdentityManagement.Presentation
             }
             private set
             {
-                // Nothing is cleared first, so each assignment adds to what earlier loads put into
-                // the event-args object.
+                // The provider infos are replaced by the new providers; the columns that earlier
+                // loads put into the event-args object stay.
                 loadedProviders = value;
                 if (loadedProviders != null && loadedProviders.Any())
                 {
-                    // Columns are added only once per attribute name, but the loop below appends
-                    // every provider each time; loading [AD] twice gives one container column and
-                    // two entries in IdentityProviderInfos.
+                    // Columns are added only once per attribute name, and the provider infos are
+                    // cleared before the loop below; loading [AD] twice gives one container column
+                    // and one entry in IdentityProviderInfos.
                     AddProviderSpecificColumn();
+                    GetBaseIdentityEventArgs.ShowBaseIdentityListArguments.IdentityProviderInfos.Clear();
                     foreach (IdentityProviderInfo provider in loadedProviders)
                     {
                         GetBaseIdentityEventArgs.ShowBaseIdentityListArguments.IdentityProviderInfos.Add(provider);

@@ -87,9 +87,9 @@ namespace Torderel.Security.IdentityManagement.Presentation
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            // Returns null when nothing has been saved for this key, so the designer's default
-            // window size stays in effect.
-            WindowSettings settings = this.SettingsManager.ReadSettings<WindowSettings>(this.SettingsManager.ActiveSettingsContextKey, this.Key, false, Torderel.Framework.SettingsModel.NotPresentBehavior.Ignore);
+            // Returns null when nothing has been saved for this key or no settings manager is
+            // registered, so the designer's default window size stays in effect.
+            WindowSettings settings = this.SettingsManager?.ReadSettings<WindowSettings>(this.SettingsManager.ActiveSettingsContextKey, this.Key, false, Torderel.Framework.SettingsModel.NotPresentBehavior.Ignore);
             if (settings != null)
             {
                 // The size goes onto the window info rather than the control, and the host learns
@@ -253,9 +253,9 @@ namespace Torderel.Security.IdentityManagement.Presentation
             base.OnTearingDown();
 
             // Saves the view's current size under the same key that OnLoad reads, so the next
-            // opening restores it.
+            // opening restores it; without a settings manager nothing is saved.
             WindowSettings settings = new WindowSettings { Size = this.Size };
-            this.SettingsManager.WriteSettings(settings, this.Key);
+            this.SettingsManager?.WriteSettings(settings, this.Key);
             // Null when InitGrid returned early for lack of visible attributes.
             if (this.masterTab != null)
             {

@@ -36,18 +36,18 @@ namespace Torderel.Security.IdentityManagement.ClientInterfaces
         {
             get
             {
-                // The text is read from the image tag until a non-empty value is found, and kept
-                // after that. GetStatusImage reads this property before writing its endpoint text
+                // The text is read from the image tag once, and kept after that, an empty text
+                // too. GetStatusImage reads this property before writing its endpoint text
                 // into the tag of the image the same property returns. Caching means a text
                 // written there later is not read back as the base text.
-                if (string.IsNullOrEmpty(providerNotAvailableToolTip))
+                if (providerNotAvailableToolTip == null)
                 {
                     var tag =
                         PublicStaticProperties.BaseIdentityProviderNotAvailable.Tag
                             as ImageAdditionals;
                     if (tag != null)
                     {
-                        providerNotAvailableToolTip = tag.ToolTip;
+                        providerNotAvailableToolTip = tag.ToolTip ?? string.Empty;
                     }
                 }
 
@@ -157,11 +157,15 @@ namespace Torderel.Security.IdentityManagement.ClientInterfaces
             }
 
             // Active Directory, local computer user and application pool providers count as
-            // Windows identities. A null identity gives false.
-            return baseIdentity.ProviderIdentifier.ProviderType == ProviderType.ActiveDirectory
-                   || baseIdentity.ProviderIdentifier.ProviderType
-                   == ProviderType.LocalComputerUsers || baseIdentity.ProviderIdentifier.ProviderType
-                   == ProviderType.ApplicationPool;
+            // Windows identities. The provider comes from ProviderIdentifier, with
+            // ProviderInfo.ProviderIdentifier as the fallback. A null identity, or one with
+            // neither, gives false.
+            ProviderIdentifier provider = baseIdentity.ProviderIdentifier
+                                          ?? baseIdentity.ProviderInfo?.ProviderIdentifier;
+            return provider != null && (provider.ProviderType == ProviderType.ActiveDirectory
+                   || provider.ProviderType
+                   == ProviderType.LocalComputerUsers || provider.ProviderType
+                   == ProviderType.ApplicationPool);
         }
 
         /// <summary>

@@ -13,6 +13,7 @@ using Torderel.Framework.Shell;
 using Torderel.Framework.Windows.Controls;
 using Torderel.Framework.WorkItemModel;
 using Torderel.Security.IdentityManagement.ClientInterfaces.ViewStateExchanger;
+using Torderel.Security.IdentityManagement.DataContracts;
 using Torderel.Security.IdentityManagement.Globals;
 using Torderel.Security.IdentityManagement.Presentation;
 using Torderel.Security.IdentityManagement.Presentation.IdentityLists;
@@ -79,6 +80,9 @@ namespace Torderel.Security.Tests.IdentityManagement
             Assert.Equal("E-Mail", grid.Columns["Email"].HeaderText);
             Assert.Equal(new[] { "anna 17  Anna Berger Aktiv", "admin 1  Ada Admin Aktiv", "bkurz  OU=Staff,DC=kanzlei,DC=local Ben Kurz Inaktiv", "praktikum  CN=Users,DC=kanzlei,DC=local  " },
                 Rows("LogonName", "AdditionalColumnObject1", "AdditionalColumnObject2", "TorderelIdentityDisplayName", "Tag").Where(r => !r.StartsWith(" ") && !r.StartsWith("amuster")));
+
+            Page.State[StateKeys.LoadedProviders] = Page.State[StateKeys.LoadedProviders];
+            Assert.Equal((IEnumerable<IdentityProviderInfo>)Page.State[StateKeys.LoadedProviders], Page.Items.OfType<ProviderBaseIdentitiesController>().Single().GetBaseIdentityEventArgs.ShowBaseIdentityListArguments.IdentityProviderInfos);
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using Torderel.Arbeitsplatz.Core.PlugIns;
 using Torderel.Arbeitsplatz.Presentation.Common;
 using Torderel.Framework.ActionModel;
 using Torderel.Framework.Host;
+using Torderel.Framework.SettingsModel;
 using Torderel.Framework.PlugInModel;
 using Torderel.Framework.Shell;
 using Torderel.Framework.Windows.Controls;
@@ -92,10 +93,16 @@ namespace Torderel.Security.Tests.IdentityManagement
             Assert.Equal("TORDEREL-Gruppen", printed);
         }
 
-        [Fact]
-        public void ReadonlyDialogShowsTheIdentitysGroupsWithTheVisibleAttributes()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ReadonlyDialogShowsTheIdentitysGroupsWithTheVisibleAttributes(bool settingsManager)
         {
             Open("anna");
+            if (!settingsManager)
+            {
+                host.Root.Services.Add<ISettingsManager>(null);
+            }
             IEnumerable<string> shown = null;
             DcpmHost.OnIdle(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Controls.OfType<ReadonlyGroupsModalView>().Any()), dialog =>
             {

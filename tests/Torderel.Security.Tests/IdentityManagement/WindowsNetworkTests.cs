@@ -66,7 +66,7 @@ namespace Torderel.Security.Tests.IdentityManagement
         [InlineData("ben", typeof(ReadonlyGroupsModalView), "okBtn")]
         public void GroupsTabIsASelectorForAnIdentityAdminAndReadOnlyOtherwiseAndItsOkSavesTheEditor(string user, Type shown, string ok)
         {
-            Start(user);
+            Start(user, moreEntries: "\ndn: cn=Printers,cn=Users,dc=example,dc=com\nobjectClass: group\nobjectClass: extensibleObject\ncn: Printers\nsAMAccountName: Printers\nobjectCategory: group\n");
             Control groups = null;
             IEnumerable<string> rows = null;
             DcpmHost.OnIdle(() => Open<IdentityEditorView>(), editor =>

@@ -445,10 +445,11 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
 			// make sure that visible attribute is filled with data as the attribute at index zero will not be
 			// included in the loop before, but at least, in general in presentation the tooltip will use the
 			// DistinguishedName otherwise
-            if (baseIdentity.IdentityAttributes[this.Controller.VisibleAttributes[0].Name] != null)
+            if (baseIdentity.IdentityAttributes[this.Controller.VisibleAttributes[0].Name] != null &&
+                baseIdentity.IdentityAttributes[this.Controller.VisibleAttributes[0].Name].Value != null)
             {
                 // Hint and Text both come from visible attribute 0. If the identity lacks that
-                // attribute, both keep their defaults.
+                // attribute or its value, both keep their defaults.
                 item.Presentation.Hint = string.Format(CultureInfo.InvariantCulture, "Hint: {0}",
                                         baseIdentity.IdentityAttributes[this.Controller.VisibleAttributes[0].Name].Value);
                 item.Presentation.Text = 
@@ -540,13 +541,13 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
 
 		private void FillItemSelectorData()
 		{
-			// The wait cursor is set before the null check; ResetBehavior at the end clears it.
-			this.DurationService.SetBehavior(Behavior.WaitCursor);
-
 			if (this.ItemSelectorWorkItem == null)
 			{
 				return;
 			}
+
+			// The wait cursor is set after the null check; ResetBehavior at the end clears it.
+			this.DurationService.SetBehavior(Behavior.WaitCursor);
 
 			// The three handlers are detached before the lists are cleared and refilled. Otherwise
 			// the refill would report each target insert to the controller, re-enter through

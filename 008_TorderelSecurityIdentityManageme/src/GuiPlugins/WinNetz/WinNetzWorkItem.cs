@@ -228,12 +228,15 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
           })
           {
             directorySearcher.PropertiesToLoad.Add("displayName");
-            foreach (System.DirectoryServices.SearchResult searchResult in directorySearcher.FindAll())
+            using (System.DirectoryServices.SearchResultCollection searchResults = directorySearcher.FindAll())
             {
-              string str = searchResult.Path;
-              if (str.StartsWith("LDAP://", System.StringComparison.OrdinalIgnoreCase))
-                str = str.Substring(7);
-              list1.Add(str);
+              foreach (System.DirectoryServices.SearchResult searchResult in searchResults)
+              {
+                string str = searchResult.Path;
+                if (str.StartsWith("LDAP://", System.StringComparison.OrdinalIgnoreCase))
+                  str = str.Substring(7);
+                list1.Add(str);
+              }
             }
           }
         }
