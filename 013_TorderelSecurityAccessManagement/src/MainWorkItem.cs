@@ -799,13 +799,21 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Workflow
 			contentViewSmartPart = smartPartManager.AddNewSmartPart("Torderel.Security.AccessManagement.PolicyAdministration.Presentation.PolicyContentView", "Torderel.Security.AccessManagement.PolicyAdministration.Presentation.PolicyContentView", this);
 			// Identity changes, removals and group assignment changes share one handler that
 			// records the identifier. The bulk change event records each id it carries, and the
-			// group events only set the flag. All seven are removed in OnTerminating.
+			// group events only set the flag. Each is removed before it is added, so a repeated
+			// Show subscribes it once; all seven are removed in OnTerminating.
+			iamManager.TorderelIdentityChanged -= TorderelIdentityChanged;
 			iamManager.TorderelIdentityChanged += TorderelIdentityChanged;
+			iamManager.TorderelIdentitiesChanged -= TorderelIdentitiesGroupAssignmentChanged;
 			iamManager.TorderelIdentitiesChanged += TorderelIdentitiesGroupAssignmentChanged;
+			iamManager.TorderelIdentityGroupAssignmentChanged -= TorderelIdentityChanged;
 			iamManager.TorderelIdentityGroupAssignmentChanged += TorderelIdentityChanged;
+			iamManager.TorderelIdentityRemoved -= TorderelIdentityChanged;
 			iamManager.TorderelIdentityRemoved += TorderelIdentityChanged;
+			iamManager.TorderelGroupAdded -= TorderelGroupChanged;
 			iamManager.TorderelGroupAdded += TorderelGroupChanged;
+			iamManager.TorderelGroupChanged -= TorderelGroupChanged;
 			iamManager.TorderelGroupChanged += TorderelGroupChanged;
+			iamManager.TorderelGroupRemoved -= TorderelGroupChanged;
 			iamManager.TorderelGroupRemoved += TorderelGroupChanged;
 		}
 

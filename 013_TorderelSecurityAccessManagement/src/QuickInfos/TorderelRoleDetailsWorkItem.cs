@@ -638,6 +638,9 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Workflow.Quick
         /// <param name="workspaceKey">workspace, where the Quickinfos details should show</param>
         private void CreateAndStartWorkItems(string workspaceKey)
         {
+            // The list is filled anew on every Show, so it holds each tab's smart part once.
+            this.TorderelRoleDetailsWorkItemSmartParts.Clear();
+
             // Add SmartPart to Quickinfo-Details-Control
             if (this.roleDetailsCommonWorkItem == null)
             {
