@@ -89,6 +89,10 @@ namespace Torderel.Security.Tests.AccessManagement
             Assert.Equal(shown, messages.Shown);
             Assert.Equal(!ofAnUnknownSubject, Rows<ResourceTabeView>("list").Any(r => Equals(r["ResourceId"], "K0006000.Belege") && Equals(r["InvalidRight"], "False")));
             Assert.Equal(!ofAnUnknownSubject, Rows<UserTabeViewNew>("rights").Any(r => Equals(r["Resource"], "Buchführung") && Equals(r["Effect"], "verboten")));
+
+            // Opened again, with or without an invalid right left.
+            OpenPage();
+            Assert.Equal(2, shell.Workspace.TabPages.Count);
         }
 
         [Theory]
