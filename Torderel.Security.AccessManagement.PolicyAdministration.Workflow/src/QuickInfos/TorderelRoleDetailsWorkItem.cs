@@ -552,34 +552,34 @@ namespace Torderel.Security.AccessManagement.PolicyAdministration.Workflow.Quick
                     foreach (ChangeEntry changeEntry in torderelRole.ChangeHistory.ChangeEntries)
                     {
                         // translate the enum from ChangeEntries
-                        string changeEntries;
+                        string changeText;
                         // Known entry types map to texts from Common. Any other type falls back to
                         // the ToString of the whole entry.
                         switch (changeEntry.ChangeEntryType)
                         {
                             case ChangeEntryType.Changed:
-                                changeEntries = Common.ChangeEntry_Changed;
+                                changeText = Common.ChangeEntry_Changed;
                                 break;
                             case ChangeEntryType.Created:
-                                changeEntries = Common.ChangeEntry_Created;
+                                changeText = Common.ChangeEntry_Created;
                                 break;
                             case ChangeEntryType.ChangedByRightConverter:
-                                changeEntries = Common.ChangeEntry_ChangedByRightConverter;
+                                changeText = Common.ChangeEntry_ChangedByRightConverter;
                                 break;
                             case ChangeEntryType.Deactivated:
-                                changeEntries = Common.ChangeEntry_Deaktivated;
+                                changeText = Common.ChangeEntry_Deaktivated;
                                 break;
                             case ChangeEntryType.Activated:
-                                changeEntries = Common.ChangeEntry_Activated;
+                                changeText = Common.ChangeEntry_Activated;
                                 break;
                             default:
-                                changeEntries = changeEntry.ToString();
+                                changeText = changeEntry.ToString();
                                 break;
                         }
 
                         // The timestamp is formatted with the current culture, and the last two
                         // columns always receive "-".
-                        policyOverview.NewTorderelRoleHistoryRow(changeEntry.Description, torderelRole.Identifier, changeEntry.TorderelIdentityRepresent.TorderelIdentityDisplayname, changeEntry.Timestamp.ToString(System.Globalization.CultureInfo.CurrentCulture), changeEntries, "-", "-");
+                        policyOverview.NewTorderelRoleHistoryRow(changeEntry.Description, torderelRole.Identifier, changeEntry.TorderelIdentityRepresent.TorderelIdentityDisplayname, changeEntry.Timestamp.ToString(System.Globalization.CultureInfo.CurrentCulture), changeText, "-", "-");
                     }
                 }
 
