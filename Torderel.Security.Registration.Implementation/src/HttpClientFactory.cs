@@ -65,7 +65,7 @@ namespace Torderel.Security.Registration.Implementation
             switch (authenticationType)
             {
                 case AuthenticationType.DefaultAcceptAnyServerCertificate:
-                    return GetDflHttpClient();
+                    return GetDefaultHttpClient();
                 case AuthenticationType.BasicAuth:
                     return GetBasicAuthHttpClient();
                 default:
@@ -110,7 +110,7 @@ namespace Torderel.Security.Registration.Implementation
         /// Liefert eine Instanz des HttpClient zurueck aus dem Framework
         /// </summary>
         /// <returns>HttpClient die aktuell gesetzte Uri enthaelt</returns>
-        private IHttpClient GetDflHttpClient()  
+        private IHttpClient GetDefaultHttpClient()  
         {
             IHttpClient httpClient = null;
 
