@@ -345,24 +345,24 @@ namespace Torderel.Security.Registration.Implementation
         private long GetTenantIdFromHttpLocationHeader(HttpResponseMessage httpResponseMessage)
         {
             long tendantId = 0;
-            string response = String.Empty;
+            string lastSegment = String.Empty;
             // A null Location header, or one without path segments, leaves the string empty; that
             // fails to parse and yields 0. A relative Location is read against the request's
             // address.
-            var valueList = httpResponseMessage.Headers.Location;
-            if (valueList != null && !valueList.IsAbsoluteUri)
+            var location = httpResponseMessage.Headers.Location;
+            if (location != null && !location.IsAbsoluteUri)
             {
-                valueList = new Uri(httpResponseMessage.RequestMessage.RequestUri, valueList);
+                location = new Uri(httpResponseMessage.RequestMessage.RequestUri, location);
             }
-            if (valueList != null && valueList.Segments.Length > 0)
+            if (location != null && location.Segments.Length > 0)
             {
                 // For example, a Location path /v1/tenants/4711 has the segments /, v1/, tenants/
                 // and 4711, and the last one parses to 4711; a trailing slash would leave 4711/,
                 // which does not parse.
-                response = valueList.Segments[valueList.Segments.Length - 1];
+                lastSegment = location.Segments[location.Segments.Length - 1];
             }
             long tendantIdFromResponse;
-            if(long.TryParse(response, out tendantIdFromResponse))
+            if(long.TryParse(lastSegment, out tendantIdFromResponse))
             {
                 tendantId = tendantIdFromResponse;
             }
