@@ -394,16 +394,16 @@ namespace Torderel.Security.Registration.Implementation
             {
                 string contentResult = await httpResponseMessage.Content.ReadAsStringAsync();
                 // Starts with id 0, so an empty or blank body yields tenant id 0 without parsing.
-                LawOfficeResponse tendantIdFromResponse = new LawOfficeResponse();
+                LawOfficeResponse lawOfficeResponse = new LawOfficeResponse();
                 // DeserializeAnonymousType uses the default struct only as a type template. A body
                 // without tenant_id leaves the id at 0, and malformed JSON throws into the catch
                 // below, which also returns 0.
                 if (!string.IsNullOrWhiteSpace(contentResult))
                 {
                     // result looks like '{"tenant_id":123456}'
-                    tendantIdFromResponse = JsonConvert.DeserializeAnonymousType(contentResult, default(LawOfficeResponse));
+                    lawOfficeResponse = JsonConvert.DeserializeAnonymousType(contentResult, default(LawOfficeResponse));
                 }
-                tendantId = tendantIdFromResponse.LawOfficeTenantId;
+                tendantId = lawOfficeResponse.LawOfficeTenantId;
             }
             catch (Exception exception)
             {
