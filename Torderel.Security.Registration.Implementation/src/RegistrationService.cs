@@ -435,8 +435,7 @@ namespace Torderel.Security.Registration.Implementation
             postParaMeters.Add(new JProperty("last_name", surname));
             // The caller owns the returned content and must dispose it after the request, as both
             // registration methods do with using.
-            var stringContentPostParameters = new StringContent(postParaMeters.ToString(), Encoding.UTF8, "application/json");
-            return stringContentPostParameters;
+            return new StringContent(postParaMeters.ToString(), Encoding.UTF8, "application/json");
         }
     }
 }
