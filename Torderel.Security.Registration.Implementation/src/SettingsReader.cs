@@ -173,7 +173,7 @@ namespace Torderel.Security.Registration.Implementation
 
     private string GetSettingsFilePath()
     {
-      string assemblyFilePath = null;
+      string assemblyDirectory = null;
 
       string currentLocation = Assembly.GetAssembly(typeof(SettingsReader)).Location;
 
@@ -181,15 +181,15 @@ namespace Torderel.Security.Registration.Implementation
       // the current directory.
       if (!string.IsNullOrEmpty(currentLocation))
       {
-        assemblyFilePath = Path.GetDirectoryName(currentLocation);
+        assemblyDirectory = Path.GetDirectoryName(currentLocation);
       }
 
-      if (assemblyFilePath == null)
+      if (assemblyDirectory == null)
       {
-        assemblyFilePath = string.Empty;
+        assemblyDirectory = string.Empty;
       }
 
-      this.settingsFilePath = Path.Combine(assemblyFilePath, SettingsFilename);
+      this.settingsFilePath = Path.Combine(assemblyDirectory, SettingsFilename);
 
       return this.settingsFilePath;
     }
