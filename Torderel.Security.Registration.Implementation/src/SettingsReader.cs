@@ -97,7 +97,7 @@ namespace Torderel.Security.Registration.Implementation
                            Host = host,            
                            Port = port,
                            Scheme = OnlineRegistrationSettings.ProtocolType,
-                           Path = $"{path}"
+                           Path = path
                          };
 
       return uriBuilder.Uri;
