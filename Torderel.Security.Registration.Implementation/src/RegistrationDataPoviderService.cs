@@ -125,15 +125,15 @@ namespace Torderel.Security.Registration.Implementation
                 // A null or empty result gives an empty list, never null.
                 if (identites != null && identites.Count > 0)
                 {
-                    foreach (TorderelIdentity id in identites)
+                    foreach (TorderelIdentity identity in identites)
                     {
                         // Single throws if any returned identity has zero or several Wma base
                         // identities, which aborts the whole listing rather than skipping that
                         // employee.
-                        var baseIdentity = id.BaseIdentities.Single(bi => bi.ProviderIdentifier.ProviderType == ProviderType.Wma);
+                        var baseIdentity = identity.BaseIdentities.Single(bi => bi.ProviderIdentifier.ProviderType == ProviderType.Wma);
                         // Unlike GetCurrentLawOfficeEmployee, this adds employees even when their
                         // id parses to 0 or less.
-                        officeEmployeeList.Add(new OfficeEmployee() { Givenname = id.Givenname, Surname = id.Surname, WmaId = ParseWmaId(baseIdentity.Identifier) });
+                        officeEmployeeList.Add(new OfficeEmployee() { Givenname = identity.Givenname, Surname = identity.Surname, WmaId = ParseWmaId(baseIdentity.Identifier) });
                     }
                 }
             }
