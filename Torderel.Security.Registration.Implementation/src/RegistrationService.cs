@@ -345,24 +345,24 @@ namespace Torderel.Security.Registration.Implementation
         private long GetTenantIdFromHttpLocationHeader(HttpResponseMessage httpResponseMessage)
         {
             long tendantId = 0;
-            string response = String.Empty;
+            string lastSegment = String.Empty;
             // A null Location header, or one without path segments, leaves the string empty; that
             // fails to parse and yields 0. A relative Location is read against the request's
             // address.
-            var valueList = httpResponseMessage.Headers.Location;
-            if (valueList != null && !valueList.IsAbsoluteUri)
+            var location = httpResponseMessage.Headers.Location;
+            if (location != null && !location.IsAbsoluteUri)
             {
-                valueList = new Uri(httpResponseMessage.RequestMessage.RequestUri, valueList);
+                location = new Uri(httpResponseMessage.RequestMessage.RequestUri, location);
             }
-            if (valueList != null && valueList.Segments.Length > 0)
+            if (location != null && location.Segments.Length > 0)
             {
                 // For example, a Location path /v1/tenants/4711 has the segments /, v1/, tenants/
                 // and 4711, and the last one parses to 4711; a trailing slash would leave 4711/,
                 // which does not parse.
-                response = valueList.Segments[valueList.Segments.Length - 1];
+                lastSegment = location.Segments[location.Segments.Length - 1];
             }
             long tendantIdFromResponse;
-            if(long.TryParse(response, out tendantIdFromResponse))
+            if(long.TryParse(lastSegment, out tendantIdFromResponse))
             {
                 tendantId = tendantIdFromResponse;
             }
@@ -394,16 +394,16 @@ namespace Torderel.Security.Registration.Implementation
             {
                 string contentResult = await httpResponseMessage.Content.ReadAsStringAsync();
                 // Starts with id 0, so an empty or blank body yields tenant id 0 without parsing.
-                LawOfficeResponse tendantIdFromResponse = new LawOfficeResponse();
+                LawOfficeResponse lawOfficeResponse = new LawOfficeResponse();
                 // DeserializeAnonymousType uses the default struct only as a type template. A body
                 // without tenant_id leaves the id at 0, and malformed JSON throws into the catch
                 // below, which also returns 0.
                 if (!string.IsNullOrWhiteSpace(contentResult))
                 {
                     // result looks like '{"tenant_id":123456}'
-                    tendantIdFromResponse = JsonConvert.DeserializeAnonymousType(contentResult, default(LawOfficeResponse));
+                    lawOfficeResponse = JsonConvert.DeserializeAnonymousType(contentResult, default(LawOfficeResponse));
                 }
-                tendantId = tendantIdFromResponse.LawOfficeTenantId;
+                tendantId = lawOfficeResponse.LawOfficeTenantId;
             }
             catch (Exception exception)
             {
@@ -435,8 +435,7 @@ namespace Torderel.Security.Registration.Implementation
             postParaMeters.Add(new JProperty("last_name", surname));
             // The caller owns the returned content and must dispose it after the request, as both
             // registration methods do with using.
-            var stringContentPostParameters = new StringContent(postParaMeters.ToString(), Encoding.UTF8, "application/json");
-            return stringContentPostParameters;
+            return new StringContent(postParaMeters.ToString(), Encoding.UTF8, "application/json");
         }
     }
 }
