@@ -191,14 +191,12 @@ namespace Torderel.Security.IdentityManagement.ClientInterfaces
                 {
                     if (column.SortComparer == null)
                     {
-                        var stringComparer = new StringComparer();
-                        column.SortComparer = stringComparer;
+                        column.SortComparer = new StringComparer();
                     }
 
                     if (column.GroupByComparer == null)
                     {
-                        var stringComparer = new StringComparer();
-                        column.GroupByComparer = stringComparer;
+                        column.GroupByComparer = new StringComparer();
                     }
                 }
 
@@ -216,14 +214,12 @@ namespace Torderel.Security.IdentityManagement.ClientInterfaces
                 {
                     if (column.SortComparer == null)
                     {
-                        var stringComparer = new StringComparer();
-                        column.SortComparer = stringComparer;
+                        column.SortComparer = new StringComparer();
                     }
 
                     if (column.GroupByComparer == null)
                     {
-                        var stringComparer = new StringComparer();
-                        column.GroupByComparer = stringComparer;
+                        column.GroupByComparer = new StringComparer();
                     }
                 }
 
