@@ -185,9 +185,7 @@ namespace Torderel.Security.IdentityManagement.ClientInterfaces
 
             // The groups value is one colon-separated string, and empty entries are dropped, so
             // 'a::b:' yields 'a' and 'b'. A null user returns null rather than an empty sequence.
-            var result = nukoUser.GetStringValue("groups");
-
-            return result.Split(new[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+            return nukoUser.GetStringValue("groups").Split(new[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         #endregion
