@@ -82,12 +82,12 @@ namespace Torderel.Security.Dcpm.Workflow
         [ActionTarget("Edit.EditEntry")]
         public void OnEdit()
         {
-            var addPasswordWorkItem = this.workItem.Items.AddNew<EditPasswordWorkItem>("Torderel.Security.Dcpm.Workflow.EditPasswordWorkItem");
+            var editPasswordWorkItem = this.workItem.Items.AddNew<EditPasswordWorkItem>("Torderel.Security.Dcpm.Workflow.EditPasswordWorkItem");
             // Gives -1 when no entry is selected. EditPasswordWorkItem.OnRunStarted reads the
             // selection again from the context master service and overwrites this value.
-            addPasswordWorkItem.ConsultantNumberToEdit = InternalStaticMethods.GetConsultantNumberOfSelectedPassword(ownContext);
-            addPasswordWorkItem.Run();
-            addPasswordWorkItem.Terminate();
+            editPasswordWorkItem.ConsultantNumberToEdit = InternalStaticMethods.GetConsultantNumberOfSelectedPassword(ownContext);
+            editPasswordWorkItem.Run();
+            editPasswordWorkItem.Terminate();
         }
 
         /// <summary>
