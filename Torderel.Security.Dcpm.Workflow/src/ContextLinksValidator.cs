@@ -61,9 +61,7 @@ namespace Torderel.Security.Dcpm.Workflow
             // No context, or more than one, selects nothing. Only the presence of the
             // consultant-number key is checked, not whether its value converts to a number.
             var singleContext = objectContexts.Count() == 1 ? objectContexts.Single() : null;
-            var result = singleContext != null && singleContext.Data.ContainsKey(GlobalConstants.ConsultantNumberActiveContextKey);
-
-            return result;
+            return singleContext != null && singleContext.Data.ContainsKey(GlobalConstants.ConsultantNumberActiveContextKey);
         }
     }
 }
