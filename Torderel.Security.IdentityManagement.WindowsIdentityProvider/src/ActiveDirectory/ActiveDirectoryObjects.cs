@@ -300,10 +300,10 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                         // stream are not reported.
                         if (errorStream != null)
                         {
-                            foreach (var cutletError in errorStream)
+                            foreach (var errorRecord in errorStream)
                             {
                                 throw new ArgumentException(
-                                    cutletError.FullyQualifiedErrorId + " \n" + cutletError.Exception);
+                                    errorRecord.FullyQualifiedErrorId + " \n" + errorRecord.Exception);
                             }
                         }
 
@@ -384,9 +384,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                             errorStream = powershellobject.Streams.Error;
                             if (errorStream != null)
                             {
-                                foreach (var cutletError in errorStream)
+                                foreach (var errorRecord in errorStream)
                                 {
-                                    throw new ArgumentException(cutletError.FullyQualifiedErrorId + " \n" + cutletError.Exception);
+                                    throw new ArgumentException(errorRecord.FullyQualifiedErrorId + " \n" + errorRecord.Exception);
                                 }
                             }
                         }
@@ -403,9 +403,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                     errorStream = powershellobject.Streams.Error;
                     if (errorStream != null)
                     {
-                        foreach (var cutletError in errorStream)
+                        foreach (var errorRecord in errorStream)
                         {
-                            throw new ArgumentException(cutletError.FullyQualifiedErrorId + " \n" + cutletError.Exception);
+                            throw new ArgumentException(errorRecord.FullyQualifiedErrorId + " \n" + errorRecord.Exception);
                         }
                     }
 
