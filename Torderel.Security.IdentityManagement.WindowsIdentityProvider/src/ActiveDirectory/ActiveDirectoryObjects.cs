@@ -1591,21 +1591,21 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                         organisationUnitAdsPaths.Add(result.Path);
                     }
                 }
-                catch (ArgumentException cutletException)
+                catch (ArgumentException exception)
                 {
                     // Search failures of these two kinds are swallowed, and OUs collected before
                     // the failure are still returned. A message box appears only when the
                     // AdExceptions environment variable exists.
                     if (Environment.GetEnvironmentVariable("AdExceptions") != null)
                     {
-                        MessageBox.Show(cutletException.ToString());
+                        MessageBox.Show(exception.ToString());
                     }
                 }
-                catch (COMException cutletException)
+                catch (COMException exception)
                 {
                     if (Environment.GetEnvironmentVariable("AdExceptions") != null)
                     {
-                        MessageBox.Show(cutletException.ToString());
+                        MessageBox.Show(exception.ToString());
                     }
                 }
             }
@@ -2092,20 +2092,20 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                                 {
                                     continue;
                                 }
-                                catch (ArgumentException cutletException)
+                                catch (ArgumentException exception)
                                 {
                                     if (Environment.GetEnvironmentVariable("AdExceptions") != null)
                                     {
-                                        MessageBox.Show(cutletException.ToString());
+                                        MessageBox.Show(exception.ToString());
                                     }
 
                                     continue;
                                 }
-                                catch (COMException cutletException)
+                                catch (COMException exception)
                                 {
                                     if (Environment.GetEnvironmentVariable("AdExceptions") != null)
                                     {
-                                        MessageBox.Show(cutletException.ToString());
+                                        MessageBox.Show(exception.ToString());
                                     }
 
                                     continue;
