@@ -1146,14 +1146,14 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                     return props;
                 }
 
-                var num = result.Properties["memberOf"].Count;
+                var memberOfCount = result.Properties["memberOf"].Count;
                 switch (withGroupsMember)
                 {
                     // Direct resolves the groups named in memberOf through GetAdUsersOrGroups and
                     // then adds the primary group, which memberOf does not include. Other
                     // ObjectsMember values skip group resolution.
                     case ObjectsMember.Direct:
-                        if (num > 0)
+                        if (memberOfCount > 0)
                         {
                             var adFilter = new AdFilter();
                             foreach (string s in result.Properties["memberOf"])
@@ -1173,7 +1173,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                     // Nested asks the directory for every group containing the user at any depth,
                     // then adds all tokenGroups entries.
                     case ObjectsMember.Nested:
-                        if (num > 0)
+                        if (memberOfCount > 0)
                         {
                             // GetUsersGroups searches by the DN, so UserDn must be set before this
                             // call.
@@ -2312,9 +2312,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                     // back, the same filter is queried again for groups. Example: 5 members of
                     // which 3 are users trigger the group query, while 5 users do not.
                     case ObjectsMember.Direct:
-                        var num = objAdGroup.Properties["member"].Count;
+                        var memberCount = objAdGroup.Properties["member"].Count;
                         var adFilter = new AdFilter();
-                        if (num > 0)
+                        if (memberCount > 0)
                         {
                             foreach (string s in objAdGroup.Properties["member"])
                             {
@@ -2329,7 +2329,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                             }
                         }
 
-                        if (adGroup.GetMemberUsers().Count < num)
+                        if (adGroup.GetMemberUsers().Count < memberCount)
                         {
                             var adGroupsOrGroups = new GetAdUsersOrGroups(UserOrGroup.Group);
                             var adUsersOrGroupsObjects = adGroupsOrGroups.GetAdUsersOrGroupsObjects(adFilter, null, null, networkCredential);
