@@ -1249,7 +1249,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 
             using (var aduserOrGroupEntry = new DirectoryEntry(ldapserver, user, password))
             {
-                var resultuser = false;
+                var isMember = false;
                 using (var directorySearcher = new DirectorySearcher(aduserOrGroupEntry))
                 {
                     // The search runs from the user object itself. A hit means the user matches
@@ -1260,13 +1260,13 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                     directorySearcher.PropertiesToLoad.Add("objectSid");
                     if (directorySearcher.FindOne() != null)
                     {
-                        resultuser = true;
+                        isMember = true;
                     }
                 }
 
                 // Only consulted when the first search found nothing; tokenGroups also carries the
                 // primary group, which memberOf does not hold.
-                if (!resultuser
+                if (!isMember
                     && aduserOrGroupEntry.Properties["tokenGroups"] != null)
                 {
                     // Attribut explizit anfordern
@@ -1306,20 +1306,20 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                                 continue;
                             }
 
-                            resultuser = true;
+                            isMember = true;
                             break;
                         }
 
                         if (groupkeys.Sid != null && Equals(result.Sid, groupkeys.Sid))
                         {
-                            resultuser = true;
+                            isMember = true;
                             break;
                         }
                     }
                 }
 
                 // The entry and searcher are disposed before the result leaves the method.
-                return resultuser;
+                return isMember;
             }
         }
 
