@@ -2357,7 +2357,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
         /// </summary>
         internal static bool IsAdGroupMemberOfAdGroup(SingleKeyAttribute groupkeys, SingleKeyAttribute memberofgroupkeys, NetworkCredential networkCredential = null)
         {
-            var usergroups = false;
+            var isMember = false;
             var ldapserver = "LDAP://" + networkCredential.GetDomainName();
             // Both groups must carry a SID; either one missing throws instead of returning false.
             if (groupkeys.Sid != null)
@@ -2393,11 +2393,11 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                 // matches the transitive memberOf filter.
                 if (directorySearcher.FindOne() != null)
                 {
-                    usergroups = true;
+                    isMember = true;
                 }
             }
 
-            return usergroups;
+            return isMember;
         }
 
         /// <summary>
