@@ -1533,7 +1533,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
             // Collects the partition names of every domain controller in the named domain, each
             // name once.
             var domain = networkCredential.GetDomainName();
-            var alDcs = new List<string>();
+            var partitionNames = new List<string>();
             var user = networkCredential.GetUserName();
             var password = networkCredential.GetPassword();
             using (
@@ -1547,13 +1547,13 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                 foreach (var partition in
                     objDomain.DomainControllers.Cast<DomainController>()
                         .SelectMany(
-                            dc => dc.Partitions.Cast<object>().Where(partition => !alDcs.Contains(partition.ToString()))))
+                            dc => dc.Partitions.Cast<object>().Where(partition => !partitionNames.Contains(partition.ToString()))))
                 {
-                    alDcs.Add(partition.ToString());
+                    partitionNames.Add(partition.ToString());
                 }
             }
 
-            return alDcs;
+            return partitionNames;
         }
 
         /// <summary>
