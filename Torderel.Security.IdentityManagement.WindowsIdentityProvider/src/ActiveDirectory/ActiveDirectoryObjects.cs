@@ -942,7 +942,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 
             // Well-known SIDs in Windows-based environments
             // http://support.microsoft.com/kb/243330/de
-            var selfEveryone = new SecurityIdentifier(WellKnownSidType.SelfSid, null);
+            var self = new SecurityIdentifier(WellKnownSidType.SelfSid, null);
             var myGuid = new Guid("{AB721A53-1E2F-11D0-9819-00AA0040529B}"); // GUID für UserCantChangePassword-Recht auf Benutzerobjekten
 
             // http://msdn.microsoft.com/en-us/library/ms684055(v=VS.85).aspx
@@ -955,7 +955,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
             // Rules are built for both Everyone and Self, each once as Allow and once as Deny, all
             // for the same extended right.
             ActiveDirectoryAccessRule selfAllowActiveDirectoryAccessRule = new ActiveDirectoryAccessRule(
-                selfEveryone,
+                self,
                 ActiveDirectoryRights.ExtendedRight,
                 AccessControlType.Allow,
                 myGuid);
@@ -965,7 +965,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                 AccessControlType.Deny,
                 myGuid);
             ActiveDirectoryAccessRule selfDenyActiveDirectoryAccessRule = new ActiveDirectoryAccessRule(
-                selfEveryone,
+                self,
                 ActiveDirectoryRights.ExtendedRight,
                 AccessControlType.Deny,
                 myGuid);
