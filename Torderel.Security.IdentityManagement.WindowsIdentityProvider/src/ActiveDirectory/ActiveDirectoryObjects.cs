@@ -943,7 +943,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
             // Well-known SIDs in Windows-based environments
             // http://support.microsoft.com/kb/243330/de
             var self = new SecurityIdentifier(WellKnownSidType.SelfSid, null);
-            var myGuid = new Guid("{AB721A53-1E2F-11D0-9819-00AA0040529B}"); // GUID für UserCantChangePassword-Recht auf Benutzerobjekten
+            var changePasswordRightGuid = new Guid("{AB721A53-1E2F-11D0-9819-00AA0040529B}"); // GUID für UserCantChangePassword-Recht auf Benutzerobjekten
 
             // http://msdn.microsoft.com/en-us/library/ms684055(v=VS.85).aspx
             // http://msdn.microsoft.com/de-de/library/ms684024(v=VS.85).aspx
@@ -951,24 +951,24 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                 everyone,
                 ActiveDirectoryRights.ExtendedRight,
                 AccessControlType.Allow,
-                myGuid);
+                changePasswordRightGuid);
             // Rules are built for both Everyone and Self, each once as Allow and once as Deny, all
             // for the same extended right.
             ActiveDirectoryAccessRule selfAllowActiveDirectoryAccessRule = new ActiveDirectoryAccessRule(
                 self,
                 ActiveDirectoryRights.ExtendedRight,
                 AccessControlType.Allow,
-                myGuid);
+                changePasswordRightGuid);
             ActiveDirectoryAccessRule everyoneDenyActiveDirectoryAccessRule = new ActiveDirectoryAccessRule(
                 everyone,
                 ActiveDirectoryRights.ExtendedRight,
                 AccessControlType.Deny,
-                myGuid);
+                changePasswordRightGuid);
             ActiveDirectoryAccessRule selfDenyActiveDirectoryAccessRule = new ActiveDirectoryAccessRule(
                 self,
                 ActiveDirectoryRights.ExtendedRight,
                 AccessControlType.Deny,
-                myGuid);
+                changePasswordRightGuid);
             // For each principal, the opposite rule is removed by exact match and the wanted one
             // is added. Calling this repeatedly with the same value therefore does not pile up
             // conflicting entries.
