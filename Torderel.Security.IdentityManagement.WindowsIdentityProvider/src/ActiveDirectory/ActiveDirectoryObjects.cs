@@ -1789,27 +1789,27 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                                         // occurs in a DN with "CN=MX1," but not in one with
                                         // "CN=MX10,".
                                         var server = result.Properties["Name"][0].ToString().ToLower() + ",";
-                                        foreach (var t in databasesLocal)
+                                        foreach (var databaseDn in databasesLocal)
                                         {
                                             // A database is matched when its DN or any of the
                                             // three server fields contains the name; an empty
                                             // field also counts as a match.
-                                            if (t.ToLower().Contains(server) || string.IsNullOrEmpty(exchangeDatabases[t].LegacyExchangeDn) || exchangeDatabases[t].LegacyExchangeDn.ToLower().Contains(server)
-                                                || string.IsNullOrEmpty(exchangeDatabases[t].MsExchMasterServerOrAvailabilityGroup) || exchangeDatabases[t].MsExchMasterServerOrAvailabilityGroup.ToLower().Contains(server)
-                                                || string.IsNullOrEmpty(exchangeDatabases[t].MsExchOwningServer) || exchangeDatabases[t].MsExchOwningServer.ToLower().Contains(server))
+                                            if (databaseDn.ToLower().Contains(server) || string.IsNullOrEmpty(exchangeDatabases[databaseDn].LegacyExchangeDn) || exchangeDatabases[databaseDn].LegacyExchangeDn.ToLower().Contains(server)
+                                                || string.IsNullOrEmpty(exchangeDatabases[databaseDn].MsExchMasterServerOrAvailabilityGroup) || exchangeDatabases[databaseDn].MsExchMasterServerOrAvailabilityGroup.ToLower().Contains(server)
+                                                || string.IsNullOrEmpty(exchangeDatabases[databaseDn].MsExchOwningServer) || exchangeDatabases[databaseDn].MsExchOwningServer.ToLower().Contains(server))
                                             {
                                                 // Only the first matching server is recorded; later
                                                 // matches leave a filled name untouched.
-                                                if (exchangeDatabases[t].EmailServerName == null
-                                                    || (exchangeDatabases[t].EmailServerName != null && exchangeDatabases[t].EmailServerName.Length == 0))
+                                                if (exchangeDatabases[databaseDn].EmailServerName == null
+                                                    || (exchangeDatabases[databaseDn].EmailServerName != null && exchangeDatabases[databaseDn].EmailServerName.Length == 0))
                                                 {
-                                                    var exchangeDatabaseNew = exchangeDatabases[t];
+                                                    var exchangeDatabaseNew = exchangeDatabases[databaseDn];
                                                     exchangeDatabaseNew.EmailServerName = result.Properties["Name"][0].ToString();
                                                     exchangeDatabaseNew.EmailServerAdPath = result.Properties["adspath"][0].ToString();
                                                     // The modified value is written back, so the change
                                                     // holds whether ExchangeDatabase is a class or a
                                                     // struct.
-                                                    exchangeDatabases[t] = exchangeDatabaseNew;
+                                                    exchangeDatabases[databaseDn] = exchangeDatabaseNew;
                                                 }
                                             }
                                         }
