@@ -649,8 +649,8 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                         foreach (var group in
                             newgroups.Select(
                                 adgroup =>
-                                new { adgroup, flag = updateduser.Groups.Any(mygroup => mygroup.Sid.ToString() == adgroup.Sid.ToString()) })
-                                .Where(b => !b.flag)
+                                new { adgroup, isListed = updateduser.Groups.Any(mygroup => mygroup.Sid.ToString() == adgroup.Sid.ToString()) })
+                                .Where(b => !b.isListed)
                                 .Select(b => b.adgroup))
                         {
                             updateduser.AddGroup(group, true);
