@@ -1161,8 +1161,8 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                                 adFilter.SpecialParametersFromAdFilter.DistinguishedNames.Add(s);
                             }
 
-                            var adGroupsOrGroups = new GetAdUsersOrGroups(UserOrGroup.Group);
-                            var adUsersOrGroupsObjects = adGroupsOrGroups.GetAdUsersOrGroupsObjects(adFilter, null, null, networkCredential);
+                            var adUsersOrGroups = new GetAdUsersOrGroups(UserOrGroup.Group);
+                            var adUsersOrGroupsObjects = adUsersOrGroups.GetAdUsersOrGroupsObjects(adFilter, null, null, networkCredential);
                             props.Groups = adUsersOrGroupsObjects.AdGroupsProperties.Objects.AsReadOnly();
                         }
 
@@ -2323,24 +2323,24 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 
                             if (adFilter.SpecialParametersFromAdFilter.DistinguishedNames.Count > 0)
                             {
-                                var adGroupsOrGroups = new GetAdUsersOrGroups(UserOrGroup.User);
-                                var adUsersOrGroupsObjects = adGroupsOrGroups.GetAdUsersOrGroupsObjects(adFilter, null, null, networkCredential);
+                                var adUsersOrGroups = new GetAdUsersOrGroups(UserOrGroup.User);
+                                var adUsersOrGroupsObjects = adUsersOrGroups.GetAdUsersOrGroupsObjects(adFilter, null, null, networkCredential);
                                 adGroup.SetMemberUsers(adUsersOrGroupsObjects.AdUsersProperties.Objects);
                             }
                         }
 
                         if (adGroup.GetMemberUsers().Count < memberCount)
                         {
-                            var adGroupsOrGroups = new GetAdUsersOrGroups(UserOrGroup.Group);
-                            var adUsersOrGroupsObjects = adGroupsOrGroups.GetAdUsersOrGroupsObjects(adFilter, null, null, networkCredential);
+                            var adUsersOrGroups = new GetAdUsersOrGroups(UserOrGroup.Group);
+                            var adUsersOrGroupsObjects = adUsersOrGroups.GetAdUsersOrGroupsObjects(adFilter, null, null, networkCredential);
                             adGroup.SetMemberGroups(adUsersOrGroupsObjects.AdGroupsProperties.Objects);
                         }
 
                         // Users whose primary group is this one are not in member, so they are
                         // found by primaryGroupID equal to the group's token and added.
                         adFilter = new AdFilter { LdapFilterExpression = new LdapFilterExpression(AdUser.Attributes.PrimaryGroupID, adGroup.PrimaryGroupToken.ToString()) };
-                        var adGroupsOrGroupsUsers = new GetAdUsersOrGroups(UserOrGroup.User);
-                        var adUsersOrGroupsObjectsUsers = adGroupsOrGroupsUsers.GetAdUsersOrGroupsObjects(adFilter, null, null, networkCredential);
+                        var adUsersOrGroupsUsers = new GetAdUsersOrGroups(UserOrGroup.User);
+                        var adUsersOrGroupsObjectsUsers = adUsersOrGroupsUsers.GetAdUsersOrGroupsObjects(adFilter, null, null, networkCredential);
                         adGroup.MemberUsersAddRange(adUsersOrGroupsObjectsUsers.AdUsersProperties.Objects);
                         // Deduplicates the users, since the primary-group query can return users
                         // already found through member.
