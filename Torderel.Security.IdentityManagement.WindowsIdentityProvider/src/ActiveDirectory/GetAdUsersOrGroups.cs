@@ -351,18 +351,18 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
             myRequest.MySearchRequest.Controls.Add(myRequest.MyPageResultRequestControl);
 
             ///to resolve also foreign SIDs
-            SearchOptionsControl sc;
+            SearchOptionsControl searchOptionsControl;
             // IsWithoutSubDomains selects DomainScope; otherwise PhantomRoot is sent.
             if (filter != null && filter.SpecialParametersFromAdFilter.IsWithoutSubDomains)
             {
-                sc = new SearchOptionsControl(SearchOption.DomainScope);
+                searchOptionsControl = new SearchOptionsControl(SearchOption.DomainScope);
             }
             else
             {
-                sc = new SearchOptionsControl(SearchOption.PhantomRoot);
+                searchOptionsControl = new SearchOptionsControl(SearchOption.PhantomRoot);
             }
 
-            myRequest.MySearchRequest.Controls.Add(sc);
+            myRequest.MySearchRequest.Controls.Add(searchOptionsControl);
 
             //server sorting only valid for one sorting key
             if (filter?.SpecialParametersFromAdFilter.Sortproperties != null && filter.SpecialParametersFromAdFilter.Sortproperties.Count == 1)
