@@ -844,11 +844,11 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
             {
                 // True clears bit 2 and false sets it; a null value leaves it as it was.
                 // Example: a stored 512 becomes 514 when Enabled is false.
-                userAccountControl &= ~2;
+                userAccountControl &= ~(int)UacFlags.ACCOUNTDISABLE;
             }
             else if (taskUser.Enabled == false)
             {
-                userAccountControl |= 2;
+                userAccountControl |= (int)UacFlags.ACCOUNTDISABLE;
             }
 
             // The cannot-change-password setting needs both the access-control change in
@@ -860,13 +860,13 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                     if ((bool)taskUser.Usercannotchangepassword == updateAccountControl)
                     {
                         SetCantChangePassword(userentry, true);
-                        userAccountControl |= 64;
+                        userAccountControl |= (int)UacFlags.PASSWD_CANT_CHANGE;
                     }
                 }
                 else
                 {
                     SetCantChangePassword(userentry, false);
-                    userAccountControl &= ~64;
+                    userAccountControl &= ~(int)UacFlags.PASSWD_CANT_CHANGE;
                 }
             }
 
@@ -877,12 +877,12 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                 {
                     if ((bool)taskUser.PasswordNeverExpires == updateAccountControl)
                     {
-                        userAccountControl |= 65536;
+                        userAccountControl |= (int)UacFlags.DONT_EXPIRE_PASSWD;
                     }
                 }
                 else
                 {
-                    userAccountControl &= ~65536;
+                    userAccountControl &= ~(int)UacFlags.DONT_EXPIRE_PASSWD;
                 }
             }
 
@@ -895,7 +895,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                 {
                     if ((bool)taskUser.PasswordMustBeChangedNextLogon == updateAccountControl)
                     {
-                        userAccountControl &= ~65536;
+                        userAccountControl &= ~(int)UacFlags.DONT_EXPIRE_PASSWD;
                         // Writing 0 to pwdLastSet marks the password as expired, so the user must
                         // change it at the next logon.
                         userentry.Properties["pwdLastSet"].Value = 0;
@@ -903,7 +903,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                 }
                 else
                 {
-                    userAccountControl |= 65536;
+                    userAccountControl |= (int)UacFlags.DONT_EXPIRE_PASSWD;
                     // Writing -1 to pwdLastSet makes the directory stamp the current time, which
                     // lifts a pending forced change; bit 65536 is set along with it.
                     userentry.Properties["pwdLastSet"].Value = -1;
