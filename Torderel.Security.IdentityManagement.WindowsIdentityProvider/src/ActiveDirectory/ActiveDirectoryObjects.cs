@@ -2021,12 +2021,12 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                 // Each flag below tests one bit of pwdProperties. Example: pwdProperties 17 sets
                 // bits 1 and 16, so IsDomainPasswordComplex and IsDomainPasswordStoreCleartext are
                 // true and the other four are false.
-                providerAdPasswordPolic.IsDomainPasswordComplex = (1 & providerAdPasswordPolic.PwdProperties) == 1;
-                providerAdPasswordPolic.IsDomainPasswordStoreCleartext = (16 & providerAdPasswordPolic.PwdProperties) == 16;
-                providerAdPasswordPolic.IsDomainLockoutAdmins = (8 & providerAdPasswordPolic.PwdProperties) == 8;
-                providerAdPasswordPolic.IsDomainPasswordNoAnonChange = (2 & providerAdPasswordPolic.PwdProperties) == 2;
-                providerAdPasswordPolic.IsDomainPasswordNoClearChange = (4 & providerAdPasswordPolic.PwdProperties) == 4;
-                providerAdPasswordPolic.IsDomainRefusePasswordChange = (32 & providerAdPasswordPolic.PwdProperties) == 32;
+                providerAdPasswordPolic.IsDomainPasswordComplex = (AdPasswordPolicy.AttributeNames.DomainPasswordComplex & providerAdPasswordPolic.PwdProperties) == AdPasswordPolicy.AttributeNames.DomainPasswordComplex;
+                providerAdPasswordPolic.IsDomainPasswordStoreCleartext = (AdPasswordPolicy.AttributeNames.DomainPasswordStoreCleartext & providerAdPasswordPolic.PwdProperties) == AdPasswordPolicy.AttributeNames.DomainPasswordStoreCleartext;
+                providerAdPasswordPolic.IsDomainLockoutAdmins = (AdPasswordPolicy.AttributeNames.DomainLockoutAdmins & providerAdPasswordPolic.PwdProperties) == AdPasswordPolicy.AttributeNames.DomainLockoutAdmins;
+                providerAdPasswordPolic.IsDomainPasswordNoAnonChange = (AdPasswordPolicy.AttributeNames.DomainPasswordNoAnonChange & providerAdPasswordPolic.PwdProperties) == AdPasswordPolicy.AttributeNames.DomainPasswordNoAnonChange;
+                providerAdPasswordPolic.IsDomainPasswordNoClearChange = (AdPasswordPolicy.AttributeNames.DomainPasswordNoClearChange & providerAdPasswordPolic.PwdProperties) == AdPasswordPolicy.AttributeNames.DomainPasswordNoClearChange;
+                providerAdPasswordPolic.IsDomainRefusePasswordChange = (AdPasswordPolicy.AttributeNames.DomainRefusePasswordChange & providerAdPasswordPolic.PwdProperties) == AdPasswordPolicy.AttributeNames.DomainRefusePasswordChange;
             }
 
             return providerAdPasswordPolic;
