@@ -300,10 +300,10 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                         // stream are not reported.
                         if (errorStream != null)
                         {
-                            foreach (var cutletError in errorStream)
+                            foreach (var errorRecord in errorStream)
                             {
                                 throw new ArgumentException(
-                                    cutletError.FullyQualifiedErrorId + " \n" + cutletError.Exception);
+                                    errorRecord.FullyQualifiedErrorId + " \n" + errorRecord.Exception);
                             }
                         }
 
@@ -384,9 +384,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                             errorStream = powershellobject.Streams.Error;
                             if (errorStream != null)
                             {
-                                foreach (var cutletError in errorStream)
+                                foreach (var errorRecord in errorStream)
                                 {
-                                    throw new ArgumentException(cutletError.FullyQualifiedErrorId + " \n" + cutletError.Exception);
+                                    throw new ArgumentException(errorRecord.FullyQualifiedErrorId + " \n" + errorRecord.Exception);
                                 }
                             }
                         }
@@ -403,9 +403,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                     errorStream = powershellobject.Streams.Error;
                     if (errorStream != null)
                     {
-                        foreach (var cutletError in errorStream)
+                        foreach (var errorRecord in errorStream)
                         {
-                            throw new ArgumentException(cutletError.FullyQualifiedErrorId + " \n" + cutletError.Exception);
+                            throw new ArgumentException(errorRecord.FullyQualifiedErrorId + " \n" + errorRecord.Exception);
                         }
                     }
 
@@ -649,8 +649,8 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                         foreach (var group in
                             newgroups.Select(
                                 adgroup =>
-                                new { adgroup, flag = updateduser.Groups.Any(mygroup => mygroup.Sid.ToString() == adgroup.Sid.ToString()) })
-                                .Where(b => !b.flag)
+                                new { adgroup, isListed = updateduser.Groups.Any(mygroup => mygroup.Sid.ToString() == adgroup.Sid.ToString()) })
+                                .Where(b => !b.isListed)
                                 .Select(b => b.adgroup))
                         {
                             updateduser.AddGroup(group, true);
@@ -844,11 +844,11 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
             {
                 // True clears bit 2 and false sets it; a null value leaves it as it was.
                 // Example: a stored 512 becomes 514 when Enabled is false.
-                userAccountControl &= ~2;
+                userAccountControl &= ~(int)UacFlags.ACCOUNTDISABLE;
             }
             else if (taskUser.Enabled == false)
             {
-                userAccountControl |= 2;
+                userAccountControl |= (int)UacFlags.ACCOUNTDISABLE;
             }
 
             // The cannot-change-password setting needs both the access-control change in
@@ -860,13 +860,13 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                     if ((bool)taskUser.Usercannotchangepassword == updateAccountControl)
                     {
                         SetCantChangePassword(userentry, true);
-                        userAccountControl |= 64;
+                        userAccountControl |= (int)UacFlags.PASSWD_CANT_CHANGE;
                     }
                 }
                 else
                 {
                     SetCantChangePassword(userentry, false);
-                    userAccountControl &= ~64;
+                    userAccountControl &= ~(int)UacFlags.PASSWD_CANT_CHANGE;
                 }
             }
 
@@ -877,12 +877,12 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                 {
                     if ((bool)taskUser.PasswordNeverExpires == updateAccountControl)
                     {
-                        userAccountControl |= 65536;
+                        userAccountControl |= (int)UacFlags.DONT_EXPIRE_PASSWD;
                     }
                 }
                 else
                 {
-                    userAccountControl &= ~65536;
+                    userAccountControl &= ~(int)UacFlags.DONT_EXPIRE_PASSWD;
                 }
             }
 
@@ -895,7 +895,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                 {
                     if ((bool)taskUser.PasswordMustBeChangedNextLogon == updateAccountControl)
                     {
-                        userAccountControl &= ~65536;
+                        userAccountControl &= ~(int)UacFlags.DONT_EXPIRE_PASSWD;
                         // Writing 0 to pwdLastSet marks the password as expired, so the user must
                         // change it at the next logon.
                         userentry.Properties["pwdLastSet"].Value = 0;
@@ -903,7 +903,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                 }
                 else
                 {
-                    userAccountControl |= 65536;
+                    userAccountControl |= (int)UacFlags.DONT_EXPIRE_PASSWD;
                     // Writing -1 to pwdLastSet makes the directory stamp the current time, which
                     // lifts a pending forced change; bit 65536 is set along with it.
                     userentry.Properties["pwdLastSet"].Value = -1;
@@ -942,8 +942,8 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 
             // Well-known SIDs in Windows-based environments
             // http://support.microsoft.com/kb/243330/de
-            var selfEveryone = new SecurityIdentifier(WellKnownSidType.SelfSid, null);
-            var myGuid = new Guid("{AB721A53-1E2F-11D0-9819-00AA0040529B}"); // GUID für UserCantChangePassword-Recht auf Benutzerobjekten
+            var self = new SecurityIdentifier(WellKnownSidType.SelfSid, null);
+            var changePasswordRightGuid = new Guid("{AB721A53-1E2F-11D0-9819-00AA0040529B}"); // GUID für UserCantChangePassword-Recht auf Benutzerobjekten
 
             // http://msdn.microsoft.com/en-us/library/ms684055(v=VS.85).aspx
             // http://msdn.microsoft.com/de-de/library/ms684024(v=VS.85).aspx
@@ -951,24 +951,24 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                 everyone,
                 ActiveDirectoryRights.ExtendedRight,
                 AccessControlType.Allow,
-                myGuid);
+                changePasswordRightGuid);
             // Rules are built for both Everyone and Self, each once as Allow and once as Deny, all
             // for the same extended right.
             ActiveDirectoryAccessRule selfAllowActiveDirectoryAccessRule = new ActiveDirectoryAccessRule(
-                selfEveryone,
+                self,
                 ActiveDirectoryRights.ExtendedRight,
                 AccessControlType.Allow,
-                myGuid);
+                changePasswordRightGuid);
             ActiveDirectoryAccessRule everyoneDenyActiveDirectoryAccessRule = new ActiveDirectoryAccessRule(
                 everyone,
                 ActiveDirectoryRights.ExtendedRight,
                 AccessControlType.Deny,
-                myGuid);
+                changePasswordRightGuid);
             ActiveDirectoryAccessRule selfDenyActiveDirectoryAccessRule = new ActiveDirectoryAccessRule(
-                selfEveryone,
+                self,
                 ActiveDirectoryRights.ExtendedRight,
                 AccessControlType.Deny,
-                myGuid);
+                changePasswordRightGuid);
             // For each principal, the opposite rule is removed by exact match and the wanted one
             // is added. Calling this repeatedly with the same value therefore does not pile up
             // conflicting entries.
@@ -1146,14 +1146,14 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                     return props;
                 }
 
-                var num = result.Properties["memberOf"].Count;
+                var memberOfCount = result.Properties["memberOf"].Count;
                 switch (withGroupsMember)
                 {
                     // Direct resolves the groups named in memberOf through GetAdUsersOrGroups and
                     // then adds the primary group, which memberOf does not include. Other
                     // ObjectsMember values skip group resolution.
                     case ObjectsMember.Direct:
-                        if (num > 0)
+                        if (memberOfCount > 0)
                         {
                             var adFilter = new AdFilter();
                             foreach (string s in result.Properties["memberOf"])
@@ -1161,8 +1161,8 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                                 adFilter.SpecialParametersFromAdFilter.DistinguishedNames.Add(s);
                             }
 
-                            var adGroupsOrGroups = new GetAdUsersOrGroups(UserOrGroup.Group);
-                            var adUsersOrGroupsObjects = adGroupsOrGroups.GetAdUsersOrGroupsObjects(adFilter, null, null, networkCredential);
+                            var adUsersOrGroups = new GetAdUsersOrGroups(UserOrGroup.Group);
+                            var adUsersOrGroupsObjects = adUsersOrGroups.GetAdUsersOrGroupsObjects(adFilter, null, null, networkCredential);
                             props.Groups = adUsersOrGroupsObjects.AdGroupsProperties.Objects.AsReadOnly();
                         }
 
@@ -1173,7 +1173,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                     // Nested asks the directory for every group containing the user at any depth,
                     // then adds all tokenGroups entries.
                     case ObjectsMember.Nested:
-                        if (num > 0)
+                        if (memberOfCount > 0)
                         {
                             // GetUsersGroups searches by the DN, so UserDn must be set before this
                             // call.
@@ -1249,7 +1249,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 
             using (var aduserOrGroupEntry = new DirectoryEntry(ldapserver, user, password))
             {
-                var resultuser = false;
+                var isMember = false;
                 using (var directorySearcher = new DirectorySearcher(aduserOrGroupEntry))
                 {
                     // The search runs from the user object itself. A hit means the user matches
@@ -1260,13 +1260,13 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                     directorySearcher.PropertiesToLoad.Add("objectSid");
                     if (directorySearcher.FindOne() != null)
                     {
-                        resultuser = true;
+                        isMember = true;
                     }
                 }
 
                 // Only consulted when the first search found nothing; tokenGroups also carries the
                 // primary group, which memberOf does not hold.
-                if (!resultuser
+                if (!isMember
                     && aduserOrGroupEntry.Properties["tokenGroups"] != null)
                 {
                     // Attribut explizit anfordern
@@ -1306,20 +1306,20 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                                 continue;
                             }
 
-                            resultuser = true;
+                            isMember = true;
                             break;
                         }
 
                         if (groupkeys.Sid != null && Equals(result.Sid, groupkeys.Sid))
                         {
-                            resultuser = true;
+                            isMember = true;
                             break;
                         }
                     }
                 }
 
                 // The entry and searcher are disposed before the result leaves the method.
-                return resultuser;
+                return isMember;
             }
         }
 
@@ -1533,7 +1533,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
             // Collects the partition names of every domain controller in the named domain, each
             // name once.
             var domain = networkCredential.GetDomainName();
-            var alDcs = new List<string>();
+            var partitionNames = new List<string>();
             var user = networkCredential.GetUserName();
             var password = networkCredential.GetPassword();
             using (
@@ -1547,13 +1547,13 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                 foreach (var partition in
                     objDomain.DomainControllers.Cast<DomainController>()
                         .SelectMany(
-                            dc => dc.Partitions.Cast<object>().Where(partition => !alDcs.Contains(partition.ToString()))))
+                            dc => dc.Partitions.Cast<object>().Where(partition => !partitionNames.Contains(partition.ToString()))))
                 {
-                    alDcs.Add(partition.ToString());
+                    partitionNames.Add(partition.ToString());
                 }
             }
 
-            return alDcs;
+            return partitionNames;
         }
 
         /// <summary>
@@ -1591,21 +1591,21 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                         organisationUnitAdsPaths.Add(result.Path);
                     }
                 }
-                catch (ArgumentException cutletException)
+                catch (ArgumentException exception)
                 {
                     // Search failures of these two kinds are swallowed, and OUs collected before
                     // the failure are still returned. A message box appears only when the
                     // AdExceptions environment variable exists.
                     if (Environment.GetEnvironmentVariable("AdExceptions") != null)
                     {
-                        MessageBox.Show(cutletException.ToString());
+                        MessageBox.Show(exception.ToString());
                     }
                 }
-                catch (COMException cutletException)
+                catch (COMException exception)
                 {
                     if (Environment.GetEnvironmentVariable("AdExceptions") != null)
                     {
-                        MessageBox.Show(cutletException.ToString());
+                        MessageBox.Show(exception.ToString());
                     }
                 }
             }
@@ -1789,27 +1789,27 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                                         // occurs in a DN with "CN=MX1," but not in one with
                                         // "CN=MX10,".
                                         var server = result.Properties["Name"][0].ToString().ToLower() + ",";
-                                        foreach (var t in databasesLocal)
+                                        foreach (var databaseDn in databasesLocal)
                                         {
                                             // A database is matched when its DN or any of the
                                             // three server fields contains the name; an empty
                                             // field also counts as a match.
-                                            if (t.ToLower().Contains(server) || string.IsNullOrEmpty(exchangeDatabases[t].LegacyExchangeDn) || exchangeDatabases[t].LegacyExchangeDn.ToLower().Contains(server)
-                                                || string.IsNullOrEmpty(exchangeDatabases[t].MsExchMasterServerOrAvailabilityGroup) || exchangeDatabases[t].MsExchMasterServerOrAvailabilityGroup.ToLower().Contains(server)
-                                                || string.IsNullOrEmpty(exchangeDatabases[t].MsExchOwningServer) || exchangeDatabases[t].MsExchOwningServer.ToLower().Contains(server))
+                                            if (databaseDn.ToLower().Contains(server) || string.IsNullOrEmpty(exchangeDatabases[databaseDn].LegacyExchangeDn) || exchangeDatabases[databaseDn].LegacyExchangeDn.ToLower().Contains(server)
+                                                || string.IsNullOrEmpty(exchangeDatabases[databaseDn].MsExchMasterServerOrAvailabilityGroup) || exchangeDatabases[databaseDn].MsExchMasterServerOrAvailabilityGroup.ToLower().Contains(server)
+                                                || string.IsNullOrEmpty(exchangeDatabases[databaseDn].MsExchOwningServer) || exchangeDatabases[databaseDn].MsExchOwningServer.ToLower().Contains(server))
                                             {
                                                 // Only the first matching server is recorded; later
                                                 // matches leave a filled name untouched.
-                                                if (exchangeDatabases[t].EmailServerName == null
-                                                    || (exchangeDatabases[t].EmailServerName != null && exchangeDatabases[t].EmailServerName.Length == 0))
+                                                if (exchangeDatabases[databaseDn].EmailServerName == null
+                                                    || (exchangeDatabases[databaseDn].EmailServerName != null && exchangeDatabases[databaseDn].EmailServerName.Length == 0))
                                                 {
-                                                    var exchangeDatabaseNew = exchangeDatabases[t];
+                                                    var exchangeDatabaseNew = exchangeDatabases[databaseDn];
                                                     exchangeDatabaseNew.EmailServerName = result.Properties["Name"][0].ToString();
                                                     exchangeDatabaseNew.EmailServerAdPath = result.Properties["adspath"][0].ToString();
                                                     // The modified value is written back, so the change
                                                     // holds whether ExchangeDatabase is a class or a
                                                     // struct.
-                                                    exchangeDatabases[t] = exchangeDatabaseNew;
+                                                    exchangeDatabases[databaseDn] = exchangeDatabaseNew;
                                                 }
                                             }
                                         }
@@ -2021,12 +2021,12 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                 // Each flag below tests one bit of pwdProperties. Example: pwdProperties 17 sets
                 // bits 1 and 16, so IsDomainPasswordComplex and IsDomainPasswordStoreCleartext are
                 // true and the other four are false.
-                providerAdPasswordPolic.IsDomainPasswordComplex = (1 & providerAdPasswordPolic.PwdProperties) == 1;
-                providerAdPasswordPolic.IsDomainPasswordStoreCleartext = (16 & providerAdPasswordPolic.PwdProperties) == 16;
-                providerAdPasswordPolic.IsDomainLockoutAdmins = (8 & providerAdPasswordPolic.PwdProperties) == 8;
-                providerAdPasswordPolic.IsDomainPasswordNoAnonChange = (2 & providerAdPasswordPolic.PwdProperties) == 2;
-                providerAdPasswordPolic.IsDomainPasswordNoClearChange = (4 & providerAdPasswordPolic.PwdProperties) == 4;
-                providerAdPasswordPolic.IsDomainRefusePasswordChange = (32 & providerAdPasswordPolic.PwdProperties) == 32;
+                providerAdPasswordPolic.IsDomainPasswordComplex = (AdPasswordPolicy.AttributeNames.DomainPasswordComplex & providerAdPasswordPolic.PwdProperties) == AdPasswordPolicy.AttributeNames.DomainPasswordComplex;
+                providerAdPasswordPolic.IsDomainPasswordStoreCleartext = (AdPasswordPolicy.AttributeNames.DomainPasswordStoreCleartext & providerAdPasswordPolic.PwdProperties) == AdPasswordPolicy.AttributeNames.DomainPasswordStoreCleartext;
+                providerAdPasswordPolic.IsDomainLockoutAdmins = (AdPasswordPolicy.AttributeNames.DomainLockoutAdmins & providerAdPasswordPolic.PwdProperties) == AdPasswordPolicy.AttributeNames.DomainLockoutAdmins;
+                providerAdPasswordPolic.IsDomainPasswordNoAnonChange = (AdPasswordPolicy.AttributeNames.DomainPasswordNoAnonChange & providerAdPasswordPolic.PwdProperties) == AdPasswordPolicy.AttributeNames.DomainPasswordNoAnonChange;
+                providerAdPasswordPolic.IsDomainPasswordNoClearChange = (AdPasswordPolicy.AttributeNames.DomainPasswordNoClearChange & providerAdPasswordPolic.PwdProperties) == AdPasswordPolicy.AttributeNames.DomainPasswordNoClearChange;
+                providerAdPasswordPolic.IsDomainRefusePasswordChange = (AdPasswordPolicy.AttributeNames.DomainRefusePasswordChange & providerAdPasswordPolic.PwdProperties) == AdPasswordPolicy.AttributeNames.DomainRefusePasswordChange;
             }
 
             return providerAdPasswordPolic;
@@ -2092,20 +2092,20 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                                 {
                                     continue;
                                 }
-                                catch (ArgumentException cutletException)
+                                catch (ArgumentException exception)
                                 {
                                     if (Environment.GetEnvironmentVariable("AdExceptions") != null)
                                     {
-                                        MessageBox.Show(cutletException.ToString());
+                                        MessageBox.Show(exception.ToString());
                                     }
 
                                     continue;
                                 }
-                                catch (COMException cutletException)
+                                catch (COMException exception)
                                 {
                                     if (Environment.GetEnvironmentVariable("AdExceptions") != null)
                                     {
-                                        MessageBox.Show(cutletException.ToString());
+                                        MessageBox.Show(exception.ToString());
                                     }
 
                                     continue;
@@ -2312,9 +2312,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                     // back, the same filter is queried again for groups. Example: 5 members of
                     // which 3 are users trigger the group query, while 5 users do not.
                     case ObjectsMember.Direct:
-                        var num = objAdGroup.Properties["member"].Count;
+                        var memberCount = objAdGroup.Properties["member"].Count;
                         var adFilter = new AdFilter();
-                        if (num > 0)
+                        if (memberCount > 0)
                         {
                             foreach (string s in objAdGroup.Properties["member"])
                             {
@@ -2323,24 +2323,24 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
 
                             if (adFilter.SpecialParametersFromAdFilter.DistinguishedNames.Count > 0)
                             {
-                                var adGroupsOrGroups = new GetAdUsersOrGroups(UserOrGroup.User);
-                                var adUsersOrGroupsObjects = adGroupsOrGroups.GetAdUsersOrGroupsObjects(adFilter, null, null, networkCredential);
+                                var adUsersOrGroups = new GetAdUsersOrGroups(UserOrGroup.User);
+                                var adUsersOrGroupsObjects = adUsersOrGroups.GetAdUsersOrGroupsObjects(adFilter, null, null, networkCredential);
                                 adGroup.SetMemberUsers(adUsersOrGroupsObjects.AdUsersProperties.Objects);
                             }
                         }
 
-                        if (adGroup.GetMemberUsers().Count < num)
+                        if (adGroup.GetMemberUsers().Count < memberCount)
                         {
-                            var adGroupsOrGroups = new GetAdUsersOrGroups(UserOrGroup.Group);
-                            var adUsersOrGroupsObjects = adGroupsOrGroups.GetAdUsersOrGroupsObjects(adFilter, null, null, networkCredential);
+                            var adUsersOrGroups = new GetAdUsersOrGroups(UserOrGroup.Group);
+                            var adUsersOrGroupsObjects = adUsersOrGroups.GetAdUsersOrGroupsObjects(adFilter, null, null, networkCredential);
                             adGroup.SetMemberGroups(adUsersOrGroupsObjects.AdGroupsProperties.Objects);
                         }
 
                         // Users whose primary group is this one are not in member, so they are
                         // found by primaryGroupID equal to the group's token and added.
                         adFilter = new AdFilter { LdapFilterExpression = new LdapFilterExpression(AdUser.Attributes.PrimaryGroupID, adGroup.PrimaryGroupToken.ToString()) };
-                        var adGroupsOrGroupsUsers = new GetAdUsersOrGroups(UserOrGroup.User);
-                        var adUsersOrGroupsObjectsUsers = adGroupsOrGroupsUsers.GetAdUsersOrGroupsObjects(adFilter, null, null, networkCredential);
+                        var adUsersOrGroupsUsers = new GetAdUsersOrGroups(UserOrGroup.User);
+                        var adUsersOrGroupsObjectsUsers = adUsersOrGroupsUsers.GetAdUsersOrGroupsObjects(adFilter, null, null, networkCredential);
                         adGroup.MemberUsersAddRange(adUsersOrGroupsObjectsUsers.AdUsersProperties.Objects);
                         // Deduplicates the users, since the primary-group query can return users
                         // already found through member.
@@ -2357,7 +2357,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
         /// </summary>
         internal static bool IsAdGroupMemberOfAdGroup(SingleKeyAttribute groupkeys, SingleKeyAttribute memberofgroupkeys, NetworkCredential networkCredential = null)
         {
-            var usergroups = false;
+            var isMember = false;
             var ldapserver = "LDAP://" + networkCredential.GetDomainName();
             // Both groups must carry a SID; either one missing throws instead of returning false.
             if (groupkeys.Sid != null)
@@ -2393,11 +2393,11 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider.ActiveDir
                 // matches the transitive memberOf filter.
                 if (directorySearcher.FindOne() != null)
                 {
-                    usergroups = true;
+                    isMember = true;
                 }
             }
 
-            return usergroups;
+            return isMember;
         }
 
         /// <summary>
