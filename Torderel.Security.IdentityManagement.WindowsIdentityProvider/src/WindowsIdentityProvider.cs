@@ -932,11 +932,11 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
         {
             // Only objectSid is requested, because only the response's Total is used. This keeps
             // each returned entry small.
-            var unikey = new List<string> { "objectSid" };
+            var attributesToLoad = new List<string> { "objectSid" };
             // GetAdUsersOrGroups in User mode runs the filtered search below distinguishedName, or
             // below its default root when that is null.
             var list = new GetAdUsersOrGroups(UserOrGroup.User);
-            return list.GetAdUsersOrGroupsObjects(filter, unikey, distinguishedName, networkCredential).Total;
+            return list.GetAdUsersOrGroupsObjects(filter, attributesToLoad, distinguishedName, networkCredential).Total;
         }
   
         /// <summary>
@@ -1191,9 +1191,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
         {
             // Counts groups the same way GetAdUsersCount counts users. Only objectSid is loaded,
             // and only Total is used.
-            var unikey = new List<string> { "objectSid" };
+            var attributesToLoad = new List<string> { "objectSid" };
             var list = new GetAdUsersOrGroups(UserOrGroup.Group);
-            return list.GetAdUsersOrGroupsObjects(filter, unikey, distinguishedName, networkCredential).Total;
+            return list.GetAdUsersOrGroupsObjects(filter, attributesToLoad, distinguishedName, networkCredential).Total;
         }
 
         /// <summary>
