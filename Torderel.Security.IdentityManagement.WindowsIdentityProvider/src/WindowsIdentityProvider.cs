@@ -629,8 +629,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             string searchfilter;
             if (!string.IsNullOrEmpty(ldapFilterExpression?.FilterString))
             {
-                var ldapLogonFilter = ldapFilterExpression.FilterString;
-                searchfilter = string.Format("(&(objectClass=group){0})", ldapLogonFilter);
+                searchfilter = string.Format("(&(objectClass=group){0})", ldapFilterExpression.FilterString);
             }
             else
             {
