@@ -21,7 +21,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
         /// <param name="distinguishedName">search in this ldap container</param>
         /// <param name="networkCredential">if not null: search in domain with this credentials</param>
         /// <returns><see cref="ResponseObjects{T}"/>response with list of <see cref="AdGroup"/></returns>
-        ResponseObjects<AdGroup> GetAdGroups(AdFilter filter = null, AdGroup.Attributes inAttributesToLoad = 0, string distinguishedName = null, NetworkCredential networkCredential = null);
+        ResponseObjects<AdGroup> GetAdGroups(AdFilter filter = null, AdGroup.Attributes inAttributesToLoad = AdGroup.Attributes.None, string distinguishedName = null, NetworkCredential networkCredential = null);
 
         /// <summary>
         /// Get Ad Users.

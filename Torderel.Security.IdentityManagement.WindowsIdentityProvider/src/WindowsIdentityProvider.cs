@@ -1011,7 +1011,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             // Attributes.None (0) is passed on as a null list, not as an empty one. Any other
             // flags are turned into attribute names.
             List<string> attributesToLoad = null;
-            if (inAttributesToLoad != 0)
+            if (inAttributesToLoad != AdGroup.Attributes.None)
             {
                 attributesToLoad = inAttributesToLoad.GetAttributeList().ToList();
             }
@@ -1041,7 +1041,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             }
 
             List<string> attributesToLoad = null;
-            if (inAttributesToLoad != 0)
+            if (inAttributesToLoad != AdGroup.Attributes.None)
             {
                 attributesToLoad = inAttributesToLoad.GetAttributeList().ToList();
             }
@@ -1071,7 +1071,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             }
 
             List<string> attributesToLoad = null;
-            if (inAttributesToLoad != 0)
+            if (inAttributesToLoad != AdGroup.Attributes.None)
             {
                 attributesToLoad = inAttributesToLoad.GetAttributeList().ToList();
             }
@@ -1119,7 +1119,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
         {
             // A null attribute list stays null when no flags are given, which is also the default.
             List<string> attributesToLoad = null;
-            if (inAttributesToLoad != 0)
+            if (inAttributesToLoad != AdGroup.Attributes.None)
             {
                 attributesToLoad = inAttributesToLoad.GetAttributeList().ToList();
                 // Member is refused for list queries. The check sits inside the non-zero branch
