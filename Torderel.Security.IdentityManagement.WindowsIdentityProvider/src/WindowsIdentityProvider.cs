@@ -1100,9 +1100,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
                 throw new ArgumentNullException("groupSid");
             }
 
-            // The cast picks the overload whose second parameter is a List<string>. A null list
-            // with Nested mode asks for the group with all nested users and groups.
-            return ActiveDirectoryObjects.GetAdGroup(groupSid, (List<string>)null, ObjectsMember.Nested, networkCredential);
+            // A null attribute list with Nested mode asks for the group with all nested users and
+            // groups.
+            return ActiveDirectoryObjects.GetAdGroup(groupSid, null, ObjectsMember.Nested, networkCredential);
         }
 
         /// <summary>
