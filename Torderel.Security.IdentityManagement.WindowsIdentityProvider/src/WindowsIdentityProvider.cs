@@ -764,8 +764,8 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             // ActiveDirectoryObjects applies the attribute, group and mailbox changes. The
             // Exchange server and database names come from the input user. A null return is turned
             // into an ArgumentException.
-            var ad = ActiveDirectoryObjects.UpdateAdUser(adUser, addInGroups, deleteFromGroups, adUser.ExchangeServerName, adUser.MailBoxDatabaseName, networkCredential);
-            if (ad == null)
+            var savedUser = ActiveDirectoryObjects.UpdateAdUser(adUser, addInGroups, deleteFromGroups, adUser.ExchangeServerName, adUser.MailBoxDatabaseName, networkCredential);
+            if (savedUser == null)
             {
                 throw new ArgumentException("Wrong Parameter 'adUser'", "adUser");
             }
@@ -773,10 +773,10 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             // The user is read again by GUID with all attributes, so the caller gets the stored
             // state, including the container and memberOf groups. The three quota values are then
             // taken from the update result and replace whatever the new read set.
-            var result = GetAdUser(ad.Guid, AdUser.Attributes.All, networkCredential);
-            result.MdbOverHardQuotaLimitExch = ad.MdbOverHardQuotaLimitExch;
-            result.MdbOverQuotaLimitExch = ad.MdbOverQuotaLimitExch;
-            result.MdbStorageQuotaExch = ad.MdbStorageQuotaExch;
+            var result = GetAdUser(savedUser.Guid, AdUser.Attributes.All, networkCredential);
+            result.MdbOverHardQuotaLimitExch = savedUser.MdbOverHardQuotaLimitExch;
+            result.MdbOverQuotaLimitExch = savedUser.MdbOverQuotaLimitExch;
+            result.MdbStorageQuotaExch = savedUser.MdbStorageQuotaExch;
             
             return result;
         }
@@ -1458,15 +1458,15 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
 
             // true selects the create case. The Exchange server and mailbox database names come
             // from the mailbox object. A null result becomes an ArgumentException.
-            var ad = ActiveDirectoryObjects.CreateOrUpdateMailBoxForAdUser(usersMailBox.ExchangeServerName, usersMailBox.MailBoxDatabaseName, true, usersMailBox, networkCredential);
-            if (ad == null)
+            var savedUser = ActiveDirectoryObjects.CreateOrUpdateMailBoxForAdUser(usersMailBox.ExchangeServerName, usersMailBox.MailBoxDatabaseName, true, usersMailBox, networkCredential);
+            if (savedUser == null)
             {
                 throw new ArgumentException("Wrong Parameter 'usersMailBox' ", "usersMailBox");
             }
 
             // The user is read again by the GUID returned from the mailbox operation, with all
             // attributes. A failed read is also reported as a bad parameter.
-            var result = GetAdUser(ad.Guid, AdUser.Attributes.All, networkCredential);
+            var result = GetAdUser(savedUser.Guid, AdUser.Attributes.All, networkCredential);
             if (result == null)
             {
                 throw new ArgumentException("Wrong Parameter 'usersMailBox' ", "usersMailBox");
@@ -1474,9 +1474,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
 
             // The three quota values come from the mailbox operation's result and replace the ones
             // from the new read.
-            result.MdbOverHardQuotaLimitExch = ad.MdbOverHardQuotaLimitExch;
-            result.MdbOverQuotaLimitExch = ad.MdbOverQuotaLimitExch;
-            result.MdbStorageQuotaExch = ad.MdbStorageQuotaExch;
+            result.MdbOverHardQuotaLimitExch = savedUser.MdbOverHardQuotaLimitExch;
+            result.MdbOverQuotaLimitExch = savedUser.MdbOverQuotaLimitExch;
+            result.MdbStorageQuotaExch = savedUser.MdbStorageQuotaExch;
             
             return result;
         }
@@ -1506,17 +1506,17 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
 
             // false selects the update case. Otherwise it is the same call as in
             // CreateMailBoxForAdUser.
-            var ad = ActiveDirectoryObjects.CreateOrUpdateMailBoxForAdUser(usersMailBox.ExchangeServerName, usersMailBox.MailBoxDatabaseName, false, usersMailBox, networkCredential);
-            if (ad == null)
+            var savedUser = ActiveDirectoryObjects.CreateOrUpdateMailBoxForAdUser(usersMailBox.ExchangeServerName, usersMailBox.MailBoxDatabaseName, false, usersMailBox, networkCredential);
+            if (savedUser == null)
             {
                 throw new ArgumentException("Wrong Parameter 'usersMailBox' ", "usersMailBox");
             }
 
             // Same read-back and quota copy as in the create path.
-            var result = GetAdUser(ad.Guid, AdUser.Attributes.All, networkCredential);
-            result.MdbOverHardQuotaLimitExch = ad.MdbOverHardQuotaLimitExch;
-            result.MdbOverQuotaLimitExch = ad.MdbOverQuotaLimitExch;
-            result.MdbStorageQuotaExch = ad.MdbStorageQuotaExch;
+            var result = GetAdUser(savedUser.Guid, AdUser.Attributes.All, networkCredential);
+            result.MdbOverHardQuotaLimitExch = savedUser.MdbOverHardQuotaLimitExch;
+            result.MdbOverQuotaLimitExch = savedUser.MdbOverQuotaLimitExch;
+            result.MdbStorageQuotaExch = savedUser.MdbStorageQuotaExch;
             
             return result;
         }
