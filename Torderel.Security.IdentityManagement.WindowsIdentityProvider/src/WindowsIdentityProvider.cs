@@ -1839,9 +1839,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             // classes, so two queries are run.
             var manscope = new ManagementScope(@"\\.\root\RSOP\Computer");
             
-            using (var passwordsearcher = new ManagementObjectSearcher(manscope, new ObjectQuery("SELECT * FROM RSOP_SecuritySettingBoolean")))
+            using (var booleanSettingsSearcher = new ManagementObjectSearcher(manscope, new ObjectQuery("SELECT * FROM RSOP_SecuritySettingBoolean")))
             {
-                foreach (var mo in passwordsearcher.Get())
+                foreach (var mo in booleanSettingsSearcher.Get())
                 {
                     // KeyName is compared case-insensitively with the invariant culture. Setting
                     // is unboxed to bool, so a value of any other type throws
@@ -1859,9 +1859,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
                 // Numeric settings are unboxed to uint, the type WMI uses for uint32 values. This
                 // query is nested inside the first one, but the two results do not depend on each
                 // other.
-                using (var passwordsearcher2 = new ManagementObjectSearcher(manscope, new ObjectQuery("SELECT * FROM RSOP_SecuritySettingNumeric")))
+                using (var numericSettingsSearcher = new ManagementObjectSearcher(manscope, new ObjectQuery("SELECT * FROM RSOP_SecuritySettingNumeric")))
                 {
-                    foreach (var mo in passwordsearcher2.Get())
+                    foreach (var mo in numericSettingsSearcher.Get())
                     {
                         // Each known key fills one property. If a key appears more than once, the
                         // last value read wins.
