@@ -1603,9 +1603,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
                 }
                 else
                 {
-                    var machine = Environment.MachineName;
-                    var sep = @"\";
-                    filter.LogonNames.Add(machine+sep+logonname);
+                    filter.LogonNames.Add(Environment.MachineName + @"\" + logonname);
                 }
             }
             else
@@ -1692,9 +1690,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
                 }
                 else
                 {
-                    var machine = Environment.MachineName;
-                    var sep = @"\";
-                    filter.LogonNames.Add(machine + sep + logonname);
+                    filter.LogonNames.Add(Environment.MachineName + @"\" + logonname);
                 }
             }
             else
