@@ -381,7 +381,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             // Each dictionary entry is a container DN and its search scope. The containers are
             // searched in the dictionary's enumeration order, so with a limit the earlier
             // containers fill the result first.
-            foreach (var distinguishedName in distinguishedNamesWithSearchScope)
+            foreach (var distinguishedNameWithSearchScope in distinguishedNamesWithSearchScope)
             {
                 // With a limit of 0 this condition is always false, so every container is
                 // searched.
@@ -390,8 +390,8 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
                     break;
                 }
 
-                var distinguishedNameKey = distinguishedName.Key;
-                var searchScope = distinguishedName.Value;
+                var distinguishedNameKey = distinguishedNameWithSearchScope.Key;
+                var searchScope = distinguishedNameWithSearchScope.Value;
                 try
                 {
                     // Each container gets its own entry, searcher and results. All are disposed
