@@ -578,8 +578,8 @@ public class AdUser
                     {
                         // Only the server name derived by the GetAdExchServerName string
                         // extension is kept; MailboxDbDistinguishedName is set by the homeMDB branch.
-                        string mailboxDbDistinguishedName = (string)searchResult.Properties[AttributeNames.MsExchHomeServerName][0];
-                        ExchangeServerName = mailboxDbDistinguishedName.GetAdExchServerName();
+                        string homeServerName = (string)searchResult.Properties[AttributeNames.MsExchHomeServerName][0];
+                        ExchangeServerName = homeServerName.GetAdExchServerName();
                     }
                 }
             }
@@ -1197,8 +1197,8 @@ public class AdUser
                 {
                     // The msExchHomeServerName value is held only locally. Only the derived server
                     // name is kept.
-                    string mailboxDbDistinguishedName = (string)propertyValueCollection[0];
-                    adUser.ExchangeServerName = mailboxDbDistinguishedName.GetAdExchServerName();
+                    string homeServerName = (string)propertyValueCollection[0];
+                    adUser.ExchangeServerName = homeServerName.GetAdExchServerName();
                 }
                 else if (string.Equals(attributeName, AttributeNames.DistinguishedName, StringComparison.OrdinalIgnoreCase))
                 {
@@ -1395,8 +1395,8 @@ public class AdUser
                 else if (string.Equals(attributeName, AttributeNames.MsExchHomeServerName, StringComparison.OrdinalIgnoreCase))
                 {
                     // Only the server name derived from msExchHomeServerName is kept.
-                    string mailboxDbDistinguishedName = (string)directoryAttribute[0];
-                    adUser.ExchangeServerName = mailboxDbDistinguishedName.GetAdExchServerName();
+                    string homeServerName = (string)directoryAttribute[0];
+                    adUser.ExchangeServerName = homeServerName.GetAdExchServerName();
                 }
             }
         }
@@ -1603,8 +1603,8 @@ public class AdUser
                         {
                             // Only the derived server name is kept. MailboxDbDistinguishedName is
                             // set by the homeMDB case instead.
-                            string mailboxDbDistinguishedName = (string)result.Properties[AttributeNames.MsExchHomeServerName][0];
-                            ExchangeServerName = mailboxDbDistinguishedName.GetAdExchServerName();
+                            string homeServerName = (string)result.Properties[AttributeNames.MsExchHomeServerName][0];
+                            ExchangeServerName = homeServerName.GetAdExchServerName();
                         }
                     }
 
