@@ -1285,8 +1285,8 @@ public class AdUser
                     {
                         // GetValues with the byte array type forces the raw bytes. The GUID then
                         // gets its 16 binary bytes rather than a decoded string.
-                        byte[] bys = (byte[])directoryAttribute.GetValues(binaryType)[0];
-                        adUser.Guid = new Guid(bys);
+                        byte[] guidValue = (byte[])directoryAttribute.GetValues(binaryType)[0];
+                        adUser.Guid = new Guid(guidValue);
                     }
                 }
                 else if (string.Equals(attributeName, AttributeNames.PasswordLastSet, StringComparison.OrdinalIgnoreCase))
