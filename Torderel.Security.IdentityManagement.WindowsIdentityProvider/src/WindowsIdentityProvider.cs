@@ -381,7 +381,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             // Each dictionary entry is a container DN and its search scope. The containers are
             // searched in the dictionary's enumeration order, so with a limit the earlier
             // containers fill the result first.
-            foreach (var distinguishedName in distinguishedNamesWithSearchScope)
+            foreach (var distinguishedNameWithSearchScope in distinguishedNamesWithSearchScope)
             {
                 // With a limit of 0 this condition is always false, so every container is
                 // searched.
@@ -390,8 +390,8 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
                     break;
                 }
 
-                var distinguishedNameKey = distinguishedName.Key;
-                var searchScope = distinguishedName.Value;
+                var distinguishedNameKey = distinguishedNameWithSearchScope.Key;
+                var searchScope = distinguishedNameWithSearchScope.Value;
                 try
                 {
                     // Each container gets its own entry, searcher and results. All are disposed
@@ -629,8 +629,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             string searchfilter;
             if (!string.IsNullOrEmpty(ldapFilterExpression?.FilterString))
             {
-                var ldapLogonFilter = ldapFilterExpression.FilterString;
-                searchfilter = string.Format("(&(objectClass=group){0})", ldapLogonFilter);
+                searchfilter = string.Format("(&(objectClass=group){0})", ldapFilterExpression.FilterString);
             }
             else
             {
@@ -765,8 +764,8 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             // ActiveDirectoryObjects applies the attribute, group and mailbox changes. The
             // Exchange server and database names come from the input user. A null return is turned
             // into an ArgumentException.
-            var ad = ActiveDirectoryObjects.UpdateAdUser(adUser, addInGroups, deleteFromGroups, adUser.ExchangeServerName, adUser.MailBoxDatabaseName, networkCredential);
-            if (ad == null)
+            var savedUser = ActiveDirectoryObjects.UpdateAdUser(adUser, addInGroups, deleteFromGroups, adUser.ExchangeServerName, adUser.MailBoxDatabaseName, networkCredential);
+            if (savedUser == null)
             {
                 throw new ArgumentException("Wrong Parameter 'adUser'", "adUser");
             }
@@ -774,10 +773,10 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             // The user is read again by GUID with all attributes, so the caller gets the stored
             // state, including the container and memberOf groups. The three quota values are then
             // taken from the update result and replace whatever the new read set.
-            var result = GetAdUser(ad.Guid, AdUser.Attributes.All, networkCredential);
-            result.MdbOverHardQuotaLimitExch = ad.MdbOverHardQuotaLimitExch;
-            result.MdbOverQuotaLimitExch = ad.MdbOverQuotaLimitExch;
-            result.MdbStorageQuotaExch = ad.MdbStorageQuotaExch;
+            var result = GetAdUser(savedUser.Guid, AdUser.Attributes.All, networkCredential);
+            result.MdbOverHardQuotaLimitExch = savedUser.MdbOverHardQuotaLimitExch;
+            result.MdbOverQuotaLimitExch = savedUser.MdbOverQuotaLimitExch;
+            result.MdbStorageQuotaExch = savedUser.MdbStorageQuotaExch;
             
             return result;
         }
@@ -932,11 +931,11 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
         {
             // Only objectSid is requested, because only the response's Total is used. This keeps
             // each returned entry small.
-            var unikey = new List<string> { "objectSid" };
+            var attributesToLoad = new List<string> { "objectSid" };
             // GetAdUsersOrGroups in User mode runs the filtered search below distinguishedName, or
             // below its default root when that is null.
             var list = new GetAdUsersOrGroups(UserOrGroup.User);
-            return list.GetAdUsersOrGroupsObjects(filter, unikey, distinguishedName, networkCredential).Total;
+            return list.GetAdUsersOrGroupsObjects(filter, attributesToLoad, distinguishedName, networkCredential).Total;
         }
   
         /// <summary>
@@ -1012,7 +1011,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             // Attributes.None (0) is passed on as a null list, not as an empty one. Any other
             // flags are turned into attribute names.
             List<string> attributesToLoad = null;
-            if (inAttributesToLoad != 0)
+            if (inAttributesToLoad != AdGroup.Attributes.None)
             {
                 attributesToLoad = inAttributesToLoad.GetAttributeList().ToList();
             }
@@ -1042,7 +1041,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             }
 
             List<string> attributesToLoad = null;
-            if (inAttributesToLoad != 0)
+            if (inAttributesToLoad != AdGroup.Attributes.None)
             {
                 attributesToLoad = inAttributesToLoad.GetAttributeList().ToList();
             }
@@ -1072,7 +1071,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             }
 
             List<string> attributesToLoad = null;
-            if (inAttributesToLoad != 0)
+            if (inAttributesToLoad != AdGroup.Attributes.None)
             {
                 attributesToLoad = inAttributesToLoad.GetAttributeList().ToList();
             }
@@ -1101,9 +1100,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
                 throw new ArgumentNullException("groupSid");
             }
 
-            // The cast picks the overload whose second parameter is a List<string>. A null list
-            // with Nested mode asks for the group with all nested users and groups.
-            return ActiveDirectoryObjects.GetAdGroup(groupSid, (List<string>)null, ObjectsMember.Nested, networkCredential);
+            // A null attribute list with Nested mode asks for the group with all nested users and
+            // groups.
+            return ActiveDirectoryObjects.GetAdGroup(groupSid, null, ObjectsMember.Nested, networkCredential);
         }
 
         /// <summary>
@@ -1120,7 +1119,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
         {
             // A null attribute list stays null when no flags are given, which is also the default.
             List<string> attributesToLoad = null;
-            if (inAttributesToLoad != 0)
+            if (inAttributesToLoad != AdGroup.Attributes.None)
             {
                 attributesToLoad = inAttributesToLoad.GetAttributeList().ToList();
                 // Member is refused for list queries. The check sits inside the non-zero branch
@@ -1191,9 +1190,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
         {
             // Counts groups the same way GetAdUsersCount counts users. Only objectSid is loaded,
             // and only Total is used.
-            var unikey = new List<string> { "objectSid" };
+            var attributesToLoad = new List<string> { "objectSid" };
             var list = new GetAdUsersOrGroups(UserOrGroup.Group);
-            return list.GetAdUsersOrGroupsObjects(filter, unikey, distinguishedName, networkCredential).Total;
+            return list.GetAdUsersOrGroupsObjects(filter, attributesToLoad, distinguishedName, networkCredential).Total;
         }
 
         /// <summary>
@@ -1459,15 +1458,15 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
 
             // true selects the create case. The Exchange server and mailbox database names come
             // from the mailbox object. A null result becomes an ArgumentException.
-            var ad = ActiveDirectoryObjects.CreateOrUpdateMailBoxForAdUser(usersMailBox.ExchangeServerName, usersMailBox.MailBoxDatabaseName, true, usersMailBox, networkCredential);
-            if (ad == null)
+            var savedUser = ActiveDirectoryObjects.CreateOrUpdateMailBoxForAdUser(usersMailBox.ExchangeServerName, usersMailBox.MailBoxDatabaseName, true, usersMailBox, networkCredential);
+            if (savedUser == null)
             {
                 throw new ArgumentException("Wrong Parameter 'usersMailBox' ", "usersMailBox");
             }
 
             // The user is read again by the GUID returned from the mailbox operation, with all
             // attributes. A failed read is also reported as a bad parameter.
-            var result = GetAdUser(ad.Guid, AdUser.Attributes.All, networkCredential);
+            var result = GetAdUser(savedUser.Guid, AdUser.Attributes.All, networkCredential);
             if (result == null)
             {
                 throw new ArgumentException("Wrong Parameter 'usersMailBox' ", "usersMailBox");
@@ -1475,9 +1474,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
 
             // The three quota values come from the mailbox operation's result and replace the ones
             // from the new read.
-            result.MdbOverHardQuotaLimitExch = ad.MdbOverHardQuotaLimitExch;
-            result.MdbOverQuotaLimitExch = ad.MdbOverQuotaLimitExch;
-            result.MdbStorageQuotaExch = ad.MdbStorageQuotaExch;
+            result.MdbOverHardQuotaLimitExch = savedUser.MdbOverHardQuotaLimitExch;
+            result.MdbOverQuotaLimitExch = savedUser.MdbOverQuotaLimitExch;
+            result.MdbStorageQuotaExch = savedUser.MdbStorageQuotaExch;
             
             return result;
         }
@@ -1507,17 +1506,17 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
 
             // false selects the update case. Otherwise it is the same call as in
             // CreateMailBoxForAdUser.
-            var ad = ActiveDirectoryObjects.CreateOrUpdateMailBoxForAdUser(usersMailBox.ExchangeServerName, usersMailBox.MailBoxDatabaseName, false, usersMailBox, networkCredential);
-            if (ad == null)
+            var savedUser = ActiveDirectoryObjects.CreateOrUpdateMailBoxForAdUser(usersMailBox.ExchangeServerName, usersMailBox.MailBoxDatabaseName, false, usersMailBox, networkCredential);
+            if (savedUser == null)
             {
                 throw new ArgumentException("Wrong Parameter 'usersMailBox' ", "usersMailBox");
             }
 
             // Same read-back and quota copy as in the create path.
-            var result = GetAdUser(ad.Guid, AdUser.Attributes.All, networkCredential);
-            result.MdbOverHardQuotaLimitExch = ad.MdbOverHardQuotaLimitExch;
-            result.MdbOverQuotaLimitExch = ad.MdbOverQuotaLimitExch;
-            result.MdbStorageQuotaExch = ad.MdbStorageQuotaExch;
+            var result = GetAdUser(savedUser.Guid, AdUser.Attributes.All, networkCredential);
+            result.MdbOverHardQuotaLimitExch = savedUser.MdbOverHardQuotaLimitExch;
+            result.MdbOverQuotaLimitExch = savedUser.MdbOverQuotaLimitExch;
+            result.MdbStorageQuotaExch = savedUser.MdbStorageQuotaExch;
             
             return result;
         }
@@ -1604,9 +1603,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
                 }
                 else
                 {
-                    var machine = Environment.MachineName;
-                    var sep = @"\";
-                    filter.LogonNames.Add(machine+sep+logonname);
+                    filter.LogonNames.Add(Environment.MachineName + @"\" + logonname);
                 }
             }
             else
@@ -1693,9 +1690,7 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
                 }
                 else
                 {
-                    var machine = Environment.MachineName;
-                    var sep = @"\";
-                    filter.LogonNames.Add(machine + sep + logonname);
+                    filter.LogonNames.Add(Environment.MachineName + @"\" + logonname);
                 }
             }
             else
@@ -1840,9 +1835,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
             // classes, so two queries are run.
             var manscope = new ManagementScope(@"\\.\root\RSOP\Computer");
             
-            using (var passwordsearcher = new ManagementObjectSearcher(manscope, new ObjectQuery("SELECT * FROM RSOP_SecuritySettingBoolean")))
+            using (var booleanSettingsSearcher = new ManagementObjectSearcher(manscope, new ObjectQuery("SELECT * FROM RSOP_SecuritySettingBoolean")))
             {
-                foreach (var mo in passwordsearcher.Get())
+                foreach (var mo in booleanSettingsSearcher.Get())
                 {
                     // KeyName is compared case-insensitively with the invariant culture. Setting
                     // is unboxed to bool, so a value of any other type throws
@@ -1860,9 +1855,9 @@ namespace Torderel.Security.IdentityManagement.WindowsIdentityProvider
                 // Numeric settings are unboxed to uint, the type WMI uses for uint32 values. This
                 // query is nested inside the first one, but the two results do not depend on each
                 // other.
-                using (var passwordsearcher2 = new ManagementObjectSearcher(manscope, new ObjectQuery("SELECT * FROM RSOP_SecuritySettingNumeric")))
+                using (var numericSettingsSearcher = new ManagementObjectSearcher(manscope, new ObjectQuery("SELECT * FROM RSOP_SecuritySettingNumeric")))
                 {
-                    foreach (var mo in passwordsearcher2.Get())
+                    foreach (var mo in numericSettingsSearcher.Get())
                     {
                         // Each known key fills one property. If a key appears more than once, the
                         // last value read wins.
