@@ -56,7 +56,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
     {
       // The Any check stops the container column from being added a second time, so the identity
       // list shows it only once.
-      if (!this.ShowBaseIdentityListArguments.AdditionalBaseIdentityAttributes.Any<IdentityColumn>((Func<IdentityColumn, bool>) (a => a.AttributeName == "container")))
+      if (!this.ShowBaseIdentityListArguments.AdditionalBaseIdentityAttributes.Any<IdentityColumn>(a => a.AttributeName == "container"))
         this.ShowBaseIdentityListArguments.AdditionalBaseIdentityAttributes.Add(new IdentityColumn(this.ProviderInfo, "container")
         {
           Alias = "Container"
@@ -154,12 +154,12 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
       // The universal group is written to groupsToAdd only when it is known and not already
       // assigned, so the same group is never queued twice.
       if (!string.IsNullOrEmpty(this.GroupNameUniversal) && !winNetzController.AssignedGroupsToAdd.Contains(this.GroupNameUniversal))
-        winNetzController.BaseIdentity.SetAttribute(providerInfo, "groupsToAdd", (object)this.GroupNameUniversal);
+        winNetzController.BaseIdentity.SetAttribute(providerInfo, "groupsToAdd", this.GroupNameUniversal);
       winNetzController.ParentContainerName = this.GetDefaultParentContainer();
       winNetzController.IdentityState = true;
       // The controller is removed once the defaults are applied, so it does not stay in the work
       // item; only the base identity is returned.
-      this.Items.Remove((object)winNetzController);
+      this.Items.Remove(winNetzController);
       return baseIdentity;
     }
 
@@ -175,10 +175,10 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
       if (!string.IsNullOrWhiteSpace(str))
         return str;
       List<string> list = this.GetContainerList().ToList<string>();
-      string s = list.FirstOrDefault<string>((Func<string, bool>) (entry => entry.Contains("DATEVOU")));
+      string s = list.FirstOrDefault<string>(entry => entry.Contains("DATEVOU"));
       if (!string.IsNullOrWhiteSpace(s))
         return s;
-      string nz= list.FirstOrDefault<string>((Func<string, bool>) (entry => entry.Contains("KanzleiOU")));
+      string nz= list.FirstOrDefault<string>(entry => entry.Contains("KanzleiOU"));
       if (!string.IsNullOrWhiteSpace(nz))
         return nz;
       string ouFive = this.GetDefaultUsersContainerFromProviderInfo().FirstOrDefault<string>();
@@ -197,9 +197,9 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
       {
         // The values are stored in State before the base getter builds the view, so the view can
         // read them. The first read here triggers the directory lookups.
-        this.State["ParentContainerList"] = (object)this.GetContainerList();
-        this.State["GroupNameUniversal"] = (object)this.GroupNameUniversal;
-        this.State["GroupNameUniversalUnchecked"] = (object)this.GroupNameUniversalUnchecked;
+        this.State["ParentContainerList"] = this.GetContainerList();
+        this.State["GroupNameUniversal"] = this.GroupNameUniversal;
+        this.State["GroupNameUniversalUnchecked"] = this.GroupNameUniversalUnchecked;
         return base.IdentityGuiSmartPartInstance;
       }
     }
@@ -213,7 +213,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
   {
     System.Collections.Generic.List<string> list1;
     if (this.allContainers != null)
-      return (System.Collections.Generic.IEnumerable<string>) this.allContainers;
+      return this.allContainers;
     if (!this.IdentityManager.Settings.NewWindowsProvider)
     {
       list1 = new System.Collections.Generic.List<string>();
@@ -221,7 +221,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
       {
         using (DirectoryEntry root = new DirectoryEntry())
         {
-          using (System.DirectoryServices.DirectorySearcher directorySearcher = new System.DirectoryServices.DirectorySearcher((System.DirectoryServices.DirectoryEntry) root)
+          using (System.DirectoryServices.DirectorySearcher directorySearcher = new System.DirectoryServices.DirectorySearcher(root)
           {
             Filter = "(objectClass=organizationalUnit)",
             SearchScope = System.DirectoryServices.SearchScope.Subtree
@@ -249,25 +249,25 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
           System.Windows.Forms.MessageBox.Show(ex.ToString());
         // Whatever was collected before the failure is returned without being cached, so the next
         // call searches again.
-        return (System.Collections.Generic.IEnumerable<string>) list1;
+        return list1;
       }
       catch (COMException ex)
       {
         if (System.Environment.GetEnvironmentVariable("AdExceptions") != null)
           System.Windows.Forms.MessageBox.Show(ex.ToString());
-        return (System.Collections.Generic.IEnumerable<string>) list1;
+        return list1;
       }
     }
     else
     {
       IAdIdentityProvider provider = (IAdIdentityProvider)this.WindowsIdentityProvider;
       ResponseObjects<string> responseObjects = provider.GetOrganisationUnits(false, Utils.DirectoryCredential);
-      IEnumerable<string> objects = (IEnumerable<string>) responseObjects.Objects;
-      Func<string, string> selector = (Func<string, string>) (fullOrgName => fullOrgName.Substring(this.ProviderInfo.ProviderIdentifier.ProviderEndpoint.Length + "/".Length));
+      IEnumerable<string> objects = responseObjects.Objects;
+      Func<string, string> selector = fullOrgName => fullOrgName.Substring(this.ProviderInfo.ProviderIdentifier.ProviderEndpoint.Length + "/".Length);
       list1 = Enumerable.Select<string, string>(objects, selector).ToList<string>();
     }
-    this.allContainers = (System.Collections.Generic.IEnumerable<string>) list1;
-    return (System.Collections.Generic.IEnumerable<string>) list1;
+    this.allContainers = list1;
+    return list1;
   }
 
     private IEnumerable<string> GetContainerList()
@@ -276,7 +276,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
       {
         // The configured additional container is seeded first, even if blank; blank entries are
         // filtered out at the end.
-        this.containerList = (IEnumerable<string>) new string[1]
+        this.containerList = new string[1]
         {
           this.IdentityManager.Settings.AdditionalParentContainer
         };
@@ -288,13 +288,13 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
         }
         else
         {
-          IEnumerable<string> containers = Enumerable.Select<string, string>((IEnumerable<string>) ((IAdIdentityProvider)this.WindowsIdentityProvider).GetContainers(Utils.DirectoryCredential).Objects, (Func<string, string>) (containerFullName => containerFullName.Substring(this.ProviderInfo.ProviderIdentifier.ProviderEndpoint.Length + "/".Length)));
+          IEnumerable<string> containers = Enumerable.Select<string, string>(((IAdIdentityProvider)this.WindowsIdentityProvider).GetContainers(Utils.DirectoryCredential).Objects, containerFullName => containerFullName.Substring(this.ProviderInfo.ProviderIdentifier.ProviderEndpoint.Length + "/".Length));
           this.containerList = this.containerList.Union<string>(containers);
         }
         // The merged sequence is deduplicated, stripped of blank entries, passed through
         // Utils.RemoveMaskFromDistinguishedName and materialised into a list, so later reads do
         // not re-run the provider queries.
-        this.containerList = Enumerable.ToList<string>(Enumerable.Select<string, string>(Enumerable.Where<string>(Enumerable.Distinct<string>(this.containerList), (Func<string, bool>) (x => !string.IsNullOrWhiteSpace(x))), new Func<string, string>(Utils.RemoveMaskFromDistinguishedName)));
+        this.containerList = Enumerable.ToList<string>(Enumerable.Select<string, string>(Enumerable.Where<string>(Enumerable.Distinct<string>(this.containerList), x => !string.IsNullOrWhiteSpace(x)), new Func<string, string>(Utils.RemoveMaskFromDistinguishedName)));
       }
       return this.containerList;
     }
@@ -309,10 +309,10 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
           // value that is not a string becomes null. If the assertions are null, the field stays
           // null and the lookup runs again on the next call.
           if (this.ProviderInfo.ProviderSpecificData.ProviderPolicy.PolicyAssertions != null)
-            defaultUsersContainer = Enumerable.Select<PolicyAssertion, string>(Enumerable.Where<PolicyAssertion>((IEnumerable<PolicyAssertion>) this.ProviderInfo.ProviderSpecificData.ProviderPolicy.PolicyAssertions, (Func<PolicyAssertion, bool>) (pa => pa.Name.Equals("DefaultUsersContainer") || pa.Name.Equals("DefaultTorderelUsersContainer"))), (Func<PolicyAssertion, string>) (pa => pa.Value as string));
+            defaultUsersContainer = Enumerable.Select<PolicyAssertion, string>(Enumerable.Where<PolicyAssertion>(this.ProviderInfo.ProviderSpecificData.ProviderPolicy.PolicyAssertions, pa => pa.Name.Equals("DefaultUsersContainer") || pa.Name.Equals("DefaultTorderelUsersContainer")), pa => pa.Value as string);
         }
         else
-          defaultUsersContainer = Enumerable.Where<string>(this.GetContainerList(), (Func<string, bool>) (x => x.StartsWith("CN=Users", StringComparison.OrdinalIgnoreCase)));
+          defaultUsersContainer = Enumerable.Where<string>(this.GetContainerList(), x => x.StartsWith("CN=Users", StringComparison.OrdinalIgnoreCase));
       }
       // Callers always get a sequence, empty when no default container was found.
       return defaultUsersContainer ?? Enumerable.Empty<string>();
