@@ -171,24 +171,24 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
     /// </summary>
     private string GetDefaultParentContainer()
     {
-      string str = this.IdentityManager.Settings.AdditionalParentContainer;
-      if (!string.IsNullOrWhiteSpace(str))
-        return str;
+      string additionalParentContainer = this.IdentityManager.Settings.AdditionalParentContainer;
+      if (!string.IsNullOrWhiteSpace(additionalParentContainer))
+        return additionalParentContainer;
       List<string> list = this.GetContainerList().ToList<string>();
-      string s = list.FirstOrDefault<string>(entry => entry.Contains("DATEVOU"));
-      if (!string.IsNullOrWhiteSpace(s))
-        return s;
-      string nz= list.FirstOrDefault<string>(entry => entry.Contains("KanzleiOU"));
-      if (!string.IsNullOrWhiteSpace(nz))
-        return nz;
-      string ouFive = this.GetDefaultUsersContainerFromProviderInfo().FirstOrDefault<string>();
-      if (!string.IsNullOrWhiteSpace(ouFive))
-        return ouFive;
-      // With zero or several containers, ouFive keeps whatever blank value it already had, so the
-      // result is null or whitespace.
+      string vendorOuContainer = list.FirstOrDefault<string>(entry => entry.Contains("DATEVOU"));
+      if (!string.IsNullOrWhiteSpace(vendorOuContainer))
+        return vendorOuContainer;
+      string kanzleiOuContainer= list.FirstOrDefault<string>(entry => entry.Contains("KanzleiOU"));
+      if (!string.IsNullOrWhiteSpace(kanzleiOuContainer))
+        return kanzleiOuContainer;
+      string defaultContainer = this.GetDefaultUsersContainerFromProviderInfo().FirstOrDefault<string>();
+      if (!string.IsNullOrWhiteSpace(defaultContainer))
+        return defaultContainer;
+      // With zero or several containers, defaultContainer keeps whatever blank value it already
+      // had, so the result is null or whitespace.
       if (list.Count<string>() == 1)
-        ouFive = list.FirstOrDefault<string>();
-      return ouFive;
+        defaultContainer = list.FirstOrDefault<string>();
+      return defaultContainer;
     }
 
     public override IdentityGuiPlugInView IdentityGuiSmartPartInstance
@@ -211,12 +211,12 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
   /// </summary>
   private System.Collections.Generic.IEnumerable<string> GetAllContainers()
   {
-    System.Collections.Generic.List<string> list1;
+    System.Collections.Generic.List<string> containers;
     if (this.allContainers != null)
       return this.allContainers;
     if (!this.IdentityManager.Settings.NewWindowsProvider)
     {
-      list1 = new System.Collections.Generic.List<string>();
+      containers = new System.Collections.Generic.List<string>();
       try
       {
         using (DirectoryEntry root = new DirectoryEntry())
@@ -232,10 +232,10 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
             {
               foreach (System.DirectoryServices.SearchResult searchResult in searchResults)
               {
-                string str = searchResult.Path;
-                if (str.StartsWith("LDAP://", System.StringComparison.OrdinalIgnoreCase))
-                  str = str.Substring(7);
-                list1.Add(str);
+                string path = searchResult.Path;
+                if (path.StartsWith("LDAP://", System.StringComparison.OrdinalIgnoreCase))
+                  path = path.Substring(7);
+                containers.Add(path);
               }
             }
           }
@@ -249,13 +249,13 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
           System.Windows.Forms.MessageBox.Show(ex.ToString());
         // Whatever was collected before the failure is returned without being cached, so the next
         // call searches again.
-        return list1;
+        return containers;
       }
       catch (COMException ex)
       {
         if (System.Environment.GetEnvironmentVariable("AdExceptions") != null)
           System.Windows.Forms.MessageBox.Show(ex.ToString());
-        return list1;
+        return containers;
       }
     }
     else
@@ -264,10 +264,10 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
       ResponseObjects<string> responseObjects = provider.GetOrganisationUnits(false, Utils.DirectoryCredential);
       IEnumerable<string> objects = responseObjects.Objects;
       Func<string, string> selector = fullOrgName => fullOrgName.Substring(this.ProviderInfo.ProviderIdentifier.ProviderEndpoint.Length + "/".Length);
-      list1 = Enumerable.Select<string, string>(objects, selector).ToList<string>();
+      containers = Enumerable.Select<string, string>(objects, selector).ToList<string>();
     }
-    this.allContainers = list1;
-    return list1;
+    this.allContainers = containers;
+    return containers;
   }
 
     private IEnumerable<string> GetContainerList()
