@@ -108,8 +108,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
     [EventSubscription("Torderel.Security.IdentityManagement.CheckSelectedExchangeServerVersion")]
     public void CheckSelectedExchangeServerVersion(object sender, ExtendedDataEventArgs<string, bool> args)
     {
-      string data1 = args.Data1;
-      switch (data1)
+      switch (args.Data1)
       {
         case "Exch2003":
           args.Data2 = true;
