@@ -576,7 +576,6 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
 
             foreach (BaseIdentity baseIdentity in allADGroups)
             {
-                var _baseIdentity = baseIdentity;
                 HierarchicalCollectionItem seletorItem = this.CreateNewItem(
 						this.ItemSelectorWorkItem.DataItem.DataProvider.SourceItems, baseIdentity);
 
@@ -586,7 +585,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
                 // match. An assigned group missing from the full list gets no row and does not
                 // appear in the target.
                 if (this.Controller.AssignedGroups.Any(assignedGroup =>
-                 string.Equals(_baseIdentity.IamLogOnName, assignedGroup.IamLogOnName, StringComparison.OrdinalIgnoreCase)))
+                 string.Equals(baseIdentity.IamLogOnName, assignedGroup.IamLogOnName, StringComparison.OrdinalIgnoreCase)))
                 {
                     items.Add(seletorItem);
                 }
