@@ -143,19 +143,18 @@ namespace Torderel.Security.IdentityManagement.Presentation
                 this.dataSet.Tables.Add(this.masterTab);
 
                 // load data
-                IList<Torderel.Security.IdentityManagement.DataContracts.BaseIdentity> users = this.Controller.Groups;
-                if (users != null)
+                IList<Torderel.Security.IdentityManagement.DataContracts.BaseIdentity> groups = this.Controller.Groups;
+                if (groups != null)
                 {
-                    foreach (Torderel.Security.IdentityManagement.DataContracts.BaseIdentity user in users)
+                    foreach (Torderel.Security.IdentityManagement.DataContracts.BaseIdentity group in groups)
                     {
-                        Torderel.Security.IdentityManagement.DataContracts.BaseIdentity currentUser = user;
                         // Values follow the same order as the columns, so Rows.Add can match them
                         // by position. For example, with attributes Name and Description and a
                         // group holding only Name, the row becomes ["Admins", ""], because a null
                         // attribute lookup yields an empty string.
                         var attributes = list
                             .Where(attrib => attrib != null)
-                            .Select(attrib => new { attrib = attrib, att = currentUser.IdentityAttributes[attrib.Name, false] })
+                            .Select(attrib => new { attrib = attrib, att = group.IdentityAttributes[attrib.Name, false] })
                             .Select(a => a.att != null ? a.att.Value : string.Empty);
 
                         // ToArray runs the query at once for this group, producing exactly one
