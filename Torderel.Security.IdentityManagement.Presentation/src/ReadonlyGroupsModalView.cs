@@ -164,10 +164,10 @@ namespace Torderel.Security.IdentityManagement.Presentation
                 }
 
                 // add smartpart for grid
-                ISmartPartManager workspaceLocator = ((WorkItem)this.Controller.WorkItem).Services.Get<ISmartPartManager>();
+                ISmartPartManager smartPartManager = ((WorkItem)this.Controller.WorkItem).Services.Get<ISmartPartManager>();
                 // The list browser is created inside the controller's work item, found through
                 // that work item's ISmartPartManager service.
-                this.listBrowser = workspaceLocator.AddNewSmartPart<IListBrowserSmartPart>(null, this.Controller.WorkItem);
+                this.listBrowser = smartPartManager.AddNewSmartPart<IListBrowserSmartPart>(null, this.Controller.WorkItem);
 
                 this.listBrowser.DataSource = this.dataSet;
 
