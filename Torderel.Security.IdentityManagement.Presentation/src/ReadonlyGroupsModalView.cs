@@ -112,10 +112,10 @@ namespace Torderel.Security.IdentityManagement.Presentation
         /// </summary>
         private void InitGrid()
         {
-            IList<Torderel.Security.IdentityManagement.DataContracts.IdentityAttributeInfo> list = this.Controller.VisibleAttributes;
+            IList<Torderel.Security.IdentityManagement.DataContracts.IdentityAttributeInfo> visibleAttributes = this.Controller.VisibleAttributes;
             // With no visible attributes there are no columns, so no grid is added at all and the
             // dialog shows only its buttons.
-            if (list == null || list.Count < 1)
+            if (visibleAttributes == null || visibleAttributes.Count < 1)
             {
                 return;
             }
@@ -129,7 +129,7 @@ namespace Torderel.Security.IdentityManagement.Presentation
                 this.masterTab.TableName = "master";
 
                 // create columns
-                foreach (Torderel.Security.IdentityManagement.DataContracts.IdentityAttributeInfo attrib in list)
+                foreach (Torderel.Security.IdentityManagement.DataContracts.IdentityAttributeInfo attrib in visibleAttributes)
                 {
                     string name = attrib.Name;
                     string alias = attrib.Alias;
@@ -152,7 +152,7 @@ namespace Torderel.Security.IdentityManagement.Presentation
                         // by position. For example, with attributes Name and Description and a
                         // group holding only Name, the row becomes ["Admins", ""], because a null
                         // attribute lookup yields an empty string.
-                        var attributes = list
+                        var attributes = visibleAttributes
                             .Where(attrib => attrib != null)
                             .Select(attrib => new { attrib = attrib, att = group.IdentityAttributes[attrib.Name, false] })
                             .Select(a => a.att != null ? a.att.Value : string.Empty);
