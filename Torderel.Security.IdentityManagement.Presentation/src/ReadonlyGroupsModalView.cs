@@ -112,10 +112,10 @@ namespace Torderel.Security.IdentityManagement.Presentation
         /// </summary>
         private void InitGrid()
         {
-            IList<Torderel.Security.IdentityManagement.DataContracts.IdentityAttributeInfo> list = this.Controller.VisibleAttributes;
+            IList<Torderel.Security.IdentityManagement.DataContracts.IdentityAttributeInfo> visibleAttributes = this.Controller.VisibleAttributes;
             // With no visible attributes there are no columns, so no grid is added at all and the
             // dialog shows only its buttons.
-            if (list == null || list.Count < 1)
+            if (visibleAttributes == null || visibleAttributes.Count < 1)
             {
                 return;
             }
@@ -129,7 +129,7 @@ namespace Torderel.Security.IdentityManagement.Presentation
                 this.masterTab.TableName = "master";
 
                 // create columns
-                foreach (Torderel.Security.IdentityManagement.DataContracts.IdentityAttributeInfo attrib in list)
+                foreach (Torderel.Security.IdentityManagement.DataContracts.IdentityAttributeInfo attrib in visibleAttributes)
                 {
                     string name = attrib.Name;
                     string alias = attrib.Alias;
@@ -143,19 +143,18 @@ namespace Torderel.Security.IdentityManagement.Presentation
                 this.dataSet.Tables.Add(this.masterTab);
 
                 // load data
-                IList<Torderel.Security.IdentityManagement.DataContracts.BaseIdentity> users = this.Controller.Groups;
-                if (users != null)
+                IList<Torderel.Security.IdentityManagement.DataContracts.BaseIdentity> groups = this.Controller.Groups;
+                if (groups != null)
                 {
-                    foreach (Torderel.Security.IdentityManagement.DataContracts.BaseIdentity user in users)
+                    foreach (Torderel.Security.IdentityManagement.DataContracts.BaseIdentity group in groups)
                     {
-                        Torderel.Security.IdentityManagement.DataContracts.BaseIdentity currentUser = user;
                         // Values follow the same order as the columns, so Rows.Add can match them
                         // by position. For example, with attributes Name and Description and a
                         // group holding only Name, the row becomes ["Admins", ""], because a null
                         // attribute lookup yields an empty string.
-                        var attributes = list
+                        var attributes = visibleAttributes
                             .Where(attrib => attrib != null)
-                            .Select(attrib => new { attrib = attrib, att = currentUser.IdentityAttributes[attrib.Name, false] })
+                            .Select(attrib => new { attrib = attrib, att = group.IdentityAttributes[attrib.Name, false] })
                             .Select(a => a.att != null ? a.att.Value : string.Empty);
 
                         // ToArray runs the query at once for this group, producing exactly one
@@ -165,10 +164,10 @@ namespace Torderel.Security.IdentityManagement.Presentation
                 }
 
                 // add smartpart for grid
-                ISmartPartManager workspaceLocator = ((WorkItem)this.Controller.WorkItem).Services.Get<ISmartPartManager>();
+                ISmartPartManager smartPartManager = ((WorkItem)this.Controller.WorkItem).Services.Get<ISmartPartManager>();
                 // The list browser is created inside the controller's work item, found through
                 // that work item's ISmartPartManager service.
-                this.listBrowser = workspaceLocator.AddNewSmartPart<IListBrowserSmartPart>(null, this.Controller.WorkItem);
+                this.listBrowser = smartPartManager.AddNewSmartPart<IListBrowserSmartPart>(null, this.Controller.WorkItem);
 
                 this.listBrowser.DataSource = this.dataSet;
 

@@ -56,7 +56,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
     {
       // The Any check stops the container column from being added a second time, so the identity
       // list shows it only once.
-      if (!this.ShowBaseIdentityListArguments.AdditionalBaseIdentityAttributes.Any<IdentityColumn>((Func<IdentityColumn, bool>) (a => a.AttributeName == "container")))
+      if (!this.ShowBaseIdentityListArguments.AdditionalBaseIdentityAttributes.Any<IdentityColumn>(a => a.AttributeName == "container"))
         this.ShowBaseIdentityListArguments.AdditionalBaseIdentityAttributes.Add(new IdentityColumn(this.ProviderInfo, "container")
         {
           Alias = "Container"
@@ -108,8 +108,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
     [EventSubscription("Torderel.Security.IdentityManagement.CheckSelectedExchangeServerVersion")]
     public void CheckSelectedExchangeServerVersion(object sender, ExtendedDataEventArgs<string, bool> args)
     {
-      string data1 = args.Data1;
-      switch (data1)
+      switch (args.Data1)
       {
         case "Exch2003":
           args.Data2 = true;
@@ -154,12 +153,12 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
       // The universal group is written to groupsToAdd only when it is known and not already
       // assigned, so the same group is never queued twice.
       if (!string.IsNullOrEmpty(this.GroupNameUniversal) && !winNetzController.AssignedGroupsToAdd.Contains(this.GroupNameUniversal))
-        winNetzController.BaseIdentity.SetAttribute(providerInfo, "groupsToAdd", (object)this.GroupNameUniversal);
+        winNetzController.BaseIdentity.SetAttribute(providerInfo, "groupsToAdd", this.GroupNameUniversal);
       winNetzController.ParentContainerName = this.GetDefaultParentContainer();
       winNetzController.IdentityState = true;
       // The controller is removed once the defaults are applied, so it does not stay in the work
       // item; only the base identity is returned.
-      this.Items.Remove((object)winNetzController);
+      this.Items.Remove(winNetzController);
       return baseIdentity;
     }
 
@@ -171,24 +170,24 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
     /// </summary>
     private string GetDefaultParentContainer()
     {
-      string str = this.IdentityManager.Settings.AdditionalParentContainer;
-      if (!string.IsNullOrWhiteSpace(str))
-        return str;
+      string additionalParentContainer = this.IdentityManager.Settings.AdditionalParentContainer;
+      if (!string.IsNullOrWhiteSpace(additionalParentContainer))
+        return additionalParentContainer;
       List<string> list = this.GetContainerList().ToList<string>();
-      string s = list.FirstOrDefault<string>((Func<string, bool>) (entry => entry.Contains("DATEVOU")));
-      if (!string.IsNullOrWhiteSpace(s))
-        return s;
-      string nz= list.FirstOrDefault<string>((Func<string, bool>) (entry => entry.Contains("KanzleiOU")));
-      if (!string.IsNullOrWhiteSpace(nz))
-        return nz;
-      string ouFive = this.GetDefaultUsersContainerFromProviderInfo().FirstOrDefault<string>();
-      if (!string.IsNullOrWhiteSpace(ouFive))
-        return ouFive;
-      // With zero or several containers, ouFive keeps whatever blank value it already had, so the
-      // result is null or whitespace.
+      string vendorOuContainer = list.FirstOrDefault<string>(entry => entry.Contains("DATEVOU"));
+      if (!string.IsNullOrWhiteSpace(vendorOuContainer))
+        return vendorOuContainer;
+      string kanzleiOuContainer= list.FirstOrDefault<string>(entry => entry.Contains("KanzleiOU"));
+      if (!string.IsNullOrWhiteSpace(kanzleiOuContainer))
+        return kanzleiOuContainer;
+      string defaultContainer = this.GetDefaultUsersContainerFromProviderInfo().FirstOrDefault<string>();
+      if (!string.IsNullOrWhiteSpace(defaultContainer))
+        return defaultContainer;
+      // With zero or several containers, defaultContainer keeps whatever blank value it already
+      // had, so the result is null or whitespace.
       if (list.Count<string>() == 1)
-        ouFive = list.FirstOrDefault<string>();
-      return ouFive;
+        defaultContainer = list.FirstOrDefault<string>();
+      return defaultContainer;
     }
 
     public override IdentityGuiPlugInView IdentityGuiSmartPartInstance
@@ -197,9 +196,9 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
       {
         // The values are stored in State before the base getter builds the view, so the view can
         // read them. The first read here triggers the directory lookups.
-        this.State["ParentContainerList"] = (object)this.GetContainerList();
-        this.State["GroupNameUniversal"] = (object)this.GroupNameUniversal;
-        this.State["GroupNameUniversalUnchecked"] = (object)this.GroupNameUniversalUnchecked;
+        this.State["ParentContainerList"] = this.GetContainerList();
+        this.State["GroupNameUniversal"] = this.GroupNameUniversal;
+        this.State["GroupNameUniversalUnchecked"] = this.GroupNameUniversalUnchecked;
         return base.IdentityGuiSmartPartInstance;
       }
     }
@@ -211,17 +210,17 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
   /// </summary>
   private System.Collections.Generic.IEnumerable<string> GetAllContainers()
   {
-    System.Collections.Generic.List<string> list1;
+    System.Collections.Generic.List<string> containers;
     if (this.allContainers != null)
-      return (System.Collections.Generic.IEnumerable<string>) this.allContainers;
+      return this.allContainers;
     if (!this.IdentityManager.Settings.NewWindowsProvider)
     {
-      list1 = new System.Collections.Generic.List<string>();
+      containers = new System.Collections.Generic.List<string>();
       try
       {
         using (DirectoryEntry root = new DirectoryEntry())
         {
-          using (System.DirectoryServices.DirectorySearcher directorySearcher = new System.DirectoryServices.DirectorySearcher((System.DirectoryServices.DirectoryEntry) root)
+          using (System.DirectoryServices.DirectorySearcher directorySearcher = new System.DirectoryServices.DirectorySearcher(root)
           {
             Filter = "(objectClass=organizationalUnit)",
             SearchScope = System.DirectoryServices.SearchScope.Subtree
@@ -232,10 +231,10 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
             {
               foreach (System.DirectoryServices.SearchResult searchResult in searchResults)
               {
-                string str = searchResult.Path;
-                if (str.StartsWith("LDAP://", System.StringComparison.OrdinalIgnoreCase))
-                  str = str.Substring(7);
-                list1.Add(str);
+                string path = searchResult.Path;
+                if (path.StartsWith("LDAP://", System.StringComparison.OrdinalIgnoreCase))
+                  path = path.Substring(7);
+                containers.Add(path);
               }
             }
           }
@@ -249,25 +248,25 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
           System.Windows.Forms.MessageBox.Show(ex.ToString());
         // Whatever was collected before the failure is returned without being cached, so the next
         // call searches again.
-        return (System.Collections.Generic.IEnumerable<string>) list1;
+        return containers;
       }
       catch (COMException ex)
       {
         if (System.Environment.GetEnvironmentVariable("AdExceptions") != null)
           System.Windows.Forms.MessageBox.Show(ex.ToString());
-        return (System.Collections.Generic.IEnumerable<string>) list1;
+        return containers;
       }
     }
     else
     {
       IAdIdentityProvider provider = (IAdIdentityProvider)this.WindowsIdentityProvider;
       ResponseObjects<string> responseObjects = provider.GetOrganisationUnits(false, Utils.DirectoryCredential);
-      IEnumerable<string> objects = (IEnumerable<string>) responseObjects.Objects;
-      Func<string, string> selector = (Func<string, string>) (fullOrgName => fullOrgName.Substring(this.ProviderInfo.ProviderIdentifier.ProviderEndpoint.Length + "/".Length));
-      list1 = Enumerable.Select<string, string>(objects, selector).ToList<string>();
+      IEnumerable<string> objects = responseObjects.Objects;
+      Func<string, string> selector = fullOrgName => fullOrgName.Substring(this.ProviderInfo.ProviderIdentifier.ProviderEndpoint.Length + "/".Length);
+      containers = Enumerable.Select<string, string>(objects, selector).ToList<string>();
     }
-    this.allContainers = (System.Collections.Generic.IEnumerable<string>) list1;
-    return (System.Collections.Generic.IEnumerable<string>) list1;
+    this.allContainers = containers;
+    return containers;
   }
 
     private IEnumerable<string> GetContainerList()
@@ -276,7 +275,7 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
       {
         // The configured additional container is seeded first, even if blank; blank entries are
         // filtered out at the end.
-        this.containerList = (IEnumerable<string>) new string[1]
+        this.containerList = new string[1]
         {
           this.IdentityManager.Settings.AdditionalParentContainer
         };
@@ -288,13 +287,13 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
         }
         else
         {
-          IEnumerable<string> containers = Enumerable.Select<string, string>((IEnumerable<string>) ((IAdIdentityProvider)this.WindowsIdentityProvider).GetContainers(Utils.DirectoryCredential).Objects, (Func<string, string>) (containerFullName => containerFullName.Substring(this.ProviderInfo.ProviderIdentifier.ProviderEndpoint.Length + "/".Length)));
+          IEnumerable<string> containers = Enumerable.Select<string, string>(((IAdIdentityProvider)this.WindowsIdentityProvider).GetContainers(Utils.DirectoryCredential).Objects, containerFullName => containerFullName.Substring(this.ProviderInfo.ProviderIdentifier.ProviderEndpoint.Length + "/".Length));
           this.containerList = this.containerList.Union<string>(containers);
         }
         // The merged sequence is deduplicated, stripped of blank entries, passed through
         // Utils.RemoveMaskFromDistinguishedName and materialised into a list, so later reads do
         // not re-run the provider queries.
-        this.containerList = Enumerable.ToList<string>(Enumerable.Select<string, string>(Enumerable.Where<string>(Enumerable.Distinct<string>(this.containerList), (Func<string, bool>) (x => !string.IsNullOrWhiteSpace(x))), new Func<string, string>(Utils.RemoveMaskFromDistinguishedName)));
+        this.containerList = Enumerable.ToList<string>(Enumerable.Select<string, string>(Enumerable.Where<string>(Enumerable.Distinct<string>(this.containerList), x => !string.IsNullOrWhiteSpace(x)), new Func<string, string>(Utils.RemoveMaskFromDistinguishedName)));
       }
       return this.containerList;
     }
@@ -309,10 +308,10 @@ namespace Torderel.Security.IdentityManagement.Presentation.GuiPlugins.WinNetz
           // value that is not a string becomes null. If the assertions are null, the field stays
           // null and the lookup runs again on the next call.
           if (this.ProviderInfo.ProviderSpecificData.ProviderPolicy.PolicyAssertions != null)
-            defaultUsersContainer = Enumerable.Select<PolicyAssertion, string>(Enumerable.Where<PolicyAssertion>((IEnumerable<PolicyAssertion>) this.ProviderInfo.ProviderSpecificData.ProviderPolicy.PolicyAssertions, (Func<PolicyAssertion, bool>) (pa => pa.Name.Equals("DefaultUsersContainer") || pa.Name.Equals("DefaultTorderelUsersContainer"))), (Func<PolicyAssertion, string>) (pa => pa.Value as string));
+            defaultUsersContainer = Enumerable.Select<PolicyAssertion, string>(Enumerable.Where<PolicyAssertion>(this.ProviderInfo.ProviderSpecificData.ProviderPolicy.PolicyAssertions, pa => pa.Name.Equals("DefaultUsersContainer") || pa.Name.Equals("DefaultTorderelUsersContainer")), pa => pa.Value as string);
         }
         else
-          defaultUsersContainer = Enumerable.Where<string>(this.GetContainerList(), (Func<string, bool>) (x => x.StartsWith("CN=Users", StringComparison.OrdinalIgnoreCase)));
+          defaultUsersContainer = Enumerable.Where<string>(this.GetContainerList(), x => x.StartsWith("CN=Users", StringComparison.OrdinalIgnoreCase));
       }
       // Callers always get a sequence, empty when no default container was found.
       return defaultUsersContainer ?? Enumerable.Empty<string>();
