@@ -1,5 +1,5 @@
 /*
- * Stand-in for the online registration web service ("iamregister") that 014's RegistrationService calls.
+ * Stand-in for the online registration web service ("iamregister") that RegistrationService (Torderel.Security.Registration.Implementation) calls.
  * A loopback HTTP service that keeps law offices (tenants) and their employees, in a JSON data file if one is given.
  * Usage: mono Registration.exe [port, default 5088] [data file]
  */

@@ -9,7 +9,7 @@ namespace Torderel.Security.Tests.Dcpm
 {
     /// <summary>
     /// Starts the SQL Server replacement (stubs/SqlServer) on a free loopback port with a new temporary
-    /// database made from 001's schema, and stops it.
+    /// database made from Torderel.Security.Dcpm's schema, and stops it.
     /// </summary>
     public sealed class SqlServerReplacement : IDisposable
     {

@@ -11,7 +11,7 @@ namespace Torderel.Security.Tests.Registration
 {
     /// <summary>
     /// Runs the registration service replacement (stubs/Registration) on a free loopback port, and
-    /// points 014's settings file at it.
+    /// points Registration.Implementation's settings file at it.
     /// </summary>
     public sealed class RegistrationServiceReplacement : IDisposable
     {
@@ -41,7 +41,7 @@ namespace Torderel.Security.Tests.Registration
         }
 
         /// <summary>
-        /// Writes the settings file beside 014's assembly: the caller's RzId and the service's port.
+        /// Writes the settings file beside Registration.Implementation's assembly: the caller's RzId and the service's port.
         /// </summary>
         public static void Use(int port, string rzId)
         {

@@ -11,7 +11,7 @@ using Provider = Torderel.Security.IdentityManagement.WindowsIdentityProvider.Wi
 namespace Torderel.Security.Tests.WindowsIdentityProvider
 {
     /// <summary>
-    /// Directory reads of 003 as 008 makes them (GetInstance, cast to IAdIdentityProvider), answered
+    /// Directory reads of the provider as IdentityManagement.Presentation makes them (GetInstance, cast to IAdIdentityProvider), answered
     /// by the slapd replacement of stubs/ldap.
     /// </summary>
     public class DirectoryReadTests : IClassFixture<SlapdDirectory>
@@ -27,7 +27,7 @@ namespace Torderel.Security.Tests.WindowsIdentityProvider
         [Fact]
         public void ContainersOneLevelAndOrganisationUnitsOfTheWholeTree()
         {
-            // 008 cuts "LDAP://" + the endpoint and the slash from each path.
+            // IdentityManagement.Presentation cuts "LDAP://" + the endpoint and the slash from each path.
             var prefix = ("LDAP://" + credential.Domain + "/").Length;
             Assert.Equal(new[] { "cn=Computers,dc=example,dc=com", "cn=Users,dc=example,dc=com" },
                 provider.GetContainers(credential).Objects.Select(path => path.Substring(prefix)).OrderBy(dn => dn));

@@ -10,7 +10,7 @@ using Xunit;
 namespace Torderel.Security.Tests.WindowsIdentityProvider
 {
     /// <summary>
-    /// Rules of 003 that need no directory.
+    /// Rules of the Windows identity provider that need no directory.
     /// </summary>
     public class RuleTests
     {
