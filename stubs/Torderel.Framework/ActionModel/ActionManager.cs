@@ -99,13 +99,17 @@ namespace Torderel.Framework.ActionModel
             }
         }
 
+        /// <summary>
+        /// The handler's methods with their own attributes: asked with inheritance, Mono answers the
+        /// attributes of a method declared in a base class twice, and the command would run twice.
+        /// </summary>
         private IEnumerable<KeyValuePair<TAttribute, MethodInfo>> Methods<TAttribute>()
             where TAttribute : Attribute
         {
             var handler = this.active?.Handler;
             return handler == null
                 ? Enumerable.Empty<KeyValuePair<TAttribute, MethodInfo>>()
-                : handler.GetType().GetMethods().SelectMany(method => method.GetCustomAttributes<TAttribute>()
+                : handler.GetType().GetMethods().SelectMany(method => method.GetCustomAttributes<TAttribute>(false)
                     .Select(attribute => new KeyValuePair<TAttribute, MethodInfo>(attribute, method)));
         }
 
